@@ -1,0 +1,12 @@
+namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
+{
+	/// <summary>
+	/// Carries no data; its type alone signals that the call completed.
+	/// </summary>
+	public class ApplyPolicyResponse : IResponseMessage
+	{
+		public ApplyPolicyResponse()
+		{
+		}
+	}
+}

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+
+namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
+{
+    /// <summary>
+    /// createRelationship Web Service response.
+    /// </summary>
+    public class CreateRelationshipResponse : RelationshipId, IResponseMessage, IExtensionData
+    {
+        /// <summary>
+        /// The field starts as an empty dictionary, so Extensions is not null before the
+        /// constructor assigns it.
+        /// </summary>
+        private IDictionary<string, object> extension = new Dictionary<string, object>();
+
+        /// <summary>
+        /// Creates a new instance of the Create Relationship response message.
+        /// </summary>
+        /// <param name="relationshipId">The Relationship id.</param>
+        /// <param name="extension">The extension.</param>
+        public CreateRelationshipResponse(string relationshipId, IDictionary<string, object> extension)
+            : base(relationshipId)
+        {
+            // Extensions are copied through the property setter rather than stored by reference.
+            Extensions = extension;
+        }
+
+        /// <summary>
+        /// Gets or sets the extensions.
+        /// </summary>
+        /// <value>The extensions.</value>
+        public IDictionary<string, object> Extensions { get => extension; set
+            {
+                // Each set replaces the field with a fresh dictionary, so the caller's dictionary
+                // object is never shared.
+                extension = new Dictionary<string, object>();
+                extension.AddRange(value);
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Solmeren.Cmis.Constants {
+    /// <summary>
+    /// ObjectInfo.BaseTypeId matches this string ordinally, so case must match exactly.
+    /// </summary>
+    public static class CmisPolicyTypes {
+        public static readonly string Base = "cmis:policy";
+    }
+}

@@ -1,0 +1,9 @@
+namespace Solmeren.IdentityModel.Protocols.DigitalSignature
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    class DssTransformedData
+    {
+    }
+}
