@@ -19,7 +19,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
             RepositoryId repositoryId,
             ObjectId objectId,
             IContentStream contentStream,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : base(repositoryId, extension)
         {
             // The object id is checked before the content stream. When both are null, the
@@ -45,7 +45,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
             bool? isLastChunk,
             string changeToken,
             IContentStream contentStream,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : this(repositoryId, objectId, contentStream, extension)
         {
             // The required values were validated by the chained constructor. A null IsLastChunk

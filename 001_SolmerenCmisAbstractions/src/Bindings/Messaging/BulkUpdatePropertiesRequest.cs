@@ -15,7 +15,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="bulkUpdateData">The bulk update data.</param>
         /// <param name="extension">The extension.</param>
         public BulkUpdatePropertiesRequest(RepositoryId repositoryId, IBulkUpdate bulkUpdateData,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : base(repositoryId, extension)
         {
             // Bulk update data is the only payload of this request. A null value throws here, and

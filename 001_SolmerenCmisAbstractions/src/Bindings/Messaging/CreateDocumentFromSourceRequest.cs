@@ -20,7 +20,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
             RepositoryId repositoryId,
             string sourceId,
             IPropertyDictionary properties,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : base(repositoryId, extension)
         {
             // Only the source id is required. Properties may be null here, unlike in
@@ -50,7 +50,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
             IEnumerable<string> policies,
             IAcl addAces,
             IAcl removeAces,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : this(repositoryId, sourceId, properties, extension)
         {
             // These values are optional. A null FolderId or VersioningState is kept as null, which

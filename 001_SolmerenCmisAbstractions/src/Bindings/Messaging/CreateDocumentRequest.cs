@@ -16,7 +16,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="properties">The properties.</param>
         /// <param name="extension">The extension.</param>
         public CreateDocumentRequest(RepositoryId repositoryId, IPropertyDictionary properties,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : base(repositoryId, extension)
         {
             // Properties are required for document creation, and a null value throws before any
@@ -38,7 +38,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="extension">The extension.</param>
         public CreateDocumentRequest(RepositoryId repositoryId, IPropertyDictionary properties, FolderId folderId,
             IContentStream contentStream, VersioningState? versioningState, IEnumerable<string> policies, IAcl addAces,
-            IAcl removeAces, IDictionary<string, object> extension)
+            IAcl removeAces, IDictionary<string, object> extension = null)
             : this(repositoryId, properties, extension)
         {
             // The folder, content stream, policies and ACL values are all optional and stored as

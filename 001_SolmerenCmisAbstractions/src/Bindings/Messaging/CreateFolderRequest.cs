@@ -16,7 +16,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="folderId">The Folder id.</param>
         /// <param name="extension">The extension.</param>
         public CreateFolderRequest(RepositoryId repositoryId, IPropertyDictionary properties, FolderId folderId,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : base(repositoryId, extension)
         {
             // Properties are checked before the folder id. When both are null, the exception names
@@ -38,7 +38,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="removeAces">The ACEs to remove.</param>
         /// <param name="extension">The extension.</param>
         public CreateFolderRequest(RepositoryId repositoryId, IPropertyDictionary properties, FolderId folderId,
-            IEnumerable<string> policies, IAcl addAces, IAcl removeAces, IDictionary<string, object> extension)
+            IEnumerable<string> policies, IAcl addAces, IAcl removeAces, IDictionary<string, object> extension = null)
             : this(repositoryId, properties, folderId, extension)
         {
             // Policies and both ACL values are optional and stored as given, including null.

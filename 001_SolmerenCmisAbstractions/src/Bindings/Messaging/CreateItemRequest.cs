@@ -16,7 +16,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="properties">The properties.</param>
         /// <param name="extension">The extension.</param>
         public CreateItemRequest(RepositoryId repositoryId, IPropertyDictionary properties,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : base(repositoryId, extension)
         {
             // Properties are required, and a null value throws before any optional value is
@@ -34,7 +34,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="removeAces">The REMOVE ACE's.</param>
         /// <param name="extension">The extension.</param>
         public CreateItemRequest(RepositoryId repositoryId, IPropertyDictionary properties,
-            FolderId folderId, IAcl addAces, IAcl removeAces, IDictionary<string, object> extension)
+            FolderId folderId, IAcl addAces, IAcl removeAces, IDictionary<string, object> extension = null)
             : this(repositoryId, properties, extension)
         {
             // The folder and both ACL values are optional here and stored as given, including

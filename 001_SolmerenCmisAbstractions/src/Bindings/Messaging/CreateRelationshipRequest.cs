@@ -15,7 +15,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="properties">The properties.</param>
         /// <param name="extension">The extension.</param>
         public CreateRelationshipRequest(RepositoryId repositoryId, IPropertyDictionary properties,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : base(repositoryId, extension)
         {
             // Properties are required, and a null value throws before any optional value is
@@ -34,7 +34,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="extension">The extension.</param>
         public CreateRelationshipRequest(RepositoryId repositoryId, IPropertyDictionary properties,
             IEnumerable<string> policies, IAcl addAces,
-            IAcl removeAces, IDictionary<string, object> extension)
+            IAcl removeAces, IDictionary<string, object> extension = null)
             : this(repositoryId, properties, extension)
         {
             // Relationships take no folder argument. Policies and both ACL values are optional and

@@ -9,7 +9,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
 		/// <summary>
 		/// The type definition is required; null throws ArgumentNullException.
 		/// </summary>
-		public CreateTypeRequest(RepositoryId repositoryId, ITypeDefinition type, IDictionary<string, object> extension)
+		public CreateTypeRequest(RepositoryId repositoryId, ITypeDefinition type, IDictionary<string, object> extension = null)
 			: base(repositoryId, extension)
 		{
 			this.Type = type ?? throw new System.ArgumentNullException(nameof(type));

@@ -15,7 +15,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="objectId">The object id.</param>
         /// <param name="extension">The extension.</param>
         public DeleteContentStreamRequest(RepositoryId repositoryId, ObjectId objectId,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : base(repositoryId, extension)
         {
             // The object id is required at construction. The public setter allows it to be
@@ -31,7 +31,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="changeToken">The checkout change token.</param>
         /// <param name="extension">The extension.</param>
         public DeleteContentStreamRequest(RepositoryId repositoryId, ObjectId objectId, string changeToken,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : this(repositoryId, objectId, extension)
         {
             // A null change token means none was supplied.

@@ -14,7 +14,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="repositoryId">The repository id.</param>
         /// <param name="objectId">The object id.</param>
         /// <param name="extension">The extension.</param>
-        public DeleteObjectRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension)
+        public DeleteObjectRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension = null)
             : base(repositoryId, extension)
         {
             // The object id is required at construction, and a null value throws.
@@ -29,7 +29,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="allVersions">If true then delete the object and all of its version.</param>
         /// <param name="extension">The extension.</param>
         public DeleteObjectRequest(RepositoryId repositoryId, ObjectId objectId, bool? allVersions,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : this(repositoryId, objectId, extension)
         {
             // A null AllVersions leaves the choice unspecified, which is distinct from false.

@@ -14,7 +14,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="repositoryId">The repository id.</param>
         /// <param name="folderId">The Folder id.</param>
         /// <param name="extension">The extension.</param>
-        public DeleteTreeRequest(RepositoryId repositoryId, FolderId folderId, IDictionary<string, object> extension)
+        public DeleteTreeRequest(RepositoryId repositoryId, FolderId folderId, IDictionary<string, object> extension = null)
             : base(repositoryId, extension)
         {
             // The folder id is required at construction, and a null value throws before any option
@@ -32,7 +32,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="continueOnFailure">Continue on failure.</param>
         /// <param name="extension">The extension.</param>
         public DeleteTreeRequest(RepositoryId repositoryId, FolderId folderId, bool? allVersions,
-            UnfileObject? unfileObjects, bool? continueOnFailure, IDictionary<string, object> extension)
+            UnfileObject? unfileObjects, bool? continueOnFailure, IDictionary<string, object> extension = null)
             : this(repositoryId, folderId, extension)
         {
             // All three options are nullable, and null means the caller did not specify that

@@ -12,13 +12,13 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
 		public string Filter { get; set; }
 		public bool? IncludeAllowableActions { get; set; }
 
-		public GetAllVersionsRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension)
+		public GetAllVersionsRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension = null)
 			: base(repositoryId, extension)
 		{
 			this.ObjectId = objectId ?? throw new System.ArgumentNullException(nameof(objectId));
 		}
 
-		public GetAllVersionsRequest(RepositoryId repositoryId, ObjectId objectId, string filter, bool? includeAllowableActions, IDictionary<string, object> extension)
+		public GetAllVersionsRequest(RepositoryId repositoryId, ObjectId objectId, string filter, bool? includeAllowableActions, IDictionary<string, object> extension = null)
 			: this(repositoryId, objectId, extension)
 		{
 			this.Filter = filter;

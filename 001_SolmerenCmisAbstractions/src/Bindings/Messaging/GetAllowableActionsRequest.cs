@@ -15,7 +15,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="objectId">The object id.</param>
         /// <param name="extension">The extension.</param>
         public GetAllowableActionsRequest(RepositoryId repositoryId, ObjectId objectId,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : base(repositoryId, extension)
         {
             // The object id is the only argument besides those checked by the base, and a null

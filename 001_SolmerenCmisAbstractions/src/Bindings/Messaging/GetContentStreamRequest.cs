@@ -14,7 +14,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="repositoryId">The repository id.</param>
         /// <param name="objectId">The object id.</param>
         /// <param name="extension">The extension.</param>
-        public GetContentStreamRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension)
+        public GetContentStreamRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension = null)
             : base(repositoryId, extension)
         {
             // The object id is required, and a null value throws before the stream id, offset or
@@ -37,7 +37,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
             string streamId,
             long? offset,
             long? length,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : this(repositoryId, objectId, extension)
         {
             // Offset and length are nullable. Null means no range was requested, which differs

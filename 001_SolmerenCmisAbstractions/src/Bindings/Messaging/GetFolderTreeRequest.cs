@@ -17,7 +17,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         public GetFolderTreeRequest(
             RepositoryId repositoryId,
             FolderId folderId,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : base(repositoryId, extension)
         {
             // The folder id is the only required argument besides those checked by the base, so a
@@ -47,7 +47,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
             IncludeRelationships? includeRelationships,
             string renditionFilter,
             bool? includePathSegment,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : this(repositoryId, folderId, extension)
         {
             // The chained constructor has already validated the folder id. Every value from here

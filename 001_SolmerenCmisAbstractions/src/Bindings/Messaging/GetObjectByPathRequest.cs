@@ -14,7 +14,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="repositoryId">The repository id.</param>
         /// <param name="path">The object path.</param>
         /// <param name="extension">The extension.</param>
-        public GetObjectByPathRequest(RepositoryId repositoryId, string path, IDictionary<string, object> extension)
+        public GetObjectByPathRequest(RepositoryId repositoryId, string path, IDictionary<string, object> extension = null)
             : base(repositoryId, extension)
         {
             // The path is required, and a null value throws. An empty string passes this check.
@@ -42,7 +42,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
             string renditionFilter,
             bool? includePolicyIds,
             bool? includeAcl,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : this(repositoryId, path, extension)
         {
             // These values are optional and stored as given. Null leaves each option unspecified.

@@ -17,7 +17,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
 		public bool? IncludePolicyIds { get; set; }
 		public bool? IncludeAcl { get; set; }
 
-		public GetObjectOfLatestVersionRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension)
+		public GetObjectOfLatestVersionRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension = null)
 			: base(repositoryId, extension)
 		{
 			this.ObjectId = objectId ?? throw new System.ArgumentNullException(nameof(objectId));
@@ -26,7 +26,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
 		/// <summary>
 		/// Chains to the short constructor so the object id check runs before any option is stored.
 		/// </summary>
-		public GetObjectOfLatestVersionRequest(RepositoryId repositoryId, ObjectId objectId, bool? major, string filter, bool? includeAllowableActions, IncludeRelationships? includeRelationships, string renditionFilter, bool? includePolicyIds, bool? includeAcl, IDictionary<string, object> extension)
+		public GetObjectOfLatestVersionRequest(RepositoryId repositoryId, ObjectId objectId, bool? major, string filter, bool? includeAllowableActions, IncludeRelationships? includeRelationships, string renditionFilter, bool? includePolicyIds, bool? includeAcl, IDictionary<string, object> extension = null)
 			:this(repositoryId, objectId, extension)
 		{
 			this.Major = major;

@@ -14,7 +14,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="repositoryId">The repository id.</param>
         /// <param name="objectId">The object id.</param>
         /// <param name="extension">The extension.</param>
-        public GetObjectParentsRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension)
+        public GetObjectParentsRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension = null)
             : base(repositoryId, extension)
         {
             // The object id must be present, so a null throws before the optional values in the
@@ -41,7 +41,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
             IncludeRelationships? includeRelationships,
             string renditionFilter,
             bool? includeRelativePathSegment,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : this(repositoryId, objectId, extension)
         {
             // These values run after the chained constructor has checked the object id. Each

@@ -17,7 +17,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
 		public long? MaxItems { get; set; }
 		public long? SkipCount { get; set; }
 
-		public GetObjectRelationshipsRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension)
+		public GetObjectRelationshipsRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension = null)
 			: base(repositoryId, extension)
 		{
 			this.ObjectId = objectId ?? throw new System.ArgumentNullException(nameof(objectId));
@@ -27,7 +27,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
 		/// Chains to the short constructor first, so a null object id throws before any option is
 		/// stored.
 		/// </summary>
-		public GetObjectRelationshipsRequest(RepositoryId repositoryId, ObjectId objectId, bool? includeSubRelationshipTypes, RelationshipDirection? relationshipDirection, string typeId, string filter, bool? includeAllowableActions, long? maxItems, long? skipCount, IDictionary<string, object> extension)
+		public GetObjectRelationshipsRequest(RepositoryId repositoryId, ObjectId objectId, bool? includeSubRelationshipTypes, RelationshipDirection? relationshipDirection, string typeId, string filter, bool? includeAllowableActions, long? maxItems, long? skipCount, IDictionary<string, object> extension = null)
 			: this(repositoryId, objectId, extension)
 		{
 			this.IncludeSubRelationshipTypes = includeSubRelationshipTypes;

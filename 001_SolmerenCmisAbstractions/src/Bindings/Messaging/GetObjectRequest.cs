@@ -14,7 +14,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="repositoryId">The repository id.</param>
         /// <param name="objectId">The object id.</param>
         /// <param name="extension">The Extensions.</param>
-        public GetObjectRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension)
+        public GetObjectRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension = null)
             : base(repositoryId, extension)
         {
             // The object id is required, and a null value throws before the optional values are
@@ -43,7 +43,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
             string renditionFilter,
             bool? includePolicyIds,
             bool? includeAcl,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : this(repositoryId, objectId, extension)
         {
             // These values are optional and stored as given. Null leaves each option unspecified

@@ -12,13 +12,13 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
 		/// The object id is required; Major and Filter stay null unless the longer constructor sets
 		/// them.
 		/// </summary>
-		public GetPropertiesOfLatestVersionRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension)
+		public GetPropertiesOfLatestVersionRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension = null)
 			: base(repositoryId, extension)
 		{
 			this.ObjectId = objectId ?? throw new System.ArgumentNullException(nameof(objectId));
 		}
 
-		public GetPropertiesOfLatestVersionRequest(RepositoryId repositoryId, ObjectId objectId, bool? major, string filter, IDictionary<string, object> extension)
+		public GetPropertiesOfLatestVersionRequest(RepositoryId repositoryId, ObjectId objectId, bool? major, string filter, IDictionary<string, object> extension = null)
 			: this(repositoryId, objectId, extension)
 		{
 			this.Major = major;

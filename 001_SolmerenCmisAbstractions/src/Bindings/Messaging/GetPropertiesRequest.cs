@@ -14,7 +14,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="repositoryId">The repository id.</param>
         /// <param name="objectId">The object id.</param>
         /// <param name="extension">The extension.</param>
-        public GetPropertiesRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension)
+        public GetPropertiesRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension = null)
             : base(repositoryId, extension)
         {
             // The object id is required, and a null value throws.
@@ -28,7 +28,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="objectId">The object id.</param>
         /// <param name="filter">The filter.</param>
         /// <param name="extension">The extension.</param>
-        public GetPropertiesRequest(RepositoryId repositoryId, ObjectId objectId, string filter, IDictionary<string, object> extension)
+        public GetPropertiesRequest(RepositoryId repositoryId, ObjectId objectId, string filter, IDictionary<string, object> extension = null)
             : this(repositoryId, objectId, extension)
         {
             // A null filter means no filter was given.

@@ -14,7 +14,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <param name="repositoryId">The repository id.</param>
         /// <param name="objectId">The object id.</param>
         /// <param name="extension">The extension.</param>
-        public GetRenditionsRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension)
+        public GetRenditionsRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension = null)
             : base(repositoryId, extension)
         {
             // The object id is required, and a null value throws before paging values are stored.
@@ -36,7 +36,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
             string renditionFilter,
             long? maxItems,
             long? skipCount,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : this(repositoryId, objectId, extension)
         {
             // MaxItems and SkipCount are nullable. Null means no paging value was given, which

@@ -7,7 +7,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
 		/// <summary>
 		/// Needs only the repository id, which the base checks for null.
 		/// </summary>
-		public GetRepositoryInfoRequest(RepositoryId repositoryId, IDictionary<string, object> extension)
+		public GetRepositoryInfoRequest(RepositoryId repositoryId, IDictionary<string, object> extension = null)
 			: base(repositoryId, extension)
 		{
 		}

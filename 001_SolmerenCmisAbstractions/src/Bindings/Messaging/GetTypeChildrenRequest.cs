@@ -13,13 +13,13 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
 		public long? MaxItems { get; set; }
 		public long? SkipCount { get; set; }
 
-		public GetTypeChildrenRequest(RepositoryId repositoryId, string typeId, IDictionary<string, object> extension)
+		public GetTypeChildrenRequest(RepositoryId repositoryId, string typeId, IDictionary<string, object> extension = null)
 			: base(repositoryId, extension)
 		{
 			this.TypeId = typeId ?? throw new System.ArgumentNullException(nameof(typeId));
 		}
 
-		public GetTypeChildrenRequest(RepositoryId repositoryId, string typeId, bool? includePropertyDefinitions, long? maxItems, long? skipCount, IDictionary<string, object> extension)
+		public GetTypeChildrenRequest(RepositoryId repositoryId, string typeId, bool? includePropertyDefinitions, long? maxItems, long? skipCount, IDictionary<string, object> extension = null)
 			: this(repositoryId, typeId, extension)
 		{
 			this.IncludePropertyDefinitions = includePropertyDefinitions;

@@ -12,12 +12,12 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
 		/// Unlike the other type requests, the type id is optional here. This constructor leaves
 		/// the type id, depth and flag null.
 		/// </summary>
-		public GetTypeDescendantsRequest(RepositoryId repositoryId, IDictionary<string, object> extension)
+		public GetTypeDescendantsRequest(RepositoryId repositoryId, IDictionary<string, object> extension = null)
 			: base(repositoryId, extension)
 		{
 		}
 
-		public GetTypeDescendantsRequest(RepositoryId repositoryId, string typeId, long? depth, bool? includePropertyDefinitions, IDictionary<string, object> extension)
+		public GetTypeDescendantsRequest(RepositoryId repositoryId, string typeId, long? depth, bool? includePropertyDefinitions, IDictionary<string, object> extension = null)
 			: this(repositoryId, extension)
 		{
 			this.TypeId = typeId;

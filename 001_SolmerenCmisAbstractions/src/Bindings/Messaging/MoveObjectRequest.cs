@@ -21,7 +21,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
             ObjectId objectId,
             FolderId sourceFolderId,
             FolderId targetFolderId,
-            IDictionary<string, object> extension)
+            IDictionary<string, object> extension = null)
             : base(repositoryId, extension)
         {
             // All three ids are required and checked in this order, so when several are null, the

@@ -13,14 +13,14 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
 		public string ChangeToken { get; set; }
 		public IContentStream ContentStream { get; private set; }
 
-		public SetContentStreamRequest(RepositoryId repositoryId, ObjectId objectId, IContentStream contentStream, IDictionary<string, object> extension)
+		public SetContentStreamRequest(RepositoryId repositoryId, ObjectId objectId, IContentStream contentStream, IDictionary<string, object> extension = null)
 			: base(repositoryId, extension)
 		{
 			this.ObjectId = objectId ?? throw new System.ArgumentNullException(nameof(objectId));
 			this.ContentStream = contentStream ?? throw new System.ArgumentNullException(nameof(contentStream));
 		}
 
-		public SetContentStreamRequest(RepositoryId repositoryId, ObjectId objectId, bool? overwriteFlag, string changeToken, IContentStream contentStream, IDictionary<string, object> extension)
+		public SetContentStreamRequest(RepositoryId repositoryId, ObjectId objectId, bool? overwriteFlag, string changeToken, IContentStream contentStream, IDictionary<string, object> extension = null)
 			: this(repositoryId, objectId, contentStream, extension)
 		{
 			this.OverwriteFlag = overwriteFlag;

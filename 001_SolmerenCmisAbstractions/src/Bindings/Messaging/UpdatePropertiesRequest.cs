@@ -12,7 +12,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
 		public string ChangeToken { get; set; }
 		public IPropertyDictionary Properties { get; set; }
 
-		public UpdatePropertiesRequest(RepositoryId repositoryId, ObjectId objectId, IPropertyDictionary properties, IDictionary<string, object> extension)
+		public UpdatePropertiesRequest(RepositoryId repositoryId, ObjectId objectId, IPropertyDictionary properties, IDictionary<string, object> extension = null)
 			: base(repositoryId, extension)
 		{
 			this.ObjectId = objectId ?? throw new System.ArgumentNullException(nameof(objectId));
@@ -22,7 +22,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
 		/// <summary>
 		/// ChangeToken stays null when the shorter constructor is used.
 		/// </summary>
-		public UpdatePropertiesRequest(RepositoryId repositoryId, ObjectId objectId, string changeToken, IPropertyDictionary properties, IDictionary<string, object> extension)
+		public UpdatePropertiesRequest(RepositoryId repositoryId, ObjectId objectId, string changeToken, IPropertyDictionary properties, IDictionary<string, object> extension = null)
 			: this(repositoryId, objectId, properties, extension)
 		{
 			this.ChangeToken = changeToken;

@@ -1,0 +1,40 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public enum AllowableActionsKey
+    {
+        CanGetDescendentsFolder,
+        CanGetChildrenFolder,
+        CanGetParentsFolder,
+        CanGetFolderParentObject,
+        CanCreateDocumentFolder,
+        CanCreateFolderFolder,
+        CanCreateRelationshipSource,
+        CanCreateRelationshipTarget,
+        CanGetPropertiesObject,
+        CanViewContentObject,
+        CanUpdatePropertiesObject,
+        CanMoveObject,
+        CanMoveTarget,
+        CanMoveSource,
+        CanDeleteObject,
+        CanDeleteTreeFolder,
+        CanSetContentDocument,
+        CanDeleteContentDocument,
+        CanAddToFolderObject,
+        CanAddToFolderFolder,
+        CanRemoveFromFolderObject,
+        CanRemoveFromFolderFolder,
+        CanCheckoutDocument,
+        CanCancelCheckoutDocument,
+        CanCheckinDocument,
+        CanGetAllVersionsVersionSeries,
+        CanGetObjectRelationshipsObject,
+        CanAddPolicyObject,
+        CanAddPolicyPolicy,
+        CanRemovePolicyObject,
+        CanRemovePolicyPolicy,
+        CanGetAppliedPoliciesObject,
+        CanGetAclObject,
+        CanApplyAclObject
+    }
+}

@@ -1,0 +1,12 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public enum BaseTypeId
+    {
+        CmisDocument,
+        CmisFolder,
+        CmisRelationship,
+        CmisPolicy,
+        CmisItem,
+        CmisSecondary
+    }
+}

@@ -1,0 +1,7 @@
+namespace Solmeren.Cmis.Abstractions.Bindings
+{
+    public interface ICmisIdValidator
+    {
+        bool Validate(ObjectId objectId);
+    }
+}

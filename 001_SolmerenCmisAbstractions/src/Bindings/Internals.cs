@@ -1,0 +1,3 @@
+namespace Solmeren.Cmis.Abstractions.Bindings.Internals
+{
+}

@@ -1,0 +1,6 @@
+namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
+{
+    public interface IRequestMessage : IMessage
+    {
+    }
+}

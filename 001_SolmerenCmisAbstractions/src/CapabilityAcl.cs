@@ -1,0 +1,9 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public enum CapabilityAcl
+    {
+        None,
+        Discover,
+        Manage
+    }
+}

@@ -1,0 +1,10 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public enum CapabilityChanges
+    {
+        None,
+        ObjectIdsOnly,
+        Properties,
+        All
+    }
+}

@@ -1,0 +1,9 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public enum CapabilityOrderBy
+    {
+        None,
+        Common,
+        Custom
+    }
+}

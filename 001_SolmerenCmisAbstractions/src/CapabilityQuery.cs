@@ -1,0 +1,11 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public enum CapabilityQuery
+    {
+        None,
+        MetadataOnly,
+        FullTextOnly,
+        BothSeparate,
+        BothCombined
+    }
+}

@@ -1,0 +1,8 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public enum CapabilityRendition
+    {
+        None,
+        Read
+    }
+}

@@ -1,0 +1,8 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public enum Cardinality
+    {
+        Single,
+        Multi
+    }
+}

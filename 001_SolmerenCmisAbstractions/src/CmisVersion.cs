@@ -1,0 +1,7 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public enum CmisVersion
+    {
+        Cmis11
+    }
+}

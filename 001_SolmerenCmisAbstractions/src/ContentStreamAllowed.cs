@@ -1,0 +1,9 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public enum ContentStreamAllowed
+    {
+        NotAllowed,
+        Allowed,
+        Required
+    }
+}

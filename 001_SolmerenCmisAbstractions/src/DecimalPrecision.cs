@@ -1,0 +1,8 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public enum DecimalPrecision
+    {
+        Bit32,
+        Bit64
+    }
+}

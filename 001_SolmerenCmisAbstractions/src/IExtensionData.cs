@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Solmeren.Cmis.Abstractions
+{
+    public interface IExtensionData
+    {
+        IDictionary<string, object> Extensions { get; set; }
+    }
+}

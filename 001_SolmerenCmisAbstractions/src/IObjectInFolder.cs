@@ -1,0 +1,8 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public interface IObjectInFolder : IExtensionData
+    {
+        IObjectInfo Object { get; }
+        string PathSegment { get; }
+    }
+}

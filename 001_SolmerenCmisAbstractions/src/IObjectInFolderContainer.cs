@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Solmeren.Cmis.Abstractions
+{
+    public interface IObjectInFolderContainer : IObjectInFolder
+    {
+        ICollection<IObjectInFolderContainer> Children { get; }
+    }
+}

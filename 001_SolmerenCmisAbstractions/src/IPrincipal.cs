@@ -1,0 +1,7 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public interface IPrincipal : IExtensionData
+    {
+        string PrincipalId { get; }
+    }
+}

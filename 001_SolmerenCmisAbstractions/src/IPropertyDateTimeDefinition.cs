@@ -1,0 +1,7 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public interface IPropertyDateTimeDefinition : IPropertyDefinition<System.DateTime>
+    {
+        DateTimeResolution DateTimeResolution { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public interface IPropertyDecimalDefinition : IPropertyDefinition<decimal>
+    {
+        DecimalPrecision Precision { get; }
+        decimal? MinValue { get; }
+        decimal? MaxValue { get; }
+    }
+}

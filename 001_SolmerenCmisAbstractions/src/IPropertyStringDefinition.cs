@@ -1,0 +1,7 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public interface IPropertyStringDefinition : IPropertyDefinition<string>
+    {
+        long? MaxLength { get; }
+    }
+}

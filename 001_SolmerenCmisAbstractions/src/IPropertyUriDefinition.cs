@@ -1,0 +1,6 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public interface IPropertyUriDefinition : IPropertyDefinition<string>
+    {
+    }
+}

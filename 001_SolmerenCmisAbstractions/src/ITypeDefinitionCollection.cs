@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Solmeren.Cmis.Abstractions
+{
+    public interface ITypeDefinitionCollection : IList<ITypeDefinition>
+    {
+        bool HasMoreItems { get; }
+        long? NumItems { get; }
+    }
+}

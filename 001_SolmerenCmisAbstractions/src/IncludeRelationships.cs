@@ -1,0 +1,10 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public enum IncludeRelationships
+    {
+        None,
+        Source,
+        Target,
+        Both
+    }
+}

@@ -1,0 +1,14 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public enum PropertyType
+    {
+        Boolean,
+        Id,
+        Integer,
+        DateTime,
+        Decimal,
+        Html,
+        String,
+        Uri
+    }
+}

@@ -1,0 +1,9 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public enum UnfileObject
+    {
+        Unfile,
+        DeleteSingleFiled,
+        Delete
+    }
+}

@@ -1,0 +1,10 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public enum Updatability
+    {
+        ReadOnly,
+        ReadWrite,
+        WhenCheckedOut,
+        OnCreate
+    }
+}

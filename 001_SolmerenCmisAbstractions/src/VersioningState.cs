@@ -1,0 +1,10 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public enum VersioningState
+    {
+        None,
+        CheckedOut,
+        Minor,
+        Major
+    }
+}
