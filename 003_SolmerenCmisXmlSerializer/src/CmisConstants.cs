@@ -116,6 +116,8 @@ namespace Solmeren.Cmis.XmlSerializer
             public static readonly string AppendContentStreamResponse = "appendContentStreamResponse";
             public static readonly string ApplyACL = "applyACL";
             public static readonly string ApplyACLResponse = "applyACLResponse";
+            public static readonly string ApplyPolicy = "applyPolicy";
+            public static readonly string ApplyPolicyResponse = "applyPolicyResponse";
             /// <summary>
             /// The value of this element is one of the base type ids held in Values, such as
             /// "cmis:document".
@@ -159,6 +161,13 @@ namespace Solmeren.Cmis.XmlSerializer
             public static readonly string ChangesIncomplete = "changesIncomplete";
             public static readonly string ChangesOnType = "changesOnType";
             public static readonly string ChangeToken = "changeToken";
+            public static readonly string CancelCheckOut = "cancelCheckOut";
+            public static readonly string CancelCheckOutResponse = "cancelCheckOutResponse";
+            public static readonly string CheckIn = "checkIn";
+            public static readonly string CheckinComment = "checkinComment";
+            public static readonly string CheckInResponse = "checkInResponse";
+            public static readonly string CheckOut = "checkOut";
+            public static readonly string CheckOutResponse = "checkOutResponse";
             public static readonly string Children = "children";
             public static readonly string Choice = "choice";
             /// <summary>
@@ -169,6 +178,7 @@ namespace Solmeren.Cmis.XmlSerializer
             public static readonly string CmisVersionSupported = "cmisVersionSupported";
             public static readonly string Code = "code";
             public static readonly string ContentStream = "contentStream";
+            public static readonly string ContentCopied = "contentCopied";
             public static readonly string ContentStreamAllowed = "contentStreamAllowed";
             public static readonly string ContinueOnFailure = "continueOnFailure";
             public static readonly string ControllableACL = "controllableACL";
@@ -207,6 +217,8 @@ namespace Solmeren.Cmis.XmlSerializer
             public static readonly string CreateFolder = "createFolder";
             public static readonly string CreateFolderResponse = "createFolderResponse";
             public static readonly string CreateItem = "createItem";
+            public static readonly string CreatePolicy = "createPolicy";
+            public static readonly string CreatePolicyResponse = "createPolicyResponse";
             public static readonly string CreateItemResponse = "createItemResponse";
             public static readonly string CreateMissingFolders = "createMissingFolders";
             public static readonly string CreateRelationship = "createRelationship";
@@ -264,6 +276,10 @@ namespace Solmeren.Cmis.XmlSerializer
             public static readonly string GetAllowableActions = "getAllowableActions";
             public static readonly string GetAllowableActionsResponse = "getAllowableActionsResponse";
             public static readonly string GetAllVersions = "getAllVersions";
+            public static readonly string GetAppliedPolicies = "getAppliedPolicies";
+            public static readonly string GetAppliedPoliciesResponse = "getAppliedPoliciesResponse";
+            public static readonly string GetCheckedOutDocs = "getCheckedOutDocs";
+            public static readonly string GetCheckedOutDocsResponse = "getCheckedOutDocsResponse";
             public static readonly string GetAllVersionsResponse = "getAllVersionsResponse";
             public static readonly string GetChildren = "getChildren";
             public static readonly string GetChildrenResponse = "getChildrenResponse";
@@ -294,6 +310,7 @@ namespace Solmeren.Cmis.XmlSerializer
             public static readonly string GetPropertiesOfLatestVersionResponse = "getPropertiesOfLatestVersionResponse";
             public static readonly string GetPropertiesResponse = "getPropertiesResponse";
             public static readonly string GetRenditions = "getRenditions";
+            public static readonly string GetRenditionsResponse = "getRenditionsResponse";
             public static readonly string GetRepositories = "getRepositories";
             public static readonly string GetRepositoriesResponse = "getRepositoriesResponse";
             public static readonly string GetRepositoryInfo = "getRepositoryInfo";
@@ -383,6 +400,7 @@ namespace Solmeren.Cmis.XmlSerializer
             public static readonly string Permissions = "permissions";
             public static readonly string Policies = "policies";
             public static readonly string PolicyIds = "policyIds";
+            public static readonly string PolicyId = "policyId";
             public static readonly string Precision = "precision";
             public static readonly string Principal = "principal";
             /// <summary>
@@ -436,6 +454,8 @@ namespace Solmeren.Cmis.XmlSerializer
             public static readonly string RemoveInherited = "removeInherited";
             public static readonly string RemoveObjectFromFolder = "removeObjectFromFolder";
             public static readonly string RemoveObjectFromFolderResponse = "removeObjectFromFolderResponse";
+            public static readonly string RemovePolicy = "removePolicy";
+            public static readonly string RemovePolicyResponse = "removePolicyResponse";
             public static readonly string RemoveSecondaryTypeIds = "removeSecondaryTypeIds";
             public static readonly string RenditionDocumentId = "renditionDocumentId";
             public static readonly string RenditionFilter = "renditionFilter";

@@ -365,17 +365,17 @@ namespace Solmeren.Cmis.XmlSerializer.Message {
             // Six base types are accepted here. Any other type text raises the error below.
             switch (value) {
                 case "cmis:document":
-                    return BaseTypeId.Document;
+                    return BaseTypeId.CmisDocument;
                 case "cmis:folder":
-                    return BaseTypeId.Folder;
+                    return BaseTypeId.CmisFolder;
                 case "cmis:policy":
-                    return BaseTypeId.Policy;
+                    return BaseTypeId.CmisPolicy;
                 case "cmis:relationship":
-                    return BaseTypeId.Relationship;
+                    return BaseTypeId.CmisRelationship;
                 case "cmis:item":
-                    return BaseTypeId.Item;
+                    return BaseTypeId.CmisItem;
                 case "cmis:secondary":
-                    return BaseTypeId.Secondary;
+                    return BaseTypeId.CmisSecondary;
             }
 
             throw CreateXmlExceptionWithCurrentLineInfo(reader,
@@ -439,10 +439,10 @@ namespace Solmeren.Cmis.XmlSerializer.Message {
 
             switch (value) {
                 case "none":
-                    // The text "none" maps onto the member named Non.
-                    return CapabilityChanges.Non;
+                    // The text "none" maps onto the member named None.
+                    return CapabilityChanges.None;
                 case "objectidsonly":
-                    return CapabilityChanges.ObjectIdsonly;
+                    return CapabilityChanges.ObjectIdsOnly;
                 case "properties":
                     return CapabilityChanges.Properties;
                 case "all":
@@ -683,14 +683,14 @@ namespace Solmeren.Cmis.XmlSerializer.Message {
                                                                           localName, localNamespace), null);
             }
 
-            // This consumes the element. Unlike the other enumerations here, "checkedOut" is
-            // matched in camel case, and "checkedout" is rejected.
+            // This consumes the element. Exact lower-case match only: "checkedout", as the
+            // writer writes it.
             var value = reader.ReadElementContentAsString();
 
             switch (value) {
                 case "none":
                     return VersioningState.None;
-                case "checkedOut":
+                case "checkedout":
                     return VersioningState.CheckedOut;
                 case "minor":
                     return VersioningState.Minor;

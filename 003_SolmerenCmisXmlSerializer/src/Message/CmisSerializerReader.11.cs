@@ -7,6 +7,9 @@ using Solmeren.Cmis.Abstractions.Bindings;
 
 namespace Solmeren.Cmis.XmlSerializer.Message
 {
+    // Inside this namespace, Constants would otherwise resolve to Solmeren.Cmis.Constants.
+    using Constants = Solmeren.Cmis.Abstractions.Constants;
+
     /// <summary>
     /// Provides methods to deserialize CMIS Atom Binding objects from XML streams.
     /// </summary>

@@ -4,7 +4,6 @@ using System.Xml;
 using Solmeren.Cmis.Abstractions;
 using Solmeren.Cmis.Abstractions.Bindings;
 using Solmeren.Cmis.Abstractions.Bindings.Messaging;
-using AbstractionsUnifiedRelationship = Solmeren.Cmis.Abstractions.UnifiedRelationship;
 using AbstractionsRelationshipDirection = Solmeren.Cmis.Abstractions.RelationshipDirection;
 
 namespace Solmeren.Cmis.XmlSerializer.Message

@@ -6,7 +6,6 @@ using System.Xml;
 using Solmeren.Cmis.Abstractions;
 using Solmeren.Cmis.Abstractions.Bindings;
 using Solmeren.Cmis.Abstractions.Bindings.Messaging;
-using Solmeren.Cmis.Abstractions.Linq;
 
 namespace Solmeren.Cmis.XmlSerializer.Message {
 	public partial class CmisSerializerReader : ICmisXmlReader {

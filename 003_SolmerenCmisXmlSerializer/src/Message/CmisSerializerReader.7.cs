@@ -672,18 +672,6 @@ namespace Solmeren.Cmis.XmlSerializer.Message
       return new ObjectInfo(properties == null ? null : properties.Values, relationship, allowableActions, acl, exactAcl, null, null, extensions);
     }
 
-    /// <summary>
-    /// Evaluated lazily: nothing is read until the sequence is enumerated, and enumerating it twice
-    /// would read from the reader's current position again.
-    /// </summary>
-    protected virtual IEnumerable<IObjectInFolderContainer> ReadObjectInFolderContainerTypeList(XmlReader reader, string localName, int depth)
-    {
-      while (reader.IsStartElement(localName, CmisConstants.CmisMessageNamespace))
-      {
-        yield return ReadObjectInFolderContainerType(reader, localName, depth);
-      }
-    }
-
     protected virtual ObjectInFolder ReadObjectToInFolderType(XmlReader reader, string localName, string localNamespace)
     {
       if (null == reader)

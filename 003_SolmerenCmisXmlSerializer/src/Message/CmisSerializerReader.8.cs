@@ -5,7 +5,6 @@ using System.Xml;
 using Solmeren.Cmis.Abstractions;
 using Solmeren.Cmis.Abstractions.Bindings;
 using Solmeren.Cmis.Abstractions.Bindings.Messaging;
-using Solmeren.Cmis.XmlSerializer.Common;
 
 namespace Solmeren.Cmis.XmlSerializer.Message
 {
@@ -65,22 +64,6 @@ namespace Solmeren.Cmis.XmlSerializer.Message
             // An empty or self-closing container yields an empty dictionary whose Extensions is
             // left unset.
             return properties;
-        }
-
-        /// <summary>
-        /// This is an iterator, so nothing is read until the sequence is enumerated. Each step
-        /// advances the shared reader. Enumerating twice, or after the reader has moved on, does
-        /// not replay the elements. A null reader fails only on enumeration.
-        /// </summary>
-        protected virtual IEnumerable<string> ReadPolicies(XmlReader reader, string localNamespace)
-        {
-            // The loop stops at the first element that is not a policy id in the core namespace.
-            // That element is left unread for the caller.
-            while (reader.IsStartElement(CmisConstants.Elements.PolicyId, CmisConstants.CmisCoreNamespace))
-            {
-                var elementContentAsString = reader.ReadElementContentAsString(CmisConstants.Elements.PolicyId, CmisConstants.CmisCoreNamespace);
-                yield return elementContentAsString;
-            }
         }
 
         protected virtual IProperty ReadProperty(XmlReader reader, string parentElemenetLocalName, string parentElemenetNamespace)
@@ -316,18 +299,21 @@ namespace Solmeren.Cmis.XmlSerializer.Message
         /// </summary>
         protected virtual IEnumerable<IPropertyDefinition> ReadPropertyDefinitions(XmlReader reader, string localNamespace)
         {
-            while (reader.IsStartElement(CmisConstants.Elements.PropertyDefinitionString, localNamespace) ||
-                   reader.IsStartElement(CmisConstants.Elements.PropertyDefinitionDecimal, localNamespace) ||
-                   reader.IsStartElement(CmisConstants.Elements.PropertyDefinitionInteger, localNamespace) ||
-                   reader.IsStartElement(CmisConstants.Elements.PropertyDefinitionUri, localNamespace) ||
-                   reader.IsStartElement(CmisConstants.Elements.PropertyDefinitionBoolean, localNamespace) ||
-                   reader.IsStartElement(CmisConstants.Elements.PropertyDefinitionDateTime, localNamespace) ||
-                   reader.IsStartElement(CmisConstants.Elements.PropertyDefinitionHtml, localNamespace) ||
-                   reader.IsStartElement(CmisConstants.Elements.PropertyDefinitionId, localNamespace))
+            while (reader.IsStartElement(CmisConstants.Elements.PropertyStringDefinition, localNamespace) ||
+                   reader.IsStartElement(CmisConstants.Elements.PropertyDecimalDefinition, localNamespace) ||
+                   reader.IsStartElement(CmisConstants.Elements.PropertyIntegerDefinition, localNamespace) ||
+                   reader.IsStartElement(CmisConstants.Elements.PropertyUriDefinition, localNamespace) ||
+                   reader.IsStartElement(CmisConstants.Elements.PropertyBooleanDefinition, localNamespace) ||
+                   reader.IsStartElement(CmisConstants.Elements.PropertyDateTimeDefinition, localNamespace) ||
+                   reader.IsStartElement(CmisConstants.Elements.PropertyHtmlDefinition, localNamespace) ||
+                   reader.IsStartElement(CmisConstants.Elements.PropertyIdDefinition, localNamespace))
             {
-                // Each call is expected to consume the whole definition element. Otherwise this
-                // loop would see the same start tag again.
-                yield return ReadPropertyDefinition(reader, localNamespace);
+                // ReadPropertyDefinition reads the run of definition elements and stops at the
+                // first other element, which also ends this loop.
+                foreach (var propertyDefinition in ReadPropertyDefinition(reader, localNamespace))
+                {
+                    yield return propertyDefinition;
+                }
             }
         }
 

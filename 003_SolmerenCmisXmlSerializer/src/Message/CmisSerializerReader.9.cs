@@ -24,7 +24,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
             // element actually found, not of the one after it.
             if (!reader.IsStartElement(CmisConstants.Elements.SetContentStreamResponse, CmisConstants.CmisMessageNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -38,7 +38,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
             // with the expected-element message instead of a conversion error.
             if (!reader.IsStartElement(CmisConstants.Elements.ObjectId, CmisConstants.CmisMessageNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -52,7 +52,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
             // Only the content reads run inside the wrapper. Any exception raised by the reads,
             // including from ReadExtension, passes through WrapReadExceptionIntoXmlException.
-            this.WrapReadExceptionIntoXmlException(
+            WrapReadExceptionIntoXmlException(
                 reader,
                 () =>
                 {
@@ -93,7 +93,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
             if (!reader.IsStartElement(localNameElem, CmisConstants.CmisMessageNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -111,7 +111,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
             // queryable, fulltextIndexed, controllablePolicy and controllableACL.
             if (!reader.IsStartElement(CmisConstants.Elements.Id, CmisConstants.CmisCoreNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -123,7 +123,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
             if (!reader.IsStartElement(CmisConstants.Elements.LocalName, CmisConstants.CmisCoreNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -135,7 +135,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
             if (!reader.IsStartElement(CmisConstants.Elements.LocalNamespace, CmisConstants.CmisCoreNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -183,7 +183,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
             if (!reader.IsStartElement(CmisConstants.Elements.Creatable, CmisConstants.CmisCoreNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -197,7 +197,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
             if (!reader.IsStartElement(CmisConstants.Elements.Fileable, CmisConstants.CmisCoreNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -209,7 +209,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
             if (!reader.IsStartElement(CmisConstants.Elements.Queryable, CmisConstants.CmisCoreNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -221,7 +221,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
             if (!reader.IsStartElement(CmisConstants.Elements.FulltextIndexed, CmisConstants.CmisCoreNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -241,7 +241,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
             if (!reader.IsStartElement(CmisConstants.Elements.ControllablePolicy, CmisConstants.CmisCoreNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -253,7 +253,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
             if (!reader.IsStartElement(CmisConstants.Elements.ControllableACL, CmisConstants.CmisCoreNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -270,7 +270,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
                 if (!reader.IsStartElement(CmisConstants.Elements.Create, CmisConstants.CmisCoreNamespace))
                 {
-                    throw this.CreateXmlExceptionWithCurrentLineInfo(
+                    throw CreateXmlExceptionWithCurrentLineInfo(
                         reader,
                         string.Format(
                             CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -282,7 +282,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
                 if (!reader.IsStartElement(CmisConstants.Elements.Update, CmisConstants.CmisCoreNamespace))
                 {
-                    throw this.CreateXmlExceptionWithCurrentLineInfo(
+                    throw CreateXmlExceptionWithCurrentLineInfo(
                         reader,
                         string.Format(
                             CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -294,7 +294,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
                 if (!reader.IsStartElement(CmisConstants.Elements.Delete, CmisConstants.CmisCoreNamespace))
                 {
-                    throw this.CreateXmlExceptionWithCurrentLineInfo(
+                    throw CreateXmlExceptionWithCurrentLineInfo(
                         reader,
                         string.Format(
                             CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -330,7 +330,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
                     // follow the property definitions.
                     if (!reader.IsStartElement(CmisConstants.Elements.Versionable, CmisConstants.CmisCoreNamespace))
                     {
-                        throw this.CreateXmlExceptionWithCurrentLineInfo(
+                        throw CreateXmlExceptionWithCurrentLineInfo(
                             reader,
                             string.Format(
                                 CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -388,7 +388,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
                     break;
 
                 default:
-                    throw this.CreateXmlExceptionWithCurrentLineInfo(
+                    throw CreateXmlExceptionWithCurrentLineInfo(
                         reader,
                         string.Format(
                             CmisSerializerExceptionMessages.IsNotAValidValue0ForElement1OfNamespace2,
@@ -474,16 +474,16 @@ namespace Solmeren.Cmis.XmlSerializer.Message
                 // Rejected only after the whole element has been read, so the reported line
                 // position points past the type element.
                 case BaseTypeId.CmisPolicy:
-                    throw this.CreateXmlExceptionWithCurrentLineInfo(
+                    throw CreateXmlExceptionWithCurrentLineInfo(
                         reader, "cmisTypePolicyDefinitionType element is not supported by serializer.", null);
                 case BaseTypeId.CmisItem:
-                    throw this.CreateXmlExceptionWithCurrentLineInfo(
+                    throw CreateXmlExceptionWithCurrentLineInfo(
                         reader, "cmisTypeItemDefinitionType element is not supported by serializer.", null);
                 case BaseTypeId.CmisSecondary:
-                    throw this.CreateXmlExceptionWithCurrentLineInfo(
+                    throw CreateXmlExceptionWithCurrentLineInfo(
                         reader, "cmisTypeSecondaryDefinitionType element is not supported by serializer.", null);
                 default:
-                    throw this.CreateXmlExceptionWithCurrentLineInfo(
+                    throw CreateXmlExceptionWithCurrentLineInfo(
                         reader,
                         string.Format(
                             CmisSerializerExceptionMessages.IsNotAValidValue0ForElement1OfNamespace2,
@@ -514,7 +514,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
             if (!reader.IsStartElement(CmisConstants.Elements.UpdateProperties, CmisConstants.CmisMessageNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -529,7 +529,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
             // expected-element message.
             if (!reader.IsStartElement(CmisConstants.Elements.RepositoryId, CmisConstants.CmisMessageNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -542,7 +542,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
             IPropertyDictionary propertyData = null;
             IDictionary<string, object> extension = null;
 
-            this.WrapReadExceptionIntoXmlException(
+            WrapReadExceptionIntoXmlException(
                 reader,
                 () =>
                 {
@@ -553,7 +553,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
                     // WrapReadExceptionIntoXmlException.
                     if (!reader.IsStartElement(CmisConstants.Elements.ObjectId, CmisConstants.CmisMessageNamespace))
                     {
-                        throw this.CreateXmlExceptionWithCurrentLineInfo(
+                        throw CreateXmlExceptionWithCurrentLineInfo(
                             reader,
                             string.Format(
                                 CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -601,7 +601,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
                 CmisConstants.Elements.UpdatePropertiesResponse,
                 CmisConstants.CmisMessageNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -615,7 +615,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
             // A response without objectId is rejected before any content is read.
             if (!reader.IsStartElement(CmisConstants.Elements.ObjectId, CmisConstants.CmisMessageNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -626,7 +626,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
             ObjectId objectId = null;
             IDictionary<string, object> extension = null;
 
-            this.WrapReadExceptionIntoXmlException(
+            WrapReadExceptionIntoXmlException(
                 reader,
                 () =>
                 {
@@ -656,7 +656,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
             if (!reader.IsStartElement(CmisConstants.Elements.UpdateType, CmisConstants.CmisMessageNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -667,7 +667,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
             if (!reader.IsStartElement(CmisConstants.Elements.RepositoryId, CmisConstants.CmisMessageNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -679,7 +679,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
             ITypeDefinition objectType = null;
             IDictionary<string, object> extension = null;
 
-            this.WrapReadExceptionIntoXmlException(
+            WrapReadExceptionIntoXmlException(
                 reader,
                 () =>
                 {
@@ -708,7 +708,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
             if (!reader.IsStartElement(CmisConstants.Elements.UpdateTypeResponse, CmisConstants.CmisMessageNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -719,7 +719,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
             ITypeDefinition objectType = null;
 
-            this.WrapReadExceptionIntoXmlException(
+            WrapReadExceptionIntoXmlException(
                 reader,
                 () =>
                 {
@@ -746,7 +746,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
             if (!reader.IsStartElement(CmisConstants.Elements.DeleteContentStream, CmisConstants.CmisMessageNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -759,7 +759,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
             if (!reader.IsStartElement(CmisConstants.Elements.RepositoryId, CmisConstants.CmisMessageNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -773,7 +773,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
             DocumentId objectId = null;
             IDictionary<string, object> extension = null;
 
-            this.WrapReadExceptionIntoXmlException(
+            WrapReadExceptionIntoXmlException(
                 reader,
                 () =>
                 {
@@ -781,7 +781,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
                     if (!reader.IsStartElement(CmisConstants.Elements.ObjectId, CmisConstants.CmisMessageNamespace))
                     {
-                        throw this.CreateXmlExceptionWithCurrentLineInfo(
+                        throw CreateXmlExceptionWithCurrentLineInfo(
                             reader,
                             string.Format(
                                 CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -820,7 +820,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
                 CmisConstants.Elements.DeleteContentStreamResponse,
                 CmisConstants.CmisMessageNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -833,7 +833,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
             if (!reader.IsStartElement(CmisConstants.Elements.ObjectId, CmisConstants.CmisMessageNamespace))
             {
-                throw this.CreateXmlExceptionWithCurrentLineInfo(
+                throw CreateXmlExceptionWithCurrentLineInfo(
                     reader,
                     string.Format(
                         CmisSerializerExceptionMessages.Element0FromNamespace1Expected,
@@ -844,7 +844,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
             ObjectId objectId = null;
             IDictionary<string, object> extension = null;
 
-            this.WrapReadExceptionIntoXmlException(
+            WrapReadExceptionIntoXmlException(
                 reader,
                 () =>
                 {

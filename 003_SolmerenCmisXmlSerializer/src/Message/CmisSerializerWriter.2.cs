@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using Solmeren.Cmis.Abstractions;
 using Solmeren.Cmis.Abstractions.Bindings;
 using Solmeren.Cmis.Abstractions.Bindings.Messaging;
-using Solmeren.Cmis.XmlSerializer.Core;
 
 namespace Solmeren.Cmis.XmlSerializer.Message
 {
@@ -47,7 +46,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
             // output should be discarded.
             if (data.BulkUpdateData == null)
             {
-                throw new InvalidOperationException(string.Format(Resources.CmisSerializerExceptionMessages.Element0CannotBeNull, "BulkUpdateData"));
+                throw new InvalidOperationException(string.Format(CmisSerializerExceptionMessages.Element0CannotBeNull, "BulkUpdateData"));
             }
 
             // The id and change token are handed on without a null check. Inside the request they

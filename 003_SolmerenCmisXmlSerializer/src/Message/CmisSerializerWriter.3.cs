@@ -265,7 +265,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
             // The relationship option goes through its own enum writer rather than being written
             // as a plain string.
             if (data.IncludeRelationships.HasValue)
-                WriteRelationshipQueryTypeEnum(writer, (RelationshipQueryType)data.IncludeRelationships, CmisConstants.PrefixMess, CmisConstants.Elements.IncludeRelationships, CmisConstants.CmisMessageNamespace);
+                WriteRelationshipQueryTypeEnum(writer, data.IncludeRelationships.Value, CmisConstants.PrefixMess, CmisConstants.Elements.IncludeRelationships, CmisConstants.CmisMessageNamespace);
 
             if (data.RenditionFilter != null)
                 writer.WriteElementString(CmisConstants.PrefixMess, CmisConstants.Elements.RenditionFilter, CmisConstants.CmisMessageNamespace, data.RenditionFilter);
@@ -451,7 +451,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
                 writer.WriteElementString(CmisConstants.PrefixMess, CmisConstants.Elements.IncludeAllowableActions, CmisConstants.CmisMessageNamespace, XmlConvert.ToString((Boolean)data.IncludeAllowableActions));
 
             if (data.IncludeRelationships.HasValue)
-                WriteRelationshipQueryTypeEnum(writer, (RelationshipQueryType)data.IncludeRelationships, CmisConstants.PrefixMess, CmisConstants.Elements.IncludeRelationships, CmisConstants.CmisMessageNamespace);
+                WriteRelationshipQueryTypeEnum(writer, data.IncludeRelationships.Value, CmisConstants.PrefixMess, CmisConstants.Elements.IncludeRelationships, CmisConstants.CmisMessageNamespace);
 
             if (data.RenditionFilter != null)
                 writer.WriteElementString(CmisConstants.PrefixMess, CmisConstants.Elements.RenditionFilter, CmisConstants.CmisMessageNamespace, data.RenditionFilter);

@@ -5,7 +5,6 @@ using System.Xml;
 
 using Solmeren.Cmis.Abstractions;
 using Solmeren.Cmis.Abstractions.Bindings.Messaging;
-using Solmeren.Cmis.Abstractions.Bindings.Raw;
 
 namespace Solmeren.Cmis.XmlSerializer.Message
 {

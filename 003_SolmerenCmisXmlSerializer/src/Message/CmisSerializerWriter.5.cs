@@ -3,7 +3,6 @@ using Solmeren.Cmis.Abstractions.Bindings.Messaging;
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using Solmeren.Cmis.Abstractions.Utils;
 using System.Globalization;
 using System.Linq;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml;
 using Solmeren.Cmis.Abstractions;
 using Solmeren.Cmis.Abstractions.Bindings.Messaging;
-using Solmeren.Cmis.XmlSerializer.Bindings;
 
 namespace Solmeren.Cmis.XmlSerializer.Message
 {
@@ -203,11 +202,11 @@ namespace Solmeren.Cmis.XmlSerializer.Message
                 // else throws after the earlier parts of the element have been written.
                 switch (decimalPropertyDefinition.Precision)
                 {
-                    case DecimalPrecision.Bits32:
+                    case DecimalPrecision.Bit32:
                         writer.WriteElementString(localPrefix, CmisConstants.Elements.Precision, localNamespace, "32");
                         break;
 
-                    case DecimalPrecision.Bits64:
+                    case DecimalPrecision.Bit64:
                         writer.WriteElementString(localPrefix, CmisConstants.Elements.Precision, localNamespace, "64");
                         break;
 
@@ -585,9 +584,9 @@ namespace Solmeren.Cmis.XmlSerializer.Message
             }
             switch (relationshipDirection)
             {
-                case RelationshipDirection.Both:
-                    // The enum name and the written text differ here: Both is written as "either",
-                    // while IncludeRelationships.Both is written as "both".
+                case RelationshipDirection.Either:
+                    // Either is written as "either", while IncludeRelationships.Both is written as
+                    // "both".
                     writer.WriteElementString(CmisConstants.PrefixMess, localName, CmisConstants.CmisMessageNamespace, "either");
                     break;
 
@@ -639,7 +638,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
         }
 
         /// <summary>
-        /// The text for Both is "both", unlike RelationshipDirection, whose Both writes "either".
+        /// The text for Both is "both", unlike RelationshipDirection, whose Either writes "either".
         /// Undefined values throw before anything is written.
         /// </summary>
         protected virtual void WriteRelationshipQueryTypeEnum(XmlWriter writer, IncludeRelationships includeRelationships, string localPrefix, string localName, string localNamespace)
@@ -728,7 +727,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
             }
             switch (capabilityContentStreamUpdatability)
             {
-                case CapabilityContentStreamUpdates.AnyTime:
+                case CapabilityContentStreamUpdates.Anytime:
                     writer.WriteElementString(localPrefix, localName, localNamespace, "anytime");
                     break;
 
@@ -736,8 +735,8 @@ namespace Solmeren.Cmis.XmlSerializer.Message
                     writer.WriteElementString(localPrefix, localName, localNamespace, "none");
                     break;
 
-                // PWCOnly is written all in lowercase as "pwconly".
-                case CapabilityContentStreamUpdates.PWCOnly:
+                // PwcOnly is written all in lowercase as "pwconly".
+                case CapabilityContentStreamUpdates.PwcOnly:
                     writer.WriteElementString(localPrefix, localName, localNamespace, "pwconly");
                     break;
 

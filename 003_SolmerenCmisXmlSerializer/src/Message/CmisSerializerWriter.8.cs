@@ -148,7 +148,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
                 case CapabilityQuery.BothSeparate:
                     writer.WriteElementString(localPrefix, localName, localNamespace, "bothseparate");
                     break;
-                case CapabilityQuery.FulltextOnly:
+                case CapabilityQuery.FullTextOnly:
                     writer.WriteElementString(localPrefix, localName, localNamespace, "fulltextonly");
                     break;
                 case CapabilityQuery.MetadataOnly:

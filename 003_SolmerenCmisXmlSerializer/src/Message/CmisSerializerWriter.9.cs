@@ -509,7 +509,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
         /// <summary>
         /// Writes one key element in the core namespace for an allowable-actions key. The enum name
-        /// maps to "&lt;action&gt;.&lt;target&gt;", for example CanMove_Target becomes
+        /// maps to "&lt;action&gt;.&lt;target&gt;", for example CanMoveTarget becomes
         /// "canMove.Target".
         /// </summary>
         protected virtual void WriteAllowableActionKeyEnum(XmlWriter writer, AllowableActionsKey data)
@@ -518,142 +518,141 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
             switch (data)
             {
-                case AllowableActionsKey.CanGetDescendents_Folder:
+                case AllowableActionsKey.CanGetDescendentsFolder:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canGetDescendents.Folder");
                     return;
-                case AllowableActionsKey.CanGetChildren_Folder:
+                case AllowableActionsKey.CanGetChildrenFolder:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canGetChildren.Folder");
                     return;
-                case AllowableActionsKey.CanGetParents_Folder:
+                case AllowableActionsKey.CanGetParentsFolder:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canGetParents.Folder");
                     return;
-                case AllowableActionsKey.CanGetFolderParent_Object:
+                case AllowableActionsKey.CanGetFolderParentObject:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canGetFolderParent.Object");
                     return;
-                case AllowableActionsKey.CanCreateDocument_Folder:
+                case AllowableActionsKey.CanCreateDocumentFolder:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canCreateDocument.Folder");
                     return;
-                case AllowableActionsKey.CanCreateFolder_Folder:
+                case AllowableActionsKey.CanCreateFolderFolder:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canCreateFolder.Folder");
                     return;
-                case AllowableActionsKey.CanCreateRelationship_Source:
+                case AllowableActionsKey.CanCreateRelationshipSource:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canCreateRelationship.Source");
                     return;
-                case AllowableActionsKey.CanCreateRelationship_Target:
+                case AllowableActionsKey.CanCreateRelationshipTarget:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canCreateRelationship.Target");
                     return;
-                case AllowableActionsKey.CanGetProperties_Object:
+                case AllowableActionsKey.CanGetPropertiesObject:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canGetProperties.Object");
                     return;
-                case AllowableActionsKey.CanViewContent_Object:
+                case AllowableActionsKey.CanViewContentObject:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canViewContent.Object");
                     return;
-                case AllowableActionsKey.CanUpdateProperties_Object:
+                case AllowableActionsKey.CanUpdatePropertiesObject:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canUpdateProperties.Object");
                     return;
-                case AllowableActionsKey.CanMove_Object:
+                case AllowableActionsKey.CanMoveObject:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canMove.Object");
                     return;
-                case AllowableActionsKey.CanMove_Target:
+                case AllowableActionsKey.CanMoveTarget:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canMove.Target");
                     return;
-                case AllowableActionsKey.CanMove_Source:
+                case AllowableActionsKey.CanMoveSource:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canMove.Source");
                     return;
-                case AllowableActionsKey.CanDelete_Object:
+                case AllowableActionsKey.CanDeleteObject:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canDelete.Object");
                     return;
-                case AllowableActionsKey.CanDeleteTree_Folder:
+                case AllowableActionsKey.CanDeleteTreeFolder:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canDeleteTree.Folder");
                     return;
-                case AllowableActionsKey.CanSetContent_Document:
+                case AllowableActionsKey.CanSetContentDocument:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canSetContent.Document");
                     return;
-                case AllowableActionsKey.CanDeleteContent_Document:
+                case AllowableActionsKey.CanDeleteContentDocument:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canDeleteContent.Document");
                     return;
-                case AllowableActionsKey.CanAddToFolder_Object:
+                case AllowableActionsKey.CanAddToFolderObject:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canAddToFolder.Object");
                     return;
-                case AllowableActionsKey.CanAddToFolder_Folder:
+                case AllowableActionsKey.CanAddToFolderFolder:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canAddToFolder.Folder");
                     return;
-                case AllowableActionsKey.CanRemoveFromFolder_Object:
+                case AllowableActionsKey.CanRemoveFromFolderObject:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canRemoveFromFolder.Object");
                     return;
-                case AllowableActionsKey.CanRemoveFromFolder_Folder:
+                case AllowableActionsKey.CanRemoveFromFolderFolder:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canRemoveFromFolder.Folder");
                     return;
-                // The string casing does not follow the enum name ("canCheckout", not
-                // "canCheckOut"). Each literal must be kept exactly as written, not derived from
-                // the member name.
-                case AllowableActionsKey.CanCheckOut_Document:
+                // The strings are "canCheckout", not "canCheckOut". Each literal must be kept
+                // exactly as written, not derived from the member name.
+                case AllowableActionsKey.CanCheckoutDocument:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canCheckout.Document");
                     return;
-                case AllowableActionsKey.CanCancelCheckOut_Document:
+                case AllowableActionsKey.CanCancelCheckoutDocument:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canCancelCheckout.Document");
                     return;
-                case AllowableActionsKey.CanCheckIn_Document:
+                case AllowableActionsKey.CanCheckinDocument:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canCheckin.Document");
                     return;
-                case AllowableActionsKey.CanGetAllVersions_VersionSeries:
+                case AllowableActionsKey.CanGetAllVersionsVersionSeries:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canGetAllVersions.VersionSeries");
                     return;
-                case AllowableActionsKey.CanGetObjectRelationships_Object:
+                case AllowableActionsKey.CanGetObjectRelationshipsObject:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canGetObjectRelationships.Object");
                     return;
-                case AllowableActionsKey.CanAddPolicy_Object:
+                case AllowableActionsKey.CanAddPolicyObject:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canAddPolicy.Object");
                     return;
-                case AllowableActionsKey.CanAddPolicy_Policy:
+                case AllowableActionsKey.CanAddPolicyPolicy:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canAddPolicy.Policy");
                     return;
-                case AllowableActionsKey.CanRemovePolicy_Object:
+                case AllowableActionsKey.CanRemovePolicyObject:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canRemovePolicy.Object");
                     return;
-                case AllowableActionsKey.CanRemovePolicy_Policy:
+                case AllowableActionsKey.CanRemovePolicyPolicy:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canRemovePolicy.Policy");
                     return;
-                case AllowableActionsKey.CanGetAppliedPolicies_Object:
+                case AllowableActionsKey.CanGetAppliedPoliciesObject:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canGetAppliedPolicies.Object");
                     return;
-                case AllowableActionsKey.CanGetACL_Object:
+                case AllowableActionsKey.CanGetAclObject:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canGetACL.Object");
                     return;
-                case AllowableActionsKey.CanApplyACL_Object:
+                case AllowableActionsKey.CanApplyAclObject:
                     writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Key, CmisConstants.CmisCoreNamespace,
                         "canApplyACL.Object");
                     return;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using System.Xml.Serialization;
-using Res = Solmeren.Cmis.Abstractions.Bindings.Res;
 using System.Xml;
 using Solmeren.Cmis.Abstractions;
 using System.Linq;
@@ -17,9 +16,9 @@ namespace Solmeren.Cmis.XmlSerializer.Message
     public partial class CmisSerializerWriter : ICmisXmlWriter
     {
         /// <summary>
-        /// Default constructor use CmisVersion = 1.0
+        /// Default constructor use CmisVersion.Cmis11
         /// </summary>
-        public CmisSerializerWriter() : this(CmisVersion.V1) { }
+        public CmisSerializerWriter() : this(CmisVersion.Cmis11) { }
 
         /// <summary>
         /// Constructor
@@ -326,6 +325,54 @@ namespace Solmeren.Cmis.XmlSerializer.Message
                 return;
             }
 
+            if (data is CreatePolicyRequest)
+            {
+                WriteCreatePolicy(writer, (CreatePolicyRequest)data);
+                return;
+            }
+
+            if (data is ApplyPolicyRequest)
+            {
+                WriteApplyPolicy(writer, (ApplyPolicyRequest)data);
+                return;
+            }
+
+            if (data is RemovePolicyRequest)
+            {
+                WriteRemovePolicy(writer, (RemovePolicyRequest)data);
+                return;
+            }
+
+            if (data is GetAppliedPoliciesRequest)
+            {
+                WriteGetAppliedPolicies(writer, (GetAppliedPoliciesRequest)data);
+                return;
+            }
+
+            if (data is CheckOutRequest)
+            {
+                WriteCheckOut(writer, (CheckOutRequest)data);
+                return;
+            }
+
+            if (data is CancelCheckOutRequest)
+            {
+                WriteCancelCheckOut(writer, (CancelCheckOutRequest)data);
+                return;
+            }
+
+            if (data is CheckInRequest)
+            {
+                WriteCheckIn(writer, (CheckInRequest)data);
+                return;
+            }
+
+            if (data is GetCheckedOutDocsRequest)
+            {
+                WriteGetCheckedOutDocs(writer, (GetCheckedOutDocsRequest)data);
+                return;
+            }
+
             // Any request type without a branch above ends here. A new message class needs its own
             // test and writer added to this chain. The error names the parameter and the runtime
             // type.
@@ -593,6 +640,60 @@ namespace Solmeren.Cmis.XmlSerializer.Message
             if (data is AppendContentStreamResponse)
             {
                 WriteAppendContentStreamResponse(writer, (AppendContentStreamResponse)data);
+                return;
+            }
+
+            if (data is CreatePolicyResponse)
+            {
+                WriteCreatePolicyResponse(writer, (CreatePolicyResponse)data);
+                return;
+            }
+
+            if (data is ApplyPolicyResponse)
+            {
+                WriteApplyPolicyResponse(writer, (ApplyPolicyResponse)data);
+                return;
+            }
+
+            if (data is RemovePolicyResponse)
+            {
+                WriteRemovePolicyResponse(writer, (RemovePolicyResponse)data);
+                return;
+            }
+
+            if (data is GetAppliedPoliciesResponse)
+            {
+                WriteGetAppliedPoliciesResponse(writer, (GetAppliedPoliciesResponse)data);
+                return;
+            }
+
+            if (data is CheckOutResponse)
+            {
+                WriteCheckOutResponse(writer, (CheckOutResponse)data);
+                return;
+            }
+
+            if (data is CancelCheckOutResponse)
+            {
+                WriteCancelCheckOutResponse(writer, (CancelCheckOutResponse)data);
+                return;
+            }
+
+            if (data is CheckInResponse)
+            {
+                WriteCheckInResponse(writer, (CheckInResponse)data);
+                return;
+            }
+
+            if (data is GetCheckedOutDocsResponse)
+            {
+                WriteGetCheckedOutDocsResponse(writer, (GetCheckedOutDocsResponse)data);
+                return;
+            }
+
+            if (data is GetRenditionsResponse)
+            {
+                WriteGetRenditionsResponse(writer, (GetRenditionsResponse)data);
                 return;
             }
 
