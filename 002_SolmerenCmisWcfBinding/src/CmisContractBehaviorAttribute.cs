@@ -104,11 +104,11 @@ namespace Solmeren.Cmis.WcfBinding
 				{
 					if (this.CmisReaderType == null)
 					{
-						this.cmisReader = new CmisSerializerReader(this.cmisIdValidator);
+						this.cmisReader = new CmisSerializerReader(this.CmisIdValidator);
 					}
 					else
 					{
-						this.cmisReader = this.CreateInstance<ICmisXmlReader>(this.CmisReaderType, this.cmisIdValidator);
+						this.cmisReader = this.CreateInstance<ICmisXmlReader>(this.CmisReaderType, this.CmisIdValidator);
 					}
 				}
 
@@ -187,7 +187,14 @@ namespace Solmeren.Cmis.WcfBinding
 					throw new InvalidOperationException("CmisContractBehavior requires a one output type in an operation contract.");
 				}
 
-				if (typeof(IResponseMessage).IsAssignableFrom(output.Body.ReturnValue.Type) == false)
+				// Mono describes a Task operation as a synchronous one returning Task<T>.
+				Type returnType = output.Body.ReturnValue.Type;
+				if (returnType.IsGenericType && returnType.GetGenericTypeDefinition() == typeof(System.Threading.Tasks.Task<>))
+				{
+					returnType = returnType.GetGenericArguments()[0];
+				}
+
+				if (typeof(IResponseMessage).IsAssignableFrom(returnType) == false)
 				{
 					throw new InvalidOperationException("CmisContractBehavior requires a 'IResponseMessage' in an operation contract return.");
 				}

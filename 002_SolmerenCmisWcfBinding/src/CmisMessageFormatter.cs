@@ -48,6 +48,12 @@ namespace Solmeren.Cmis.WcfBinding
 
 			IMessage body = CreateMessage(message);
 
+			// Mono's WCF runs Task operations synchronously and expects the Task itself back.
+			if (Type.GetType("Mono.Runtime") != null)
+			{
+				return typeof(System.Threading.Tasks.Task).GetMethod("FromResult").MakeGenericMethod(body.GetType()).Invoke(null, new object[] { body });
+			}
+
 			return body;
 		}
 

@@ -3,13 +3,11 @@
 using Solmeren.Cmis.Abstractions;
 using Solmeren.Cmis.Abstractions.Bindings.Messaging;
 using Solmeren.Cmis.Abstractions.Bindings.Services;
-using Solmeren.Cmis.Abstractions.Bindings.Collections;
 using Solmeren.Cmis.WcfBinding.Clients;
 using System.Collections.Generic;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
-using Microsoft.Threading.Tasks;
 using System.Threading.Tasks;
 using Solmeren.Cmis.Abstractions.Bindings;
 
@@ -34,17 +32,17 @@ namespace Solmeren.Cmis.WcfBinding
          // context, so a caller that blocks on the task from a UI or request thread does not
          // deadlock. Every method in this class follows the same pattern.
          UpdatePropertiesResponse response = await invoker.InvokeAsync(() => invoker.Operations.UpdateProperties(request)).ConfigureAwait(false);
-         // The raw response data is wrapped so callers get an IObjectIdChangeToken instead of a
-         // wire type. The content stream methods below do the same.
-         return new DefaultObjectIdChangeToken(response.Data);
+         // The response is itself the IObjectIdChangeToken. The content stream methods below do
+         // the same.
+         return response;
       }
 
       public async Task<IEnumerable<IObjectIdChangeToken>> BulkUpdateProperties(RepositoryId repositoryId, IBulkUpdate bulkUpdateData)
       {
          Invoker<Contracts.IObjectService> invoker = GetInvoker<Contracts.IObjectService>();
          var request = new BulkUpdatePropertiesRequest(repositoryId, bulkUpdateData);
-         BulkUpdatePropertiesResponse response = await invoker.InvokeAsync(() => invoker.Operations.BulkUpdate(request)).ConfigureAwait(false);
-         return response.Data;
+         BulkUpdatePropertiesResponse response = await invoker.InvokeAsync(() => invoker.Operations.BulkUpdateProperties(request)).ConfigureAwait(false);
+         return response;
       }
 
       public async Task<ObjectId> MoveObject(RepositoryId repositoryId, ObjectId objectId, FolderId sourceFolderId, FolderId targetFolderId)
@@ -52,7 +50,7 @@ namespace Solmeren.Cmis.WcfBinding
          Invoker<Contracts.IObjectService> invoker = GetInvoker<Contracts.IObjectService>();
          var request = new MoveObjectRequest(repositoryId, objectId, sourceFolderId, targetFolderId);
          MoveObjectResponse response = await invoker.InvokeAsync(() => invoker.Operations.MoveObject(request)).ConfigureAwait(false);
-         return response.Data;
+         return response;
       }
 
       /// <summary>
@@ -67,14 +65,14 @@ namespace Solmeren.Cmis.WcfBinding
       }
 
       /// <summary>
-      /// The returned ids are response.Data as it is. The list is not filtered or copied here.
+      /// The returned ids are the response as it is. The list is not filtered or copied here.
       /// </summary>
       public async Task<IEnumerable<ObjectId>> DeleteTree(RepositoryId repositoryId, FolderId folderId, bool? allVersions, UnfileObject? unfileObjects, bool? continueOnFailure)
       {
          Invoker<Contracts.IObjectService> invoker = GetInvoker<Contracts.IObjectService>();
          var request = new DeleteTreeRequest(repositoryId, folderId, allVersions, unfileObjects, continueOnFailure);
          DeleteTreeResponse response = await invoker.InvokeAsync(() => invoker.Operations.DeleteTree(request)).ConfigureAwait(false);
-         return response.Data;
+         return response;
       }
 
       #endregion
@@ -90,7 +88,7 @@ namespace Solmeren.Cmis.WcfBinding
          Invoker<Contracts.IObjectService> invoker = GetInvoker<Contracts.IObjectService>();
          var request = new AppendContentStreamRequest(repositoryId, objectId, isLastChunk, changeToken, contentStream);
          AppendContentStreamResponse response = await invoker.InvokeAsync(() => invoker.Operations.AppendContentStream(request)).ConfigureAwait(false);
-         return new DefaultObjectIdChangeToken(response.Data);
+         return response;
       }
 
       /// <summary>
@@ -101,7 +99,7 @@ namespace Solmeren.Cmis.WcfBinding
          Invoker<Contracts.IObjectService> invoker = GetInvoker<Contracts.IObjectService>();
          var request = new SetContentStreamRequest(repositoryId, objectId, overwriteFlag, changeToken, contentStream);
          SetContentStreamResponse response = await invoker.InvokeAsync(() => invoker.Operations.SetContentStream(request)).ConfigureAwait(false);
-         return new DefaultObjectIdChangeToken(response.Data);
+         return response;
       }
 
       public async Task<IObjectIdChangeToken> DeleteContentStream(RepositoryId repositoryId, ObjectId objectId, string changeToken)
@@ -109,7 +107,7 @@ namespace Solmeren.Cmis.WcfBinding
          Invoker<Contracts.IObjectService> invoker = GetInvoker<Contracts.IObjectService>();
          var request = new DeleteContentStreamRequest(repositoryId, objectId, changeToken);
          DeleteContentStreamResponse response = await invoker.InvokeAsync(() => invoker.Operations.DeleteContentStream(request)).ConfigureAwait(false);
-         return new DefaultObjectIdChangeToken(response.Data);
+         return response;
       }
 
       #endregion
@@ -127,7 +125,7 @@ namespace Solmeren.Cmis.WcfBinding
          var request = new GetObjectRelationshipsRequest(repositoryId, objectId, includeSubRelationshipTypes, relationshipDirection, typeId, filter, includeAllowableActions, maxItems, skipCount);
          GetObjectRelationshipsResponse response = await invoker.InvokeAsync(() => invoker.Operations.GetObjectRelationships(request)).ConfigureAwait(false);
 
-         return response.Data;
+         return response;
       }
 
       #endregion
@@ -139,12 +137,11 @@ namespace Solmeren.Cmis.WcfBinding
       {
          Invoker<Contracts.IRepositoryService> invoker = GetInvoker<Contracts.IRepositoryService>();
 
-         // Listing repositories takes no repository id, so the request carries only the shared
-         // read-only extension data.
-         var request = new GetRepositoriesRequest(ExtensionsData.ReadOnly);
+         // Listing repositories takes no repository id, so the request carries no extension data.
+         var request = new GetRepositoriesRequest(null);
          GetRepositoriesResponse response = await invoker.InvokeAsync(() => invoker.Operations.GetRepositories(request)).ConfigureAwait(false);
 
-         return response.Data;
+         return response;
       }
 
       public async Task<IRepositoryInfo> GetRepositoryInfo(RepositoryId repositoryId)
@@ -154,7 +151,7 @@ namespace Solmeren.Cmis.WcfBinding
          var request = new GetRepositoryInfoRequest(repositoryId);
          GetRepositoryInfoResponse response = await invoker.InvokeAsync(() => invoker.Operations.GetRepositoryInfo(request)).ConfigureAwait(false);
 
-         return response.Data;
+         return response;
       }
 
       #endregion
@@ -166,12 +163,12 @@ namespace Solmeren.Cmis.WcfBinding
       /// </summary>
       public async Task<ITypeDefinitionCollection> GetTypeChildren(RepositoryId repositoryId, string typeId, bool? includePropertyDefinitions, long? maxItems, long? skipCount)
       {
-         Invoker<Contracts.ITypeService> invoker = GetInvoker<Contracts.ITypeService>();
+         Invoker<Contracts.IRepositoryService> invoker = GetInvoker<Contracts.IRepositoryService>();
 
          var request = new GetTypeChildrenRequest(repositoryId, typeId, includePropertyDefinitions, maxItems, skipCount);
          GetTypeChildrenResponse response = await invoker.InvokeAsync(() => invoker.Operations.GetTypeChildren(request)).ConfigureAwait(false);
 
-         return response.Data;
+         return response;
       }
 
       /// <summary>
@@ -179,42 +176,42 @@ namespace Solmeren.Cmis.WcfBinding
       /// </summary>
       public async Task<IEnumerable<ITypeDefinitionContainer>> GetTypeDescendants(RepositoryId repositoryId, string typeId, long? depth, bool? includePropertyDefinitions)
       {
-         Invoker<Contracts.ITypeService> invoker = GetInvoker<Contracts.ITypeService>();
+         Invoker<Contracts.IRepositoryService> invoker = GetInvoker<Contracts.IRepositoryService>();
 
          var request = new GetTypeDescendantsRequest(repositoryId, typeId, depth, includePropertyDefinitions);
          GetTypeDescendantsResponse response = await invoker.InvokeAsync(() => invoker.Operations.GetTypeDescendants(request)).ConfigureAwait(false);
 
-         return response.Data;
+         return response;
       }
 
       public async Task<ITypeDefinition> GetTypeDefinition(RepositoryId repositoryId, string typeId)
       {
-         Invoker<Contracts.ITypeService> invoker = GetInvoker<Contracts.ITypeService>();
+         Invoker<Contracts.IRepositoryService> invoker = GetInvoker<Contracts.IRepositoryService>();
 
          var request = new GetTypeDefinitionRequest(repositoryId, typeId);
          GetTypeDefinitionResponse response = await invoker.InvokeAsync(() => invoker.Operations.GetTypeDefinition(request)).ConfigureAwait(false);
 
-         return response.Data;
+         return response.TypeDefinition;
       }
 
       public async Task<ITypeDefinition> CreateType(RepositoryId repositoryId, ITypeDefinition type)
       {
-         Invoker<Contracts.ITypeService> invoker = GetInvoker<Contracts.ITypeService>();
+         Invoker<Contracts.IRepositoryService> invoker = GetInvoker<Contracts.IRepositoryService>();
 
          var request = new CreateTypeRequest(repositoryId, type);
          CreateTypeResponse response = await invoker.InvokeAsync(() => invoker.Operations.CreateType(request)).ConfigureAwait(false);
 
-         return response.Data;
+         return response.Type;
       }
 
       public async Task<ITypeDefinition> UpdateType(RepositoryId repositoryId, ITypeDefinition type)
       {
-         Invoker<Contracts.ITypeService> invoker = GetInvoker<Contracts.ITypeService>();
+         Invoker<Contracts.IRepositoryService> invoker = GetInvoker<Contracts.IRepositoryService>();
 
          var request = new UpdateTypeRequest(repositoryId, type);
          UpdateTypeResponse response = await invoker.InvokeAsync(() => invoker.Operations.UpdateType(request)).ConfigureAwait(false);
 
-         return response.Data;
+         return response.Type;
       }
 
       /// <summary>
@@ -223,7 +220,7 @@ namespace Solmeren.Cmis.WcfBinding
       /// </summary>
       public async Task DeleteType(RepositoryId repositoryId, string typeId)
       {
-         Invoker<Contracts.ITypeService> invoker = GetInvoker<Contracts.ITypeService>();
+         Invoker<Contracts.IRepositoryService> invoker = GetInvoker<Contracts.IRepositoryService>();
 
          var request = new DeleteTypeRequest(repositoryId, typeId);
          await invoker.InvokeAsync(() => invoker.Operations.DeleteType(request)).ConfigureAwait(false);
@@ -244,7 +241,7 @@ namespace Solmeren.Cmis.WcfBinding
          var request = new GetObjectOfLatestVersionRequest(repositoryId, versionSeriesId, major, filter, includeAllowableActions, includeRelationships, renditionFilter, includePolicyIds, includeAcl);
          GetObjectOfLatestVersionResponse response = await invoker.InvokeAsync(() => invoker.Operations.GetObjectOfLatestVersion(request)).ConfigureAwait(false);
 
-         return response.Data;
+         return response;
       }
 
       public async Task<IPropertyDictionary> GetPropertiesOfLatestVersion(RepositoryId repositoryId, ObjectId versionSeriesId, bool major, string filter)
@@ -254,7 +251,7 @@ namespace Solmeren.Cmis.WcfBinding
          var request = new GetPropertiesOfLatestVersionRequest(repositoryId, versionSeriesId, major, filter);
          GetPropertiesOfLatestVersionResponse response = await invoker.InvokeAsync(() => invoker.Operations.GetPropertiesOfLatestVersion(request)).ConfigureAwait(false);
 
-         return response.Data;
+         return response;
       }
 
       public async Task<IEnumerable<IObjectInfo>> GetAllVersions(RepositoryId repositoryId, ObjectId versionSeriesId, string filter, bool? includeAllowableActions)
@@ -264,7 +261,65 @@ namespace Solmeren.Cmis.WcfBinding
          var request = new GetAllVersionsRequest(repositoryId, versionSeriesId, filter, includeAllowableActions);
          GetAllVersionsResponse response = await invoker.InvokeAsync(() => invoker.Operations.GetAllVersions(request)).ConfigureAwait(false);
 
-         return response.Data;
+         return response;
+      }
+
+      public async Task<ObjectId> CheckOut(RepositoryId repositoryId, ObjectId objectId)
+      {
+         Invoker<Contracts.IVersioningService> invoker = GetInvoker<Contracts.IVersioningService>();
+
+         var request = new CheckOutRequest(repositoryId, objectId);
+         CheckOutResponse response = await invoker.InvokeAsync(() => invoker.Operations.CheckOut(request)).ConfigureAwait(false);
+
+         return response;
+      }
+
+      public async Task CancelCheckOut(RepositoryId repositoryId, string objectId)
+      {
+         Invoker<Contracts.IVersioningService> invoker = GetInvoker<Contracts.IVersioningService>();
+
+         var request = new CancelCheckOutRequest(repositoryId, objectId);
+         await invoker.InvokeAsync(() => invoker.Operations.CancelCheckOut(request)).ConfigureAwait(false);
+      }
+
+      public async Task<ObjectId> CheckIn(RepositoryId repositoryId, ObjectId objectId, bool? major, IPropertyDictionary properties, IContentStream contentStream, string checkinComment, IList<string> policies, IAcl addAces, IAcl removeAces)
+      {
+         Invoker<Contracts.IVersioningService> invoker = GetInvoker<Contracts.IVersioningService>();
+
+         var request = new CheckInRequest(repositoryId, objectId, major, properties, contentStream, checkinComment, policies, addAces, removeAces);
+         CheckInResponse response = await invoker.InvokeAsync(() => invoker.Operations.CheckIn(request)).ConfigureAwait(false);
+
+         return response;
+      }
+
+      #endregion
+
+      #region IPolicyService methods
+
+      public async Task ApplyPolicy(RepositoryId repositoryId, PolicyId policyId, ObjectId objectId)
+      {
+         Invoker<Contracts.IPolicyService> invoker = GetInvoker<Contracts.IPolicyService>();
+
+         var request = new ApplyPolicyRequest(repositoryId, policyId, objectId);
+         await invoker.InvokeAsync(() => invoker.Operations.ApplyPolicy(request)).ConfigureAwait(false);
+      }
+
+      public async Task RemovePolicy(RepositoryId repositoryId, PolicyId policyId, ObjectId objectId)
+      {
+         Invoker<Contracts.IPolicyService> invoker = GetInvoker<Contracts.IPolicyService>();
+
+         var request = new RemovePolicyRequest(repositoryId, policyId, objectId);
+         await invoker.InvokeAsync(() => invoker.Operations.RemovePolicy(request)).ConfigureAwait(false);
+      }
+
+      public async Task<IObjectCollection> GetAppliedPolicies(RepositoryId repositoryId, ObjectId objectId, string filter)
+      {
+         Invoker<Contracts.IPolicyService> invoker = GetInvoker<Contracts.IPolicyService>();
+
+         var request = new GetAppliedPoliciesRequest(repositoryId, objectId, filter);
+         GetAppliedPoliciesResponse response = await invoker.InvokeAsync(() => invoker.Operations.GetAppliedPolicies(request)).ConfigureAwait(false);
+
+         return response;
       }
 
       #endregion
@@ -278,7 +333,7 @@ namespace Solmeren.Cmis.WcfBinding
       {
          Invoker<Contracts.IMultiFilingService> invoker = GetInvoker<Contracts.IMultiFilingService>();
 
-         var request = new AddObjectToFolderRequest(repositoryId, objectId, folderId, allVersions);
+         var request = new AddObjectToFolderRequest(repositoryId, objectId, folderId, allVersions, null);
          await invoker.InvokeAsync(() => invoker.Operations.AddObjectToFolder(request)).ConfigureAwait(false);
       }
 
@@ -286,7 +341,7 @@ namespace Solmeren.Cmis.WcfBinding
       {
          Invoker<Contracts.IMultiFilingService> invoker = GetInvoker<Contracts.IMultiFilingService>();
 
-         var request = new RemoveObjectFromFolderRequest(repositoryId, objectId, folderId);
+         var request = new RemoveObjectFromFolderRequest(repositoryId, objectId, folderId, null);
          await invoker.InvokeAsync(() => invoker.Operations.RemoveObjectFromFolder(request)).ConfigureAwait(false);
       }
 

@@ -2,7 +2,7 @@ using Solmeren.Cmis.Abstractions;
 using Solmeren.Cmis.Abstractions.Bindings;
 using Solmeren.Cmis.Abstractions.Bindings.Services;
 using Solmeren.Cmis.WcfBinding.Clients;
-using Solmeren.Cmis.WcfBinding.RepositoryServices;
+using Solmeren.Cmis.Abstractions.Bindings.Messaging;
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
@@ -24,8 +24,8 @@ namespace Solmeren.Cmis.WcfBinding
         IVersioningService
     {
         /// <summary>
-        /// Each operation opens its own client from this factory and disposes it when that call
-        /// finishes, so no client or channel is shared between calls or kept after one.
+        /// Each operation opens its own client from this factory and its invoker closes it when
+        /// that call finishes, so no client or channel is shared between calls or kept after one.
         /// </summary>
         private readonly CmisClientFactory factory;
         private readonly Binding binding;
@@ -57,212 +57,178 @@ namespace Solmeren.Cmis.WcfBinding
             factory = clientFactory ?? throw new ArgumentNullException(nameof(clientFactory));
         }
 
-        public async Task AddObjectToFolder(RepositoryId repositoryId, ObjectId objectId, FolderId folderId, bool? allVersions)
-        {
-            // The await stays inside the using block so the client is disposed only after the
-            // service reply arrives; returning the task without awaiting would dispose the client
-            // while the call is still running.
-            using (var client = factory.CreateDiscoveryServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                await client.Service.AddObjectToFolder(repositoryId, objectId, folderId, allVersions);
-            }
-        }
-        public async Task RemoveObjectFromFolder(RepositoryId repositoryId, ObjectId objectId, FolderId folderId)
-        {
-            using (var client = factory.CreateDiscoveryServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                await client.Service.RemoveObjectFromFolder(repositoryId, objectId, folderId);
-            }
-        }
         public virtual async Task<IAcl> ApplyAcl(RepositoryId repositoryId, ObjectId objectId, IAcl addAces, IAcl removeAces, AclPropagation? aclPropagation)
         {
-            using (var client = factory.CreateDiscoveryServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                // "as" yields null instead of throwing when an ACL is not an AceType array, so
-                // such an ACL is sent to the service as null rather than failing here.
-                var aclType = await client.Service.ApplyAcl(repositoryId, objectId, addAces as AceType[], removeAces as AceType[], aclPropagation);
-                return aclType;
-            }
+            var invoker = GetInvoker<Contracts.IAclService>();
+            var request = new ApplyAclRequest(repositoryId, objectId, addAces, removeAces, aclPropagation, null);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.ApplyAcl(request)).ConfigureAwait(false);
         }
 
         public virtual async Task<IAcl> GetAcl(RepositoryId repositoryId, ObjectId objectId, bool? onlyBasicPermissions)
         {
-            using (var client = factory.CreateDiscoveryServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                var aclType = await client.Service.GetAcl(repositoryId, objectId, onlyBasicPermissions);
-                return aclType;
-            }
+            var invoker = GetInvoker<Contracts.IAclService>();
+            var request = new GetAclRequest(repositoryId, objectId, onlyBasicPermissions, null);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.GetAcl(request)).ConfigureAwait(false);
         }
 
         public async Task<IObjectCollection> GetContentChanges(RepositoryId repositoryId, string changeLogToken, bool? includeProperties, string filter, bool? includePolicyIds,
             bool? includeAcl, int? maxItems)
         {
-            return await Task.FromResult<IObjectCollection>(null);
+            var invoker = GetInvoker<Contracts.IDiscoveryService>();
+            var request = new GetContentChangesRequest(repositoryId, changeLogToken, includeProperties, filter, includePolicyIds, includeAcl, maxItems, null);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.GetContentChanges(request)).ConfigureAwait(false);
         }
 
         public async Task<IObjectCollection> Query(RepositoryId repositoryId, string statement, bool? searchAllVersions, bool? includeAllowableActions,
             IncludeRelationships? includeRelationships, string renditionFilter, int? maxItems, int? skipCount)
         {
-            using (var client = factory.CreateDiscoveryServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                // Paging values pass through unchanged; for example maxItems 10 with skipCount 20
-                // skips the first twenty results and asks for the next ten.
-                var query = await client.Service.Query(repositoryId, statement, searchAllVersions, includeAllowableActions,
-                    includeRelationships, renditionFilter, maxItems, skipCount);
-                return query;
-            }
+            var invoker = GetInvoker<Contracts.IDiscoveryService>();
+            // Paging values pass through unchanged; for example maxItems 10 with skipCount 20
+            // skips the first twenty results and asks for the next ten.
+            var request = new QueryRequest(repositoryId, statement, searchAllVersions, includeAllowableActions,
+                includeRelationships, renditionFilter, maxItems, skipCount, null);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.Query(request)).ConfigureAwait(false);
         }
 
         public async Task<IObjectInFolderCollection> GetChildren(RepositoryId repositoryId, FolderId folderId, string filter, string orderBy, bool? includeAllowableActions,
             IncludeRelationships? includeRelationships, string renditionFilter, bool? includePathSegment, int? maxItems, int? skipCount)
         {
-            using (var client = factory.CreateNavigationServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                // All filters and flags go to the service as given; a null nullable flag is sent
-                // as null, not as false.
-                var children = await client.Service.GetChildren(repositoryId, folderId, filter, orderBy, includeAllowableActions, includeRelationships, renditionFilter, includePathSegment, maxItems, skipCount);
-                return children;
-            }
+            var invoker = GetInvoker<Contracts.INavigationService>();
+            // All filters and flags go to the service as given; a null nullable flag is sent
+            // as null, not as false.
+            var request = new GetChildrenRequest(repositoryId, folderId, filter, orderBy, includeAllowableActions, includeRelationships, renditionFilter, includePathSegment, maxItems, skipCount, null);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.GetChildren(request)).ConfigureAwait(false);
         }
 
         public async Task<IEnumerable<IObjectInFolderContainer>> GetDescendants(RepositoryId repositoryId, FolderId folderId, int? depth, string filter,
             bool? includeAllowableActions,
             IncludeRelationships? includeRelationships, string renditionFilter, bool? includePathSegment)
         {
-            using (var client = factory.CreateNavigationServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                // Depth is not validated here; whatever value the caller gives, including null, is
-                // left to the service.
-                return await client.Service.GetDescendants(repositoryId, folderId, depth, filter, includeAllowableActions, includeRelationships, renditionFilter, includePathSegment);
-            }
+            var invoker = GetInvoker<Contracts.INavigationService>();
+            // Depth is not validated here; whatever value the caller gives, including null, is
+            // left to the service.
+            var request = new GetDescendantsRequest(repositoryId, folderId, depth, filter, includeAllowableActions, includeRelationships, renditionFilter, includePathSegment, null);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.GetDescendants(request)).ConfigureAwait(false);
         }
 
         public async Task<IEnumerable<IObjectInFolderContainer>> GetFolderTree(RepositoryId repositoryId, FolderId folderId, int? depth, string filter,
             bool? includeAllowableActions,
             IncludeRelationships? includeRelationships, string renditionFilter, bool? includePathSegment)
         {
-            using (var client = factory.CreateNavigationServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                return await client.Service.GetFolderTree(repositoryId, folderId, depth, filter, includeAllowableActions, includeRelationships, renditionFilter, includePathSegment);
-            }
+            var invoker = GetInvoker<Contracts.INavigationService>();
+            var request = new GetFolderTreeRequest(repositoryId, folderId, depth, filter, includeAllowableActions, includeRelationships, renditionFilter, includePathSegment);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.GetFolderTree(request)).ConfigureAwait(false);
         }
 
         public async Task<IEnumerable<IObjectParent>> GetObjectParents(RepositoryId repositoryId, ObjectId objectId, string filter, bool? includeAllowableActions,
             IncludeRelationships? includeRelationships, string renditionFilter, bool? includeRelativePathSegment)
         {
-            using (var client = factory.CreateNavigationServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                return await client.Service.GetObjectParents(repositoryId, objectId, filter, includeAllowableActions,
-                    includeRelationships, renditionFilter, includeRelativePathSegment);
-            }
+            var invoker = GetInvoker<Contracts.INavigationService>();
+            var request = new GetObjectParentsRequest(repositoryId, objectId, filter, includeAllowableActions, includeRelationships, renditionFilter, includeRelativePathSegment);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.GetObjectParents(request)).ConfigureAwait(false);
         }
 
         public async Task<IObjectInfo> GetFolderParent(RepositoryId repositoryId, FolderId folderId, string filter)
         {
-            using (var client = factory.CreateNavigationServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                return await client.Service.GetFolderParent(repositoryId, folderId, filter);
-            }
+            var invoker = GetInvoker<Contracts.INavigationService>();
+            var request = new GetFolderParentRequest(repositoryId, folderId, filter, null);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.GetFolderParent(request)).ConfigureAwait(false);
         }
 
         /// <summary>
-        /// Checked-out documents are listed through the navigation client, the same one used for
+        /// Checked-out documents are listed through the navigation contract, the same one used for
         /// folder browsing.
         /// </summary>
         public async Task<IObjectCollection> GetCheckedOutDocs(RepositoryId repositoryId, FolderId folderId, string filter, string orderBy,
             bool? includeAllowableActions,
             IncludeRelationships? includeRelationships, string renditionFilter, int? maxItems, int? skipCount)
         {
-            using (var client = factory.CreateNavigationServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                return await client.Service.GetCheckedOutDocs(repositoryId, folderId, filter, orderBy, includeAllowableActions,
-                    includeRelationships, renditionFilter, maxItems, skipCount);
-            }
+            var invoker = GetInvoker<Contracts.INavigationService>();
+            var request = new GetCheckedOutDocsRequest(repositoryId, folderId, filter, orderBy, includeAllowableActions, includeRelationships, renditionFilter, maxItems, skipCount);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.GetCheckedOutDocs(request)).ConfigureAwait(false);
         }
 
         public async Task<DocumentId> CreateDocument(RepositoryId repositoryId, IPropertyDictionary properties, FolderId folderId,
             IContentStream contentStream, VersioningState? versioningState,
             IEnumerable<string> policies, IAcl addAces, IAcl removeAces)
         {
-            using (var client = factory.CreateObjectServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                // An IPropertyDictionary that is not a CmisPropertiesType becomes null through
-                // "as", and the ACLs follow the same rule as in ApplyAcl; every create call below
-                // converts its arguments this way.
-                var id = await client.Service.CreateDocument(repositoryId, properties as CmisPropertiesType, folderId,
-                    contentStream, versioningState, policies, addAces as AceType[], removeAces as AceType[]);
-                return id;
-            }
+            var invoker = GetInvoker<Contracts.IObjectService>();
+            var request = new CreateDocumentRequest(repositoryId, properties, folderId, contentStream, versioningState, policies, addAces, removeAces);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.CreateDocument(request)).ConfigureAwait(false);
         }
 
         public async Task<DocumentId> CreateDocumentFromSource(RepositoryId repositoryId, string sourceId, IPropertyDictionary properties, FolderId folderId,
             VersioningState? versioningState, IEnumerable<string> policies, IAcl addAces,
             IAcl removeAces)
         {
-            using (var client = factory.CreateObjectServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                // The source is named only by its string id; its content is copied on the service
-                // side and never passes through this client.
-                var docId = await client.Service.CreateDocumentFromSource(repositoryId, sourceId, properties as CmisPropertiesType, folderId,
-                    versioningState, policies, addAces as AceType[], removeAces as AceType[]);
-                return docId;
-            }
+            var invoker = GetInvoker<Contracts.IObjectService>();
+            // The source is named only by its string id; its content is copied on the service
+            // side and never passes through this client.
+            var request = new CreateDocumentFromSourceRequest(repositoryId, sourceId, properties, folderId, versioningState, policies, addAces, removeAces);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.CreateDocumentFromSource(request)).ConfigureAwait(false);
         }
 
         public async Task<FolderId> CreateFolder(RepositoryId repositoryId, IPropertyDictionary properties, FolderId folderId, IEnumerable<string> policies, IAcl addAces,
             IAcl removeAces)
         {
-            using (var client = factory.CreateObjectServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                var fid = await client.Service.CreateFolder(repositoryId, properties as CmisPropertiesType, folderId, policies, addAces as AceType[],
-                    removeAces as AceType[]);
-                return fid;
-            }
+            var invoker = GetInvoker<Contracts.IObjectService>();
+            var request = new CreateFolderRequest(repositoryId, properties, folderId, policies, addAces, removeAces);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.CreateFolder(request)).ConfigureAwait(false);
         }
 
         public async Task<RelationshipId> CreateRelationship(RepositoryId repositoryId, IPropertyDictionary properties, IEnumerable<string> policies, IAcl addAces,
             IAcl removeAces)
         {
-            using (var client = factory.CreateObjectServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                var rid = await client.Service.CreateRelationship(repositoryId, properties as CmisPropertiesType, policies, addAces as AceType[],
-                    removeAces as AceType[]);
-                return rid;
-            }
+            var invoker = GetInvoker<Contracts.IObjectService>();
+            var request = new CreateRelationshipRequest(repositoryId, properties, policies, addAces, removeAces);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.CreateRelationship(request)).ConfigureAwait(false);
         }
 
         public async Task<PolicyId> CreatePolicy(RepositoryId repositoryId, IPropertyDictionary properties, FolderId folderId, IEnumerable<string> policies, IAcl addAces,
             IAcl removeAces)
         {
-            using (var client = factory.CreateObjectServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                var pid = await client.Service.CreatePolicy(repositoryId, properties as CmisPropertiesType, folderId, policies, addAces as AceType[],
-                    removeAces as AceType[]);
-                return pid;
-            }
+            var invoker = GetInvoker<Contracts.IObjectService>();
+            var request = new CreatePolicyRequest(repositoryId, properties, folderId, policies, addAces, removeAces);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.CreatePolicy(request)).ConfigureAwait(false);
         }
 
         public async Task<ObjectId> CreateItem(RepositoryId repositoryId, IPropertyDictionary properties, FolderId folderId, IAcl addAces, IAcl removeAces)
         {
-            return await Task.FromResult<ObjectId>(null);
+            var invoker = GetInvoker<Contracts.IObjectService>();
+            var request = new CreateItemRequest(repositoryId, properties, folderId, addAces, removeAces);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.CreateItem(request)).ConfigureAwait(false);
         }
 
         public async Task<IAllowableActions> GetAllowableActions(RepositoryId repositoryId, ObjectId objectId)
         {
-            using (var client = factory.CreateObjectServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                var actions = await client.Service.GetAllowableActions(repositoryId, objectId);
-                return actions;
-            }
+            var invoker = GetInvoker<Contracts.IObjectService>();
+            var request = new GetAllowableActionsRequest(repositoryId, objectId);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.GetAllowableActions(request)).ConfigureAwait(false);
         }
 
         public async Task<IPropertyDictionary> GetProperties(RepositoryId repositoryId, ObjectId objectId, string filter)
         {
-            using (var client = factory.CreateObjectServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                var properties = await client.Service.GetProperties(repositoryId, objectId, filter);
-                return properties;
-            }
+            var invoker = GetInvoker<Contracts.IObjectService>();
+            var request = new GetPropertiesRequest(repositoryId, objectId, filter);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.GetProperties(request)).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -270,29 +236,28 @@ namespace Solmeren.Cmis.WcfBinding
         /// </summary>
         public async Task<IEnumerable<IRendition>> GetRenditions(RepositoryId repositoryId, ObjectId objectId, string renditionFilter, long? maxItems, long? skipCount)
         {
-            using (var client = factory.CreateObjectServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                var renditions = await client.Service.GetRenditions(repositoryId, objectId, renditionFilter, maxItems, skipCount);
-                return renditions;
-            }
+            var invoker = GetInvoker<Contracts.IObjectService>();
+            var request = new GetRenditionsRequest(repositoryId, objectId, renditionFilter, maxItems, skipCount);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.GetRenditions(request)).ConfigureAwait(false);
         }
 
         public async Task<IObjectInfo> GetObject(RepositoryId repositoryId, ObjectId objectId, string filter, bool? includeAllowableActions,
             IncludeRelationships? includeRelationships, string renditionFilter, bool? includePolicyIds, bool? includeAcl)
         {
-            using (var client = factory.CreateObjectServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                return await client.Service.GetObject(repositoryId, objectId, filter, includeAllowableActions, includeRelationships, renditionFilter, includePolicyIds, includeAcl);
-            }
+            var invoker = GetInvoker<Contracts.IObjectService>();
+            var request = new GetObjectRequest(repositoryId, objectId, filter, includeAllowableActions, includeRelationships, renditionFilter, includePolicyIds, includeAcl);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.GetObject(request)).ConfigureAwait(false);
         }
 
         public async Task<IObjectInfo> GetObjectByPath(RepositoryId repositoryId, string path, string filter, bool? includeAllowableActions,
             IncludeRelationships? includeRelationships, string renditionFilter, bool? includePolicyIds, bool? includeAcl)
         {
-            using (var client = factory.CreateObjectServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                return await client.Service.GetObjectByPath(repositoryId, path, filter, includeAllowableActions, includeRelationships, renditionFilter, includePolicyIds, includeAcl);
-            }
+            var invoker = GetInvoker<Contracts.IObjectService>();
+            var request = new GetObjectByPathRequest(repositoryId, path, filter, includeAllowableActions, includeRelationships, renditionFilter, includePolicyIds, includeAcl);
+
+            return await invoker.InvokeAsync(() => invoker.Operations.GetObjectByPath(request)).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -301,13 +266,12 @@ namespace Solmeren.Cmis.WcfBinding
         /// </summary>
         public async Task<IContentStream> GetContentStream(RepositoryId repositoryId, ObjectId objectId, string streamId, long? offset, long? length)
         {
-            using (var client = factory.CreateObjectServiceClient(binding, endpointAddress, endpointBehaviors))
-            {
-                // The returned stream object is handed back after the client has been disposed, so
-                // callers get only what the service returned in this reply.
-                var contentStream = await client.Service.GetContentStream(repositoryId, objectId, streamId, offset, length);
-                return contentStream;
-            }
+            var invoker = GetInvoker<Contracts.IObjectService>();
+            var request = new GetContentStreamRequest(repositoryId, objectId, streamId, offset, length);
+
+            // The returned stream object is handed back after the client has been closed, so
+            // callers get only what the service returned in this reply.
+            return await invoker.InvokeAsync(() => invoker.Operations.GetContentStream(request)).ConfigureAwait(false);
         }
     }
 }

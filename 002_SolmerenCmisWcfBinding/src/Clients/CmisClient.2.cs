@@ -177,7 +177,11 @@ namespace Solmeren.Cmis.WcfBinding.Clients
         public virtual System.Threading.Tasks.Task<TResult> InvokeAsync<TResult>(
             Func<System.Threading.Tasks.Task<TResult>> func)
         {
-            return func().ContinueWith(r =>
+            // Mono's WCF throws faults from func() itself: they take the same way as a faulted task.
+            System.Threading.Tasks.Task<TResult> task;
+            try { task = func(); }
+            catch (Exception ex) { task = System.Threading.Tasks.Task.FromException<TResult>(ex); }
+            return task.ContinueWith(r =>
             {
                 // The cast throws InvalidCastException if TChannel is not a communication object.
                 var comObj = (ICommunicationObject)client;

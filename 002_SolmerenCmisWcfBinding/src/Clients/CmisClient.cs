@@ -86,6 +86,11 @@ namespace Solmeren.Cmis.WcfBinding.Clients
                 ClientCredentials.UserName.UserName = configuration.UserName.UserName;
                 ClientCredentials.UserName.Password = configuration.UserName.Password;
             }
+            // Mono's WCF ignores contract behavior attributes on the contract interface.
+            if (!Endpoint.Contract.Behaviors.Contains(typeof(CmisContractBehaviorAttribute)))
+            {
+                Endpoint.Contract.Behaviors.Add((CmisContractBehaviorAttribute)Attribute.GetCustomAttribute(typeof(TChannel), typeof(CmisContractBehaviorAttribute)));
+            }
             if (endpointBehaviors != null)
             {
                 // Behaviors are added before the channel is created so that they take part in

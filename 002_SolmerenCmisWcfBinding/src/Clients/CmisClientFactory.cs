@@ -69,6 +69,10 @@ namespace Solmeren.Cmis.WcfBinding.Clients
                 // Otherwise the WCF base constructor throws when the client is created.
                 return (TChannel) (object) new CmisAclClient("ACLService", configuration);
             }
+            if (typeof(TChannel) == typeof(IDiscoveryService))
+            {
+                return (TChannel)(object)new CmisDiscoveryClient("DiscoveryService", configuration);
+            }
             if (typeof(TChannel) == typeof(IMultiFilingService))
             {
                 return (TChannel)(object)new CmisMultiFillingClient("MultiFilingService", configuration);

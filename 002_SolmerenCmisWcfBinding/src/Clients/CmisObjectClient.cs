@@ -99,6 +99,11 @@ namespace Solmeren.Cmis.WcfBinding.Clients
             return Channel.DeleteTree(message);
         }
 
+        public Task<CreateItemResponse> CreateItem(CreateItemRequest message)
+        {
+            return Channel.CreateItem(message);
+        }
+
         public Task<GetAllowableActionsResponse> GetAllowableActions(GetAllowableActionsRequest message)
         {
             return Channel.GetAllowableActions(message);

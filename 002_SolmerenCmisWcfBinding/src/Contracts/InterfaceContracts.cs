@@ -138,6 +138,10 @@ namespace Solmeren.Cmis.WcfBinding.Contracts
         [FaultContract(typeof(CmisFault))]
         Task<DeleteTreeResponse> DeleteTree(DeleteTreeRequest message);
 
+        [OperationContract(Name = "createItem", Action = "createItem")]
+        [FaultContract(typeof(CmisFault))]
+        Task<CreateItemResponse> CreateItem(CreateItemRequest message);
+
         [OperationContract(Name = "getAllowableActions", Action = "getAllowableActions")]
         [FaultContract(typeof(CmisFault))]
         Task<GetAllowableActionsResponse> GetAllowableActions(GetAllowableActionsRequest message);
