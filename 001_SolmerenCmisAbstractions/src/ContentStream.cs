@@ -15,7 +15,7 @@ namespace Solmeren.Cmis.Abstractions {
         private IDictionary<string, object> extension = new Dictionary<string, object>();
         private readonly Stream _stream;
 
-        public ContentStream(Stream stream, string fileName, long? length, string mimeType, IDictionary<string, object> extension) {
+        public ContentStream(Stream stream, string fileName, long? length, string mimeType, IDictionary<string, object> extension = null) {
             SetProperties(
                 fileName,
                 length,
