@@ -333,7 +333,7 @@ namespace Solmeren.Cmis.WcfBinding
       {
          Invoker<Contracts.IMultiFilingService> invoker = GetInvoker<Contracts.IMultiFilingService>();
 
-         var request = new AddObjectToFolderRequest(repositoryId, objectId, folderId, allVersions, null);
+         var request = new AddObjectToFolderRequest(repositoryId, objectId, folderId, allVersions);
          await invoker.InvokeAsync(() => invoker.Operations.AddObjectToFolder(request)).ConfigureAwait(false);
       }
 
@@ -341,7 +341,7 @@ namespace Solmeren.Cmis.WcfBinding
       {
          Invoker<Contracts.IMultiFilingService> invoker = GetInvoker<Contracts.IMultiFilingService>();
 
-         var request = new RemoveObjectFromFolderRequest(repositoryId, objectId, folderId, null);
+         var request = new RemoveObjectFromFolderRequest(repositoryId, objectId, folderId);
          await invoker.InvokeAsync(() => invoker.Operations.RemoveObjectFromFolder(request)).ConfigureAwait(false);
       }
 

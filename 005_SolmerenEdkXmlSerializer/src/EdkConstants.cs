@@ -14,6 +14,11 @@ namespace Solmeren.Edk.XmlSerializer
 
         internal const string EdkPrefix = "edk";
 
+        /// <summary>
+        /// The reader's name for the same namespace the writer writes in.
+        /// </summary>
+        internal const string EdkServicesNamespace = EdkMessageNamespace;
+
         public static class Elements
         {
             public static readonly string Content = "content";

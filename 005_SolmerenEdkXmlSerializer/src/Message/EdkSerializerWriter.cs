@@ -193,7 +193,7 @@ namespace Solmeren.Edk.XmlSerializer.Message
 
         /// <summary>
         /// Puts the stream provider object inside one content element and leaves the conversion of
-        /// its value to XmlWriter.WriteValue.
+        /// its value to XmlDictionaryWriter.WriteValue(IStreamProvider), which writes it as Base64.
         /// </summary>
         protected virtual void WriteStream(XmlWriter writer, IStreamProvider data)
         {
@@ -210,7 +210,9 @@ namespace Solmeren.Edk.XmlSerializer.Message
             // The element name comes from the service constants, but the namespace is the base
             // protocol message namespace.
             writer.WriteStartElement(EdkConstants.Elements.Content, CmisConstants.CmisMessageNamespace);
-            writer.WriteValue(data);
+            // XmlWriter.WriteValue(object) fails on Mono for a stream provider, so the writer is
+            // used (or wrapped) as an XmlDictionaryWriter to reach the IStreamProvider overload.
+            (writer as XmlDictionaryWriter ?? XmlDictionaryWriter.CreateDictionaryWriter(writer)).WriteValue(data);
             writer.WriteEndElement();
         }
 

@@ -13,7 +13,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// Both the object and the target folder are required, because the call has no meaning
         /// without either one.
         /// </summary>
-        public AddObjectToFolderRequest(RepositoryId repositoryId, ObjectId objectId, FolderId folderId, IDictionary<string, object> extension) : base(repositoryId, extension)
+        public AddObjectToFolderRequest(RepositoryId repositoryId, ObjectId objectId, FolderId folderId, IDictionary<string, object> extension = null) : base(repositoryId, extension)
         {
             this.ObjectId = objectId ?? throw new ArgumentNullException(nameof(objectId));
             this.FolderId = folderId ?? throw new ArgumentNullException(nameof(folderId));
@@ -21,7 +21,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
 
         public AddObjectToFolderRequest(RepositoryId repositoryId, ObjectId objectId, FolderId folderId, 
                                         bool? allVersions,
-                                        IDictionary<string, object> extension) : this(repositoryId, objectId, folderId, extension)
+                                        IDictionary<string, object> extension = null) : this(repositoryId, objectId, folderId, extension)
         {
             // Null leaves the all-versions choice to the repository.
             this.AllVersions = allVersions;

@@ -14,7 +14,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// </summary>
         /// <param name="repositoryId"></param>
         /// <param name="objectId"></param>
-        public ApplyAclRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension) : base(repositoryId, extension)
+        public ApplyAclRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension = null) : base(repositoryId, extension)
         {
             // Only the object id is required here; checking the repository id and extensions is
             // left to the base constructor.
@@ -25,7 +25,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// The ACE lists and the propagation value may be null, meaning "not given"; this
         /// constructor does not check them.
         /// </summary>
-        public ApplyAclRequest(RepositoryId repositoryId, ObjectId objectId, IAcl addAces, IAcl removeAces, AclPropagation? aclPropagation, IDictionary<string, object> extension) : this(repositoryId, objectId, extension)
+        public ApplyAclRequest(RepositoryId repositoryId, ObjectId objectId, IAcl addAces, IAcl removeAces, AclPropagation? aclPropagation, IDictionary<string, object> extension = null) : this(repositoryId, objectId, extension)
         {
             // Both ACL references are stored as passed, not copied, so later changes to them show
             // in the request.

@@ -14,14 +14,14 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// </summary>
         /// <param name="repositoryId"></param>
         /// <param name="objectId"></param>
-        public GetAclRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension) : base(repositoryId, extension)
+        public GetAclRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension = null) : base(repositoryId, extension)
         {
             // Null is rejected here; an empty id cannot get this far, because constructing an
             // ObjectId already refuses empty strings.
             this.ObjectId = objectId ?? throw new ArgumentNullException(nameof(objectId));
         }
 
-        public GetAclRequest(RepositoryId repositoryId, ObjectId objectId, bool? onlyBasicPermissions, IDictionary<string, object> extension) : this(repositoryId, objectId, extension)
+        public GetAclRequest(RepositoryId repositoryId, ObjectId objectId, bool? onlyBasicPermissions, IDictionary<string, object> extension = null) : this(repositoryId, objectId, extension)
         {
             // Null means the caller left the choice to the repository; false is sent as an
             // explicit value.

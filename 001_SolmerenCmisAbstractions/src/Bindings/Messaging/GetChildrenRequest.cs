@@ -14,7 +14,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// </summary>
         /// <param name="repositoryId"></param>
         /// <param name="folderId"></param>
-        public GetChildrenRequest(RepositoryId repositoryId, FolderId folderId, IDictionary<string, object> extension) : base(repositoryId, extension)
+        public GetChildrenRequest(RepositoryId repositoryId, FolderId folderId, IDictionary<string, object> extension = null) : base(repositoryId, extension)
         {
             // The folder whose children are listed must be given; a null value throws right away.
             this.FolderId = folderId ?? throw new ArgumentNullException(nameof(folderId));
@@ -24,7 +24,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// Optional options are stored as given; null means "not specified", and no checks are
         /// made.
         /// </summary>
-        public GetChildrenRequest(RepositoryId repositoryId, FolderId folderId, string filter, string orderBy, bool? includeAllowableActions, IncludeRelationships? includeRelationships, string renditionFilter, bool? includePathSegment, long? maxItems, long? skipCount, IDictionary<string, object> extension) : this(repositoryId, folderId, extension)
+        public GetChildrenRequest(RepositoryId repositoryId, FolderId folderId, string filter, string orderBy, bool? includeAllowableActions, IncludeRelationships? includeRelationships, string renditionFilter, bool? includePathSegment, long? maxItems, long? skipCount, IDictionary<string, object> extension = null) : this(repositoryId, folderId, extension)
         {
             this.Filter = filter;
             this.OrderBy = orderBy;

@@ -14,7 +14,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// </summary>
         /// <param name="repositoryId"></param>
         /// <param name="extension"></param>
-        public GetContentChangesRequest(RepositoryId repositoryId, IDictionary<string, object> extension) : base(repositoryId, extension)
+        public GetContentChangesRequest(RepositoryId repositoryId, IDictionary<string, object> extension = null) : base(repositoryId, extension)
         {
 
         }
@@ -23,7 +23,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// Every optional argument is stored as given, with no range or format checks; null means
         /// "not specified" for each one.
         /// </summary>
-        public GetContentChangesRequest(RepositoryId repositoryId, string changeLogToken, bool? includeProperties, string filter, bool? includePolicyIds, bool? includeAcl, long? maxItems, IDictionary<string, object> extension) : this(repositoryId, extension)
+        public GetContentChangesRequest(RepositoryId repositoryId, string changeLogToken, bool? includeProperties, string filter, bool? includePolicyIds, bool? includeAcl, long? maxItems, IDictionary<string, object> extension = null) : this(repositoryId, extension)
         {
             // A null token asks for changes from the start of the change log, going by the
             // standard's input rules.

@@ -12,7 +12,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <summary>
         /// The root folder of the descendant tree is required.
         /// </summary>
-        public GetDescendantsRequest(RepositoryId repositoryId, FolderId folderId, IDictionary<string, object> extension) : base(repositoryId, extension)
+        public GetDescendantsRequest(RepositoryId repositoryId, FolderId folderId, IDictionary<string, object> extension = null) : base(repositoryId, extension)
         {
             this.FolderId = folderId ?? throw new ArgumentNullException(nameof(folderId));
         }
@@ -20,7 +20,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <summary>
         /// The depth argument is an int, but it is stored in a long property.
         /// </summary>
-        public GetDescendantsRequest(RepositoryId repositoryId, FolderId folderId, int? depth, string filter, bool? includeAllowableActions, IncludeRelationships? includeRelationships, string renditionFilter, bool? includePathSegment, IDictionary<string, object> extension) : this(repositoryId,folderId, extension)
+        public GetDescendantsRequest(RepositoryId repositoryId, FolderId folderId, int? depth, string filter, bool? includeAllowableActions, IncludeRelationships? includeRelationships, string renditionFilter, bool? includePathSegment, IDictionary<string, object> extension = null) : this(repositoryId,folderId, extension)
         {
             this.Filter = filter;
             this.IncludeAllowableActions = includeAllowableActions;

@@ -15,13 +15,13 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// </summary>
         /// <param name="repositoryId"></param>
         /// <param name="folderId"></param>
-        public GetFolderParentRequest(RepositoryId repositoryId, FolderId folderId, IDictionary<string, object> extension) : base(repositoryId, extension)
+        public GetFolderParentRequest(RepositoryId repositoryId, FolderId folderId, IDictionary<string, object> extension = null) : base(repositoryId, extension)
         {
             // The folder whose parent is wanted must be given; a null value throws right away.
             this.FolderId = folderId ?? throw new ArgumentNullException(nameof(folderId));
         }
 
-        public GetFolderParentRequest(RepositoryId repositoryId, FolderId folderId, string filter, IDictionary<string, object> extension) : this(repositoryId, folderId, extension)
+        public GetFolderParentRequest(RepositoryId repositoryId, FolderId folderId, string filter, IDictionary<string, object> extension = null) : this(repositoryId, folderId, extension)
         {
             // Null means no filter was given, and the repository's default set of properties
             // applies.

@@ -23,7 +23,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
 
 		private IDictionary<string, object> @extension = new Dictionary<string, object>();
 
-		public GetRepositoriesRequest(IDictionary<string, object> extension)
+		public GetRepositoriesRequest(IDictionary<string, object> extension = null)
 		{
 			this.Extensions = extension;
 		}

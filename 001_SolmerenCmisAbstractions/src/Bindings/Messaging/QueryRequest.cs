@@ -9,7 +9,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
     /// </summary>
     public class QueryRequest : RequestMessageExtension
     {
-        public QueryRequest(RepositoryId repositoryId, string statement, IDictionary<string, object> extension) : base(repositoryId, extension)
+        public QueryRequest(RepositoryId repositoryId, string statement, IDictionary<string, object> extension = null) : base(repositoryId, extension)
         {
             // Only null is rejected; an empty statement is allowed through for the repository to
             // reject.
@@ -25,7 +25,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// The paging and include options are stored without checks; negative MaxItems or SkipCount
         /// values pass through unchanged.
         /// </summary>
-        public QueryRequest(RepositoryId repositoryId, string statement, bool? searchAllVersions, bool? includeAllowableActions, IncludeRelationships? includeRelationships, string renditionFilter, long? maxItems, long? skipCount, IDictionary<string, object> extension) : this(repositoryId, statement, extension)
+        public QueryRequest(RepositoryId repositoryId, string statement, bool? searchAllVersions, bool? includeAllowableActions, IncludeRelationships? includeRelationships, string renditionFilter, long? maxItems, long? skipCount, IDictionary<string, object> extension = null) : this(repositoryId, statement, extension)
         {
             this.SearchAllVersions = searchAllVersions;
             this.IncludeAllowableActions = includeAllowableActions;

@@ -12,7 +12,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// <summary>
         /// The folder is optional, so only the object id is checked here.
         /// </summary>
-        public RemoveObjectFromFolderRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension) : base(repositoryId, extension)
+        public RemoveObjectFromFolderRequest(RepositoryId repositoryId, ObjectId objectId, IDictionary<string, object> extension = null) : base(repositoryId, extension)
         {
             this.ObjectId = objectId ?? throw new ArgumentNullException(nameof(objectId));
         }
@@ -21,7 +21,7 @@ namespace Solmeren.Cmis.Abstractions.Bindings.Messaging
         /// A null folderId is accepted and means the folder was not specified.
         /// </summary>
         public RemoveObjectFromFolderRequest(RepositoryId repositoryId, ObjectId objectId, FolderId folderId,
-                                        IDictionary<string, object> extension) : this(repositoryId, objectId,  extension)
+                                        IDictionary<string, object> extension = null) : this(repositoryId, objectId,  extension)
         {
             // Not checked for null, unlike ObjectId.
             this.FolderId = folderId;
