@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics.Contracts;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using Solmeren.IdentityModel.Configuration;
 
 namespace Solmeren.IdentityModel
 {

@@ -4,7 +4,7 @@ using System.Web;
 using System.IdentityModel.Tokens;
 using System.Linq;
 using Solmeren.IdentityModel.Configuration;
-using Solmeren.IdentityModel.Diagnostic;
+using Diagnostic;
 using Solmeren.IdentityModel.Http;
 using Solmeren.IdentityModel.Protocols;
 using Microsoft.IdentityModel.Claims;
@@ -401,7 +401,7 @@ namespace Solmeren.IdentityModel.Service
             if (returnToRelyingParty == null)
             {
                 throw DiagnosticTools.ExceptionUtil.ThrowHelperError(
-                    new InvalidScopeException(returnToRealm.AbsoluteUri));
+                    new SecurityTokenService.InvalidScopeException(returnToRealm.AbsoluteUri));
             }
 
             EndpointType endpointType = protocolProvider.EndpointType;

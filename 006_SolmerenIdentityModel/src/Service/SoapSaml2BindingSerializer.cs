@@ -4,7 +4,7 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Xml;
 using Solmeren.IdentityModel.Configuration;
-using Solmeren.IdentityModel.Diagnostic;
+using Diagnostic;
 using Solmeren.IdentityModel.Protocols;
 using Solmeren.IdentityModel.Protocols.Saml2;
 
@@ -36,6 +36,14 @@ namespace Solmeren.IdentityModel.Service
         public SoapSaml2BindingSerializer()
             : this(new Saml2ProtocolSerializer())
         { }
+
+        /// <summary>
+        /// Initializes a new instance for SOAP 1.1, the version of the SAML SOAP binding.
+        /// </summary>
+        public SoapSaml2BindingSerializer(Saml2ProtocolSerializer samlProtocolSerializer)
+            : this(samlProtocolSerializer, MessageVersion.Soap11)
+        {
+        }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="SoapSaml2BindingSerializer"/> class.

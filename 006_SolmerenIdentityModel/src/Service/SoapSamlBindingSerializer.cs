@@ -3,7 +3,7 @@ using System.Diagnostics.Contracts;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Xml;
-using Solmeren.IdentityModel.Diagnostic;
+using Diagnostic;
 using Solmeren.IdentityModel.Protocols;
 using System.Security.Cryptography.X509Certificates;
 using Solmeren.IdentityModel.Protocols.Saml11;
@@ -36,6 +36,14 @@ namespace Solmeren.IdentityModel.Service
         public SoapSamlBindingSerializer()
             : this(new SamlProtocolSerializer())
         { }
+
+        /// <summary>
+        /// Initializes a new instance for SOAP 1.1, the version of the SAML SOAP binding.
+        /// </summary>
+        public SoapSamlBindingSerializer(SamlProtocolSerializer samlProtocolSerializer)
+            : this(samlProtocolSerializer, MessageVersion.Soap11)
+        {
+        }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="SoapSamlBindingSerializer"/> class.

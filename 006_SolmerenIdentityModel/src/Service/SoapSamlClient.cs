@@ -3,7 +3,7 @@ using System.Diagnostics.Contracts;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using Solmeren.IdentityModel.Configuration;
-using Solmeren.IdentityModel.Diagnostic;
+using Diagnostic;
 using Solmeren.IdentityModel.Protocols;
 using Solmeren.IdentityModel.Protocols.Saml11;
 
@@ -45,6 +45,18 @@ namespace Solmeren.IdentityModel.Service
             Contract.Requires<ArgumentNullException>(soapSamlBindingSerializer != null, "soapSamlBindingSerializer");
 
             this.soapSamlBindingSerializer = soapSamlBindingSerializer;
+        }
+
+        /// <summary>
+        /// Initializes a client for the address over a basic HTTP binding, with transport security
+        /// for an https address.
+        /// </summary>
+        protected SoapSamlClient(string remoteAddress, ISoapSamlSeriailzer<T> soapSamlBindingSerializer)
+            : this(
+                new EndpointAddress(remoteAddress),
+                new BasicHttpBinding(new Uri(remoteAddress).Scheme == Uri.UriSchemeHttps ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None),
+                soapSamlBindingSerializer)
+        {
         }
 
         /// <summary>

@@ -167,8 +167,18 @@ namespace Solmeren.IdentityModel.Service
         #region Abstract methods
 
         public abstract TResponse ProcessSamlRequest(TRequest request);
-        public abstract IAsyncResult BeginProcessSamlRequest(TRequest request, AsyncCallback callback, object state);
-        public abstract TResponse EndProcessSamlRequest(IAsyncResult result);
+
+        // Services without an asynchronous implementation answer synchronously inside Begin.
+        public virtual IAsyncResult BeginProcessSamlRequest(TRequest request, AsyncCallback callback, object state)
+        {
+            return new TypedCompletedAsyncResult<TResponse>(this.ProcessSamlRequest(request), callback, state);
+        }
+
+        public virtual TResponse EndProcessSamlRequest(IAsyncResult result)
+        {
+            return TypedCompletedAsyncResult<TResponse>.End(result);
+        }
+
         protected abstract TResponse CreateErrorResponse(TRequest request);
 
 

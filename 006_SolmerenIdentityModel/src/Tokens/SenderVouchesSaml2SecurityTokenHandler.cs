@@ -69,7 +69,7 @@ namespace Solmeren.IdentityModel.Tokens
             // Every confirmation the base created is replaced by a single sender-vouches
             // confirmation that carries no key data.
             samlSubject.SubjectConfirmations.Clear();
-            samlSubject.SubjectConfirmations.Add(new Saml2SubjectConfirmation(Saml2Constants.ConfirmationMethods.SenderVouches));
+            samlSubject.SubjectConfirmations.Add(new Saml2SubjectConfirmation(Protocols.Saml2.Saml2Constants.ConfirmationMethods.SenderVouches));
 
             return samlSubject;
         }

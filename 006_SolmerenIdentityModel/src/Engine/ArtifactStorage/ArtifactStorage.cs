@@ -5,7 +5,7 @@ namespace Solmeren.IdentityModel.Engine.ArtifactStorage
     using System.Threading;
     using Solmeren.IdentityModel.Configuration;
     using Diagnostic;
-    using Diagnostic.DiagnosticTools;
+    using static Diagnostic.DiagnosticTools;
 
     /// <summary>
     /// Wraps a backing artifact store, fills in a default expiry, and can scavenge expired entries

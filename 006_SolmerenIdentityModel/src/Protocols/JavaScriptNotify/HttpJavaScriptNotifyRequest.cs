@@ -22,6 +22,17 @@ namespace Solmeren.IdentityModel.Protocols.JavaScriptNotify
         }
 
         /// <summary>
+        /// Initializes a request addressed to the issuer, with the reply URL and context.
+        /// </summary>
+        internal HttpJavaScriptNotifyRequest(Uri issuerUri, Uri replyUrl, string context)
+            : base(issuerUri, HttpDeliveryMethods.GetRequest)
+        {
+            this.IssuerUri = issuerUri;
+            this.ReplyUrl = replyUrl;
+            this.Context = context;
+        }
+
+        /// <summary>
         /// Gets or sets the javascript notify issuer URI of the RP.
         /// </summary>
         /// <value>A URI that identifies the issuer of the javascript notify.</value>

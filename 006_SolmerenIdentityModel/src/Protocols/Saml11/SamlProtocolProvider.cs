@@ -500,7 +500,7 @@ namespace Solmeren.IdentityModel.Protocols.Saml11
 			// Status would fail on this line before the message is formatted.
 			if (samlResponse == null || samlResponse.Status.StatusCode.Value != SamlStatusCode.Success.Value)
 			{
-				throw new HttpMessageException(string.Format(SamlSR.UnsucessfullSamlResponse, (samlResponse == null || samlResponse.Status == null) ? "<unknown>" : samlResponse.Status.StatusCode.Value));
+				throw new HttpMessageException(string.Format(SamlSR.UnsucessfullSamlResponse, (samlResponse == null || samlResponse.Status == null) ? "<unknown>" : samlResponse.Status.StatusCode.Value.ToString()));
 			}
 
 			if (samlResponse.Assertions.Count == 0)

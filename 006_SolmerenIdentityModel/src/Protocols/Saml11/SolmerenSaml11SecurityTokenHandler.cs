@@ -1,10 +1,11 @@
-namespace Solmeren.IdentityModel.Protocols.Saml11
+namespace Solmeren.IdentityModel.Tokens
 {
     using System;
     using System.Collections.Generic;
     using System.Diagnostics.Contracts;
     using System.Xml;
     using Solmeren.IdentityModel.Extensions;
+    using Solmeren.IdentityModel.Protocols.Saml11;
     using Microsoft.IdentityModel.Claims;
     using Microsoft.IdentityModel.Protocols.WSTrust;
     using System.IdentityModel.Selectors;

@@ -166,7 +166,7 @@ namespace Solmeren.IdentityModel.Protocols.WSFederation
             // A null exception means the user cancelled. A known exception is mapped to a WS-Trust
             // Feb 2005 fault, and any other is wrapped as it is.
             var wsFedexception = exception != null
-                ? new ExceptionMapper().FromException(exception, "http://schemas.microsoft.com/ws/2005/05/envelope/none", TrustVersion.WSTrustFeb2005.Namespace.Value) ?? new FaultException<Exception>(exception)
+                ? new Microsoft.IdentityModel.ExceptionMapper().FromException(exception, "http://schemas.microsoft.com/ws/2005/05/envelope/none", TrustVersion.WSTrustFeb2005.Namespace.Value) ?? new FaultException<Exception>(exception)
                 : new FaultException("Sign-in was cancelled by the user.");
 
             // Only the base URL of the reply address is kept, so a query string on the reply URL

@@ -1,7 +1,6 @@
 namespace Solmeren.IdentityModel.Protocols.WSTrust
 {
     using System;
-    using System.IdentityModel.Protocols.WSTrust;
     using System.ServiceModel;
     using System.ServiceModel.Channels;
 

@@ -33,6 +33,11 @@ namespace Solmeren.IdentityModel.Protocols.WSTrust
 
         }
 
+        public WSTrustProtocolSerializer(WSTrustSerializationContext serializationContext)
+            : this(new WSTrustFeb2005RequestSerializer(), new WSTrustFeb2005ResponseSerializer(), new WSTrust14RequestSerializer(), new WSTrust14ResponseSerializer(), serializationContext)
+        {
+        }
+
         public WSTrustProtocolSerializer(WSTrustRequestSerializer trust2005RequestSerializer,
                                          WSTrustResponseSerializer trust2005ResponseSerializer,
                                          WSTrustRequestSerializer trust13RequestSerializer,

@@ -26,6 +26,11 @@ namespace Solmeren.IdentityModel.Service.ArtifactResolutionService
         {
         }
 
+        public Saml2ArtifactResolutionService(ArtifactResolutionServiceConfiguration configuration)
+            : this(configuration, new SoapSaml2BindingSerializer(new Protocols.Saml2.Saml2ProtocolSerializer(configuration.SignatureTokenResolver, null, null)))
+        {
+        }
+
         public Saml2ArtifactResolutionService(ArtifactResolutionServiceConfiguration configuration, SoapSaml2BindingSerializer soapSamlBindingSerializer)
             : base(soapSamlBindingSerializer)
         {
@@ -249,6 +254,11 @@ namespace Solmeren.IdentityModel.Service.ArtifactResolutionService
         
         public SamlArtifactResolutionService()
             : this(new ArtifactResolutionServiceConfiguration(true))
+        {
+        }
+
+        public SamlArtifactResolutionService(ArtifactResolutionServiceConfiguration configuration)
+            : this(configuration, new SoapSamlBindingSerializer(new Protocols.Saml11.SamlProtocolSerializer(configuration.SignatureTokenResolver, null, null)))
         {
         }
 

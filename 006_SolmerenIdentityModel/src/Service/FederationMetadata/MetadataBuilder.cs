@@ -166,7 +166,7 @@ namespace Solmeren.IdentityModel.Service.FederationMetadata
             foreach (var uri in supportedSigningMethods)
             {
                 // Each signing method is declared with a minimum key size of 1024.
-                descriptor.SigningMethods.Add(new SigningMethod(uri, 1024));
+                descriptor.SigningMethods.Add(new SigningMethod(uri, 1024, null));
             }
 
             foreach (var uri in supportedDigestMethods)

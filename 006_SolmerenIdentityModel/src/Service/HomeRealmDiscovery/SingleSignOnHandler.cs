@@ -5,6 +5,7 @@ namespace Solmeren.IdentityModel.Service.HomeRealmDiscovery
     using System.Diagnostics.Contracts;
     using System.Runtime.Serialization.Json;
     using System.Web;
+    using Solmeren.IdentityModel.Configuration;
     using Solmeren.IdentityModel.Diagnostics;
     using Solmeren.IdentityModel.Service.SecurityTokenService;
     using Microsoft.IdentityModel.Tokens;

@@ -72,5 +72,27 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
             // The identifier carries the raw symmetric key bytes as a binary secret.
             get { return new SecurityKeyIdentifier(new BinarySecretKeyIdentifierClause(this.symmetricKey.GetSymmetricKey())); }
         }
+
+        /// <summary>
+        /// The binary secret clause: Mono's System.IdentityModel and System.ServiceModel have no public
+        /// one, so this class carries the key bytes and creates the symmetric key from them.
+        /// </summary>
+        private sealed class BinarySecretKeyIdentifierClause : BinaryKeyIdentifierClause
+        {
+            public BinarySecretKeyIdentifierClause(byte[] key)
+                : base(null, key, true)
+            {
+            }
+
+            public override bool CanCreateKey
+            {
+                get { return true; }
+            }
+
+            public override SecurityKey CreateKey()
+            {
+                return new InMemorySymmetricSecurityKey(this.GetBuffer(), false);
+            }
+        }
     }
 }

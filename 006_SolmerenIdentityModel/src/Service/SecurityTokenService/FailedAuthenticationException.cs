@@ -1,7 +1,7 @@
 namespace Solmeren.IdentityModel.Service.SecurityTokenService
 {
     using System;
-    using System.IdentityModel;
+    using Microsoft.IdentityModel.SecurityTokenService;
     using System.Runtime.Serialization;
 
     /// <summary>

@@ -2,7 +2,7 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
 {
     using System;
     using System.Diagnostics.Contracts;
-    using System.IdentityModel;
+    using Microsoft.IdentityModel.SecurityTokenService;
     using System.Runtime.Serialization;
     using System.Security.Permissions;
 

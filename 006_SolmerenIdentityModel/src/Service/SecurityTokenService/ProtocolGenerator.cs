@@ -12,6 +12,7 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
     using Solmeren.IdentityModel.Protocols.WSTrust.Bindings;
     using Solmeren.IdentityModel.Protocols.WSTrust.ContractImplementations;
     using Microsoft.IdentityModel.Protocols.WSTrust;
+    using Microsoft.IdentityModel.Protocols.WSTrust.Bindings;
     using System.ServiceModel;
     using System.ServiceModel.Channels;
     using System.ServiceModel.Description;
@@ -184,11 +185,11 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
             {
                 case "wstrust2005":
                     serviceEndopoint =
-                        host.AddServiceEndpoint(typeof(IWSTrustFeb2005SyncContract), binding, endpoint.Address);
+                        host.AddServiceEndpoint(typeof(Microsoft.IdentityModel.Protocols.WSTrust.IWSTrustFeb2005SyncContract), binding, endpoint.Address);
                     break;
                 case "wstrust13":
                     serviceEndopoint =
-                        host.AddServiceEndpoint(typeof(IWSTrust13SyncContract), binding, endpoint.Address);
+                        host.AddServiceEndpoint(typeof(Microsoft.IdentityModel.Protocols.WSTrust.IWSTrust13SyncContract), binding, endpoint.Address);
                     break;
                 default:
                     throw DiagnosticTools.ExceptionUtil.ThrowHelperConfigurationError(endpoint, "version", null);

@@ -9,6 +9,8 @@ using Microsoft.IdentityModel;
 using Microsoft.IdentityModel.Protocols.WSIdentity;
 using Microsoft.IdentityModel.Protocols.WSTrust;
 using Microsoft.IdentityModel.SecurityTokenService;
+using Solmeren.IdentityModel.Protocols.WSIdentity;
+using Solmeren.IdentityModel.Protocols.WSTrust;
 
 namespace Solmeren.IdentityModel.Service.SecurityTokenService
 {
@@ -17,7 +19,7 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
     /// Turns known token service exceptions into protocol faults. A null result means no fault was
     /// produced.
     /// </summary>
-    internal class SolmerenExceptionMapper : ExceptionMapper
+    internal class SolmerenExceptionMapper : Microsoft.IdentityModel.ExceptionMapper
     {
         /// <summary>
         /// Each constructor's parameter count selects its invocation below: two takes the SOAP and
@@ -42,7 +44,7 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
 
             this.mapping.Add(
                 typeof(FailedAuthenticationException),
-                typeof(FailedAuthenticationFaultException).GetConstructor(Type.EmptyTypes));
+                typeof(FailedAuthenticationFaultException).GetConstructor(new Type[] { typeof(string), typeof(string) }));
         }
 
         public override FaultException FromException(Exception ex, string soapNamespace, string trustNamespace)

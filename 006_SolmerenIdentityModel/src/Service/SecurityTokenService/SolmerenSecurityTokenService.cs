@@ -418,7 +418,7 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
             // SWT tokens are signed with HMAC over the configured symmetric key and fail without
             // one. Other token types use the scope credentials first, then the service
             // credentials.
-            if (SimpleWebToken.SimpleWebTokenConstants.IsSimpleWebTokenType(request.TokenType))
+            if (Tokens.SimpleWebToken.SimpleWebTokenConstants.IsSimpleWebTokenType(request.TokenType))
             {
                 if (this.SecurityTokenServiceConfiguration.SymmetricSecurityKey == null)
                 {

@@ -132,7 +132,7 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
                         Name = "__LOCAL_ISSUER__",
                         Enabled = true,
                         Realm = config.IssuerUri,
-                        EncryptionCertificate = new CertificateReferenceElement() { RawCertificate = Convert.ToBase64String(this.ServiceCertificate.RawData) },
+                        EncryptionCertificate = new Solmeren.IdentityModel.Configuration.CertificateReferenceElement() { RawCertificate = Convert.ToBase64String(this.ServiceCertificate.RawData) },
                     });
 
                     // Every trusted realm, the local issuer included, becomes an allowed audience;

@@ -5,7 +5,7 @@ namespace Solmeren.IdentityModel.Web.Session
     using System.Diagnostics.Contracts;
     using System.Linq;
     using System.Runtime.Serialization;
-    using Diagnostic.DiagnosticTools;
+    using static Diagnostic.DiagnosticTools;
     using Microsoft.IdentityModel.Tokens.Saml2;
 
     /// <summary>

@@ -1,6 +1,7 @@
 using System.Net;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using Microsoft.IdentityModel.Protocols.WSTrust.Bindings;
 namespace Solmeren.IdentityModel.Protocols.WSTrust.Bindings
 {
     /// <summary>

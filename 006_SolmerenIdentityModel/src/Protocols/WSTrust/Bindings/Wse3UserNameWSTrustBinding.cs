@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics.Contracts;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using Microsoft.IdentityModel.Protocols.WSTrust.Bindings;
 using System.ServiceModel.Security;
 using Solmeren.IdentityModel.Protocols.WSTrust.Bindings;
 namespace Solmeren.IdentityModel.Protocols.WSTrust.Bindings
