@@ -62,7 +62,7 @@ namespace Solmeren.Edk.WcfBinding
                 // The content element is optional, so stream stays null when the body does not
                 // start with it.
                 var xmlReader = message.GetReaderAtBodyContents();
-                if (xmlReader.IsStartElement(EdkConstants.Elements.Content, CmisConstants.CmisMessageNamespace))
+                if (xmlReader.IsStartElement(Solmeren.Edk.XmlSerializer.EdkConstants.Elements.Content, CmisConstants.CmisMessageNamespace))
                 {
                     stream = new EdkContentStream(xmlReader);
                 }

@@ -25,7 +25,7 @@ namespace Solmeren.Stubs.CmisServer
         public ServiceException Type { get; }
     }
 
-    public sealed class CmisStandInRepository
+    public sealed partial class CmisStandInRepository
     {
         public const string RepositoryId = "repo";
         public const string RootFolderId = "root";
@@ -35,16 +35,21 @@ namespace Solmeren.Stubs.CmisServer
         private readonly Dictionary<string, Entry> objects = new Dictionary<string, Entry>();
         private readonly Dictionary<string, ITypeDefinition> types = new Dictionary<string, ITypeDefinition>();
         private readonly List<string> changeLog = new List<string>();
+        private readonly string repositoryId, rootFolderId;
         private int lastId;
 
-        public CmisStandInRepository()
+        /// <summary>With <paramref name="edk"/> the repository speaks the Edk extension (CmisStandInRepository.Edk.cs).</summary>
+        public CmisStandInRepository(bool edk = false)
         {
+            this.edk = edk;
+            repositoryId = edk ? EdkRepositoryId : RepositoryId;
+            rootFolderId = edk ? EdkRootFolderId : RootFolderId;
             AddBaseType(new DocumentTypeDefinition { IsVersionable = true, ContentStreamAllowed = ContentStreamAllowed.Allowed }, Document, BaseTypeId.CmisDocument, true);
             AddBaseType(new FolderTypeDefinition(), Folder, BaseTypeId.CmisFolder, true);
             AddBaseType(new RelationshipTypeDefinition(), Relationship, BaseTypeId.CmisRelationship, false);
             AddBaseType(new PolicyTypeDefinition(), Policy, BaseTypeId.CmisPolicy, true);
             AddBaseType(new ItemTypeDefinition(), Item, BaseTypeId.CmisItem, true);
-            objects[RootFolderId] = new Entry { Id = RootFolderId, TypeId = Folder, BaseType = Folder, Name = "" };
+            objects[rootFolderId] = new Entry { Id = rootFolderId, TypeId = Folder, BaseType = Folder, Name = "" };
         }
 
         private sealed class Entry
@@ -61,19 +66,22 @@ namespace Solmeren.Stubs.CmisServer
         }
 
         /// <summary>Carries out one request and returns its response.</summary>
-        public IMessage Execute(IMessage request)
+        public IMessage Execute(IMessage request, string user = null)
         {
             var based = request as RequestMessageBase;
-            if (based != null && based.RepositoryId?.Id != RepositoryId)
+            if (based != null && based.RepositoryId?.Id != repositoryId)
             {
                 throw new CmisFaultException(ServiceException.InvalidArgument, "Unknown repository: " + based.RepositoryId + ".");
             }
+
+            IMessage edkResult = edk ? ExecuteEdk(request, user) : null;
+            if (edkResult != null) return edkResult;
 
             switch (request)
             {
                 // repository service
                 case GetRepositoriesRequest r:
-                    return new GetRepositoriesResponse(new[] { new RepositoryInfo { Id = RepositoryId, Name = "Stand-in repository" } });
+                    return new GetRepositoriesResponse(new[] { new RepositoryInfo { Id = repositoryId, Name = "Stand-in repository" } });
                 case GetRepositoryInfoRequest r:
                     return new GetRepositoryInfoResponse(RepositoryInfo());
                 case GetTypeChildrenRequest r:
@@ -133,7 +141,7 @@ namespace Solmeren.Stubs.CmisServer
                 case GetFolderParentRequest r:
                 {
                     Entry folder = Object(r.FolderId, Folder);
-                    if (folder.Id == RootFolderId) throw Invalid("The root folder has no parent.");
+                    if (folder.Id == rootFolderId) throw Invalid("The root folder has no parent.");
                     return new GetFolderParentResponse(Info(objects[folder.Parents[0]], r.Filter));
                 }
                 case GetObjectParentsRequest r:
@@ -155,7 +163,7 @@ namespace Solmeren.Stubs.CmisServer
                 {
                     Entry document = Create(r.Properties, Document, r.FolderId?.Id, r.Policies, r.AddAces);
                     SetContent(document, r.ContentStream);
-                    document.VersionSeriesId = NewId();
+                    document.VersionSeriesId = NewId(Document);
                     document.IsMajor = r.VersioningState != VersioningState.Minor;
                     document.VersionLabel = r.VersioningState == VersioningState.Minor ? "0.1" : "1.0";
                     if (r.VersioningState == VersioningState.CheckedOut)
@@ -182,7 +190,7 @@ namespace Solmeren.Stubs.CmisServer
                     document.Content = source.Content;
                     document.MimeType = source.MimeType;
                     document.FileName = source.FileName;
-                    document.VersionSeriesId = NewId();
+                    document.VersionSeriesId = NewId(Document);
                     document.IsMajor = r.VersioningState != VersioningState.Minor;
                     document.VersionLabel = r.VersioningState == VersioningState.Minor ? "0.1" : "1.0";
                     return new CreateDocumentFromSourceResponse(document.Id, null);
@@ -213,7 +221,7 @@ namespace Solmeren.Stubs.CmisServer
                 case GetObjectRequest r:
                     return new GetObjectResponse(Info(Object(r.ObjectId), r.Filter, r.IncludeAllowableActions, r.IncludeRelationships, r.IncludePolicyIds, r.IncludeAcl));
                 case GetObjectByPathRequest r:
-                    return new GetObjectByPathResponse(Info(ByPath(r.Path), r.Filter, r.IncludeAllowableActions, r.IncludeRelationships, r.IncludePolicyIds, r.IncludeAcl));
+                    return new GetObjectByPathResponse(Info(ByPath(r.Path, edk && CreatesMissingFolders(r)), r.Filter, r.IncludeAllowableActions, r.IncludeRelationships, r.IncludePolicyIds, r.IncludeAcl));
                 case GetContentStreamRequest r:
                 {
                     Entry document = Object(r.ObjectId, Document);
@@ -266,7 +274,7 @@ namespace Solmeren.Stubs.CmisServer
                 case DeleteObjectRequest r:
                 {
                     Entry entry = Object(r.ObjectId);
-                    if (entry.Id == RootFolderId) throw Constraint("The root folder cannot be deleted.");
+                    if (entry.Id == rootFolderId) throw Constraint("The root folder cannot be deleted.");
                     if (entry.BaseType == Folder && Children(entry.Id).Any()) throw Constraint("The folder is not empty.");
                     if (entry.BaseType == Document && r.AllVersions != false && !entry.IsPwc)
                     {
@@ -282,7 +290,7 @@ namespace Solmeren.Stubs.CmisServer
                 case DeleteTreeRequest r:
                 {
                     Entry folder = Object(r.FolderId, Folder);
-                    if (folder.Id == RootFolderId) throw Constraint("The root folder cannot be deleted.");
+                    if (folder.Id == rootFolderId) throw Constraint("The root folder cannot be deleted.");
                     DeleteTree(folder, r.UnfileObjects ?? UnfileObject.Delete);
                     return new DeleteTreeResponse(new ObjectId[0], null);
                 }
@@ -320,7 +328,7 @@ namespace Solmeren.Stubs.CmisServer
                 {
                     Entry document = Object(r.ObjectId, Document);
                     if (document.IsPwc || Series(document.VersionSeriesId).Any(v => v.IsPwc)) throw new CmisFaultException(ServiceException.Versioning, "The document is already checked out.");
-                    var pwc = new Entry { Id = NewId(), TypeId = document.TypeId, BaseType = Document, Name = document.Name, VersionSeriesId = document.VersionSeriesId, IsPwc = true, IsLatest = false, Content = document.Content, MimeType = document.MimeType, FileName = document.FileName };
+                    var pwc = new Entry { Id = NewId(Document), TypeId = document.TypeId, BaseType = Document, Name = document.Name, VersionSeriesId = document.VersionSeriesId, IsPwc = true, IsLatest = false, Content = document.Content, MimeType = document.MimeType, FileName = document.FileName };
                     pwc.Aces.AddRange(document.Aces);
                     foreach (var pair in document.Extra) pwc.Extra.Add(pair.Key, pair.Value);
                     objects[pwc.Id] = pwc;
@@ -476,13 +484,13 @@ namespace Solmeren.Stubs.CmisServer
         {
             return new RepositoryInfo
             {
-                Id = RepositoryId,
+                Id = repositoryId,
                 Name = "Stand-in repository",
                 Description = "In-memory CMIS 1.1 stand-in",
                 VendorName = "Stand-in",
                 ProductName = "CmisServer stand-in",
                 ProductVersion = "1.0",
-                RootFolderId = RootFolderId,
+                RootFolderId = rootFolderId,
                 LatestChangeLogToken = changeLog.Count.ToString(CultureInfo.InvariantCulture),
                 CmisVersionSupported = "1.1",
                 Capabilities = new RepositoryCapabilities
@@ -549,13 +557,21 @@ namespace Solmeren.Stubs.CmisServer
             return entry;
         }
 
-        private Entry ByPath(string path)
+        /// <summary>With <paramref name="createMissingFolders"/> a segment that is not there becomes a new cmis:folder.</summary>
+        private Entry ByPath(string path, bool createMissingFolders = false)
         {
             if (path == null || !path.StartsWith("/", StringComparison.Ordinal)) throw Invalid("The path must start with '/'.");
-            Entry entry = objects[RootFolderId];
+            Entry entry = objects[rootFolderId];
             foreach (string segment in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
             {
+                Entry parent = entry;
                 entry = entry.BaseType == Folder ? Children(entry.Id).FirstOrDefault(e => e.Name == segment) : null;
+                if (entry == null && createMissingFolders && parent.BaseType == Folder)
+                {
+                    var properties = new PropertyDictionary { IdProperty("cmis:objectTypeId", Folder), StringProperty("cmis:name", segment) };
+                    entry = Create(properties, Folder, parent.Id, null, null);
+                }
+
                 if (entry == null) throw NotFound(path);
             }
 
@@ -577,7 +593,7 @@ namespace Solmeren.Stubs.CmisServer
         /// <summary>Ids are handed out in rising order, so a later version has a larger number.</summary>
         private static int Number(Entry entry)
         {
-            return int.Parse(entry.Id.Substring(2), CultureInfo.InvariantCulture);
+            return int.Parse(Regex.Match(entry.Id, @"\d+$").Value, CultureInfo.InvariantCulture);
         }
 
         private IEnumerable<Entry> Series(string versionSeriesId)
@@ -632,7 +648,7 @@ namespace Solmeren.Stubs.CmisServer
             if (!type.IsCreatable) throw Constraint(typeId + " is not creatable.");
             string name = properties.Values.FirstOrDefault(p => p.Id == "cmis:name")?.FirstValueAsString;
             if (string.IsNullOrEmpty(name) && baseType != Relationship) throw Invalid("cmis:name is required.");
-            var entry = new Entry { Id = NewId(), TypeId = typeId, BaseType = baseType, Name = name };
+            var entry = new Entry { Id = NewId(baseType), TypeId = typeId, BaseType = baseType, Name = name };
             if (folderId != null)
             {
                 Object(folderId, Folder);
@@ -764,8 +780,9 @@ namespace Solmeren.Stubs.CmisServer
             return entry.ChangeToken.ToString(CultureInfo.InvariantCulture);
         }
 
-        private string NewId()
+        private string NewId(string baseType)
         {
+            if (edk) return EdkId(baseType, ++lastId);
             return "id" + (++lastId).ToString(CultureInfo.InvariantCulture);
         }
 
@@ -801,7 +818,7 @@ namespace Solmeren.Stubs.CmisServer
             if (entry.BaseType == Folder)
             {
                 all.Add(IdProperty("cmis:parentId", entry.Parents.FirstOrDefault()));
-                all.Add(StringProperty("cmis:path", entry.Id == RootFolderId ? "/" : string.Concat(Ancestors(entry).Reverse().Skip(1).Select(id => "/" + objects[id].Name)) + "/" + entry.Name));
+                all.Add(StringProperty("cmis:path", entry.Id == rootFolderId ? "/" : string.Concat(Ancestors(entry).Reverse().Skip(1).Select(id => "/" + objects[id].Name)) + "/" + entry.Name));
             }
 
             if (entry.BaseType == Document)
@@ -834,15 +851,15 @@ namespace Solmeren.Stubs.CmisServer
             return properties;
         }
 
-        private static AllowableActions AllowableActions(Entry entry)
+        private AllowableActions AllowableActions(Entry entry)
         {
             var actions = new AllowableActions { "canGetProperties", "canUpdateProperties", "canGetACL", "canApplyACL", "canGetAppliedPolicies", "canApplyPolicy", "canRemovePolicy", "canGetObjectRelationships" };
-            if (entry.Id != RootFolderId) actions.Add("canDeleteObject");
+            if (entry.Id != rootFolderId) actions.Add("canDeleteObject");
             switch (entry.BaseType)
             {
                 case Folder:
                     actions.UnionWith(new[] { "canGetChildren", "canGetDescendants", "canGetFolderTree", "canCreateDocument", "canCreateFolder", "canCreatePolicy", "canCreateItem" });
-                    if (entry.Id != RootFolderId) actions.UnionWith(new[] { "canGetFolderParent", "canMoveObject", "canDeleteTree" });
+                    if (entry.Id != rootFolderId) actions.UnionWith(new[] { "canGetFolderParent", "canMoveObject", "canDeleteTree" });
                     break;
                 case Document:
                     actions.UnionWith(new[] { "canGetObjectParents", "canMoveObject", "canAddObjectToFolder", "canRemoveObjectFromFolder", "canSetContentStream", "canGetAllVersions", "canGetRenditions" });

@@ -2,6 +2,10 @@
 // 127.0.0.1 that reads each request body with the project's CMIS reader, runs it against the
 // in-memory CmisStandInRepository and writes the reply with the project's CMIS writer. Errors go
 // back as SOAP faults carrying a cmisFault detail; with a user name set, HTTP Basic is required.
+// In Edk mode it stands in for the Edk extension: requests read and replies written with the Edk
+// serializer (005), streamed createDocument / setContentStream (inner message in a SOAP header,
+// content as <cmism:content> in the body) and a streamed getContentStream reply for calls to the
+// ObjectStreamManagementService (told apart by the SOAPAction, as the request body is the same).
 using System;
 using System.IO;
 using System.Net;
@@ -10,7 +14,9 @@ using System.Threading;
 using System.Xml;
 using Solmeren.Cmis.Abstractions.Bindings;
 using Solmeren.Cmis.Abstractions.Bindings.Messaging;
+using Solmeren.Cmis.Abstractions;
 using Solmeren.Cmis.XmlSerializer.Message;
+using Solmeren.Edk.XmlSerializer.Message;
 
 namespace Solmeren.Stubs.CmisServer
 {
@@ -22,15 +28,18 @@ namespace Solmeren.Stubs.CmisServer
         private readonly HttpListener listener = new HttpListener();
         private readonly string userName;
         private readonly string password;
+        private readonly bool edk;
         private Thread thread;
 
-        public CmisStandInServer(string userName = null, string password = null)
+        public CmisStandInServer(string userName = null, string password = null, bool edk = false)
         {
             this.userName = userName;
             this.password = password;
+            this.edk = edk;
+            Repository = new CmisStandInRepository(edk);
         }
 
-        public CmisStandInRepository Repository { get; } = new CmisStandInRepository();
+        public CmisStandInRepository Repository { get; }
 
         public string Url { get; private set; }
 
@@ -98,23 +107,64 @@ namespace Solmeren.Stubs.CmisServer
                 IMessage request;
                 using (XmlReader reader = XmlReader.Create(context.Request.InputStream, new XmlReaderSettings { IgnoreWhitespace = true }))
                 {
-                    if (!reader.ReadToFollowing("Body", SoapNamespace) || reader.IsEmptyElement)
+                    // Edk mode: a header holding a CMIS message is the inner message of a streamed request.
+                    IMessage header = null;
+                    reader.MoveToContent();
+                    reader.Read();
+                    reader.MoveToContent();
+                    if (edk && reader.IsStartElement("Header", SoapNamespace) && !reader.IsEmptyElement)
+                    {
+                        reader.Read();
+                        reader.MoveToContent();
+                        var headerReader = new EdkSerializerStreamReader(new CmisIdValidator());
+                        if (reader.NodeType == XmlNodeType.Element && headerReader.CanRead(reader))
+                        {
+                            header = headerReader.ReadMessage(reader);
+                        }
+                    }
+
+                    if (!(reader.IsStartElement("Body", SoapNamespace) || reader.ReadToFollowing("Body", SoapNamespace)) || reader.IsEmptyElement)
                     {
                         throw new CmisFaultException(ServiceException.InvalidArgument, "No SOAP body.");
                     }
 
                     reader.Read();
                     reader.MoveToContent();
-                    request = new CmisSerializerReader(new CmisIdValidator()).ReadMessage(reader);
+                    request = header != null ? Streamed(header, reader)
+                        : edk ? new EdkSerializerReader(new CmisIdValidator()).ReadMessage(reader)
+                        : new CmisSerializerReader(new CmisIdValidator()).ReadMessage(reader);
                 }
 
                 IMessage result;
                 lock (Repository)
                 {
-                    result = Repository.Execute(request);
+                    result = Repository.Execute(request, userName);
                 }
 
-                reply = Envelope(writer => new CmisSerializerWriter().WriteMessage(writer, result));
+                var content = result as GetContentStreamResponse;
+                if (edk && content != null && (context.Request.Headers["SOAPAction"] ?? "").Contains("/ObjectStreamManagementService/"))
+                {
+                    // Streamed reply: the header holds the content stream without its stream, the body the content.
+                    reply = Envelope(
+                        writer =>
+                        {
+                            writer.WriteStartElement("cmism", "content", MessageNamespace);
+                            byte[] bytes = ReadAll(content.Stream);
+                            writer.WriteBase64(bytes, 0, bytes.Length);
+                            writer.WriteEndElement();
+                        },
+                        writer =>
+                        {
+                            writer.WriteStartElement("cmism", "getContentStreamResponse", MessageNamespace);
+                            new EdkSerializerStreamWriter().WriteMessage(writer, new GetContentStreamResponse(new ContentStream((Stream)null, content.FileName, content.Length, content.MimeType)));
+                            writer.WriteEndElement();
+                        });
+                }
+                else
+                {
+                    reply = Envelope(writer => (edk ? new EdkSerializerWriter() : new CmisSerializerWriter()).WriteMessage(writer, result));
+                }
+
                 response.StatusCode = 200;
             }
             catch (Exception exception)
@@ -153,13 +203,49 @@ namespace Solmeren.Stubs.CmisServer
             return pair == userName + ":" + password;
         }
 
-        private static byte[] Envelope(Action<XmlWriter> writeBody)
+        /// <summary>The streamed createDocument or setContentStream of the header, with the body's content.</summary>
+        private static IMessage Streamed(IMessage header, XmlReader reader)
+        {
+            byte[] bytes = reader.IsStartElement("content", MessageNamespace) ? Convert.FromBase64String(reader.ReadElementContentAsString()) : new byte[0];
+            switch (header)
+            {
+                case CreateDocumentRequest r:
+                    return new CreateDocumentRequest(r.RepositoryId, r.Properties, r.FolderId, Content(r.ContentStream, bytes), r.VersioningState, r.Policies, r.AddAces, r.RemoveAces);
+                case SetContentStreamRequest r:
+                    return new SetContentStreamRequest(r.RepositoryId, r.ObjectId, r.OverwriteFlag, r.ChangeToken, Content(r.ContentStream, bytes));
+                default:
+                    throw new CmisFaultException(ServiceException.NotSupported, "Not supported as a streamed request: " + header.GetType().Name + ".");
+            }
+        }
+
+        private static IContentStream Content(IContentStream header, byte[] bytes)
+        {
+            return new ContentStream(new MemoryStream(bytes), header?.FileName, bytes.Length, header?.MimeType);
+        }
+
+        private static byte[] ReadAll(Stream stream)
+        {
+            using (var buffer = new MemoryStream())
+            {
+                stream.CopyTo(buffer);
+                return buffer.ToArray();
+            }
+        }
+
+        private static byte[] Envelope(Action<XmlWriter> writeBody, Action<XmlWriter> writeHeader = null)
         {
             using (var buffer = new MemoryStream())
             {
                 using (XmlWriter writer = XmlWriter.Create(buffer, new XmlWriterSettings { Encoding = new UTF8Encoding(false) }))
                 {
                     writer.WriteStartElement("s", "Envelope", SoapNamespace);
+                    if (writeHeader != null)
+                    {
+                        writer.WriteStartElement("s", "Header", SoapNamespace);
+                        writeHeader(writer);
+                        writer.WriteEndElement();
+                    }
+
                     writer.WriteStartElement("s", "Body", SoapNamespace);
                     writeBody(writer);
                     writer.WriteEndElement();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
@@ -64,20 +65,29 @@ namespace Solmeren.Edk.WcfBinding.Clients
                 // never reaches base.CreateChannel.
                 lock (ChannelFactory)
                 {
-                    var channelFactory = ChannelFactory;
-
-                    // UseActAs picks the ActAs token form; otherwise the same token is sent as
-                    // OnBehalfOf.
-                    if (this.configuration.IssuedToken.UseActAs)
-                    {
-                        return channelFactory.CreateChannelWithActAsToken(this.configuration.IssuedToken.SecurityToken);
-                    }
-
-                    return channelFactory.CreateChannelWithOnBehalfOfToken(this.configuration.IssuedToken.SecurityToken);
+                    return CreateChannelWithIssuedToken(ChannelFactory);
                 }
             }
 
             return base.CreateChannel();
+        }
+
+        /// <summary>
+        /// Kept apart from CreateChannel: Mono lacks CreateChannelWithActAsToken and
+        /// CreateChannelWithOnBehalfOfToken, and a method naming them fails to compile at run time
+        /// whichever branch would run, so only the issued-token mode reaches this method.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private TChannel CreateChannelWithIssuedToken(ChannelFactory<TChannel> channelFactory)
+        {
+            // UseActAs picks the ActAs token form; otherwise the same token is sent as
+            // OnBehalfOf.
+            if (this.configuration.IssuedToken.UseActAs)
+            {
+                return channelFactory.CreateChannelWithActAsToken(this.configuration.IssuedToken.SecurityToken);
+            }
+
+            return channelFactory.CreateChannelWithOnBehalfOfToken(this.configuration.IssuedToken.SecurityToken);
         }
 
         protected Invoker<TChannel> CreateInvoker()
@@ -94,6 +104,12 @@ namespace Solmeren.Edk.WcfBinding.Clients
                 ChannelFactoryOperations.ConfigureChannelFactory(ChannelFactory, new MemSecurityTokenCache());
             }
 
+            // Mono's WCF ignores contract behavior attributes on the contract interface.
+            if (!Endpoint.Contract.Behaviors.Contains(typeof(EdkContractBehaviorAttribute)))
+            {
+                Endpoint.Contract.Behaviors.Add((EdkContractBehaviorAttribute)Attribute.GetCustomAttribute(typeof(TChannel), typeof(EdkContractBehaviorAttribute)));
+            }
+
             if (this.endpointBehaviors != null)
             {
                 foreach (var endpointBehavior in this.endpointBehaviors)
@@ -108,7 +124,7 @@ namespace Solmeren.Edk.WcfBinding.Clients
                 // FindType and FindValue.
                 if (this.configuration.Certificate.SubjectName != null)
                 {
-                    (Endpoint.EndpointBehaviors[typeof(ClientCredentials)] as ClientCredentials)
+                    (Endpoint.EndpointBehaviors[typeof(System.ServiceModel.Description.ClientCredentials)] as System.ServiceModel.Description.ClientCredentials)
                         .ClientCertificate.SetCertificate(
                             this.configuration.Certificate.SubjectName,
                             this.configuration.Certificate.StoreLocation,
@@ -117,7 +133,7 @@ namespace Solmeren.Edk.WcfBinding.Clients
                 }
                 else
                 {
-                    (Endpoint.EndpointBehaviors[typeof(ClientCredentials)] as ClientCredentials)
+                    (Endpoint.EndpointBehaviors[typeof(System.ServiceModel.Description.ClientCredentials)] as System.ServiceModel.Description.ClientCredentials)
                         .ClientCertificate.SetCertificate(
                             this.configuration.Certificate.StoreLocation,
                             this.configuration.Certificate.StoreName,

@@ -81,6 +81,11 @@ namespace Solmeren.Edk.WcfBinding.Clients
 			return Channel.DeleteTree(message);
 		}
 
+		public Task<CreateItemResponse> CreateItem(CreateItemRequest message)
+		{
+			return Channel.CreateItem(message);
+		}
+
 		public Task<GetAllowableActionsResponse> GetAllowableActions(GetAllowableActionsRequest message)
 		{
 			return Channel.GetAllowableActions(message);

@@ -113,6 +113,15 @@ namespace Solmeren.Edk.WcfBinding.Contracts
         System.Threading.Tasks.Task<DeleteTreeResponse> DeleteTree(DeleteTreeRequest message);
 
         /// <summary>
+        /// CMIS 1.1, creates an item object.
+        /// </summary>
+        /// <param name="message">Type: CreateItemRequest, Create item request.</param>
+        /// <returns>Type: CreateItemResponse, Create item response.</returns>
+        [FaultContract(typeof(CmisFault))]
+        [OperationContract(Name = "createItem", Action = "http://services.example/ISS/EDKService/v1-0/ObjectService/createItem", ReplyAction = "http://services.example/ISS/EDKService/v1-0/ObjectService/createItemResponse")]
+        System.Threading.Tasks.Task<CreateItemResponse> CreateItem(CreateItemRequest message);
+
+        /// <summary>
         /// Returns a list of allowable actions for a given object, based on the CMIS capabilities and the authenticated user.
         /// </summary>
         /// <param name="message">Type: GetAllowableActionsRequest, Get allowable actions request.</param>
