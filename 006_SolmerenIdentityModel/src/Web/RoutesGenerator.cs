@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.ServiceModel.Activation;
 using System.Web.Routing;
 using Solmeren.IdentityModel.Configuration;
@@ -57,7 +58,7 @@ namespace Solmeren.IdentityModel.Web
                 // WCF registrations win: a pair registered both ways gets only the service route.
                 if (wcfServices.TryGetValue(Tuple.Create(endpoint.Mode, endpoint.Version), out service))
                 {
-                    routes.Add(new ServiceRoute(address, service.Item1, service.Item2));
+                    AddServiceRoute(routes, address, service.Item1, service.Item2);
 
                     continue;
                 }
@@ -80,8 +81,32 @@ namespace Solmeren.IdentityModel.Web
             // of them is enabled.
             if (trusteeEndpoint.Cast<EndpointElement>().Any(e => e.Enabled))
             {
-                routes.Add(new ServiceRoute(trusteeEndpoint.BaseAddress.OriginalString.TrimStart('/'), new SolmerenWSTrustServiceHostFactory(), typeof(SolmerenSecurityTokenService)));
+                AddServiceRoute(routes, trusteeEndpoint.BaseAddress.OriginalString.TrimStart('/'), new SolmerenWSTrustServiceHostFactory(), typeof(SolmerenSecurityTokenService));
             }
+        }
+
+        /// <summary>
+        /// Mono has no ServiceRoute: there the call below throws TypeLoadException at JIT time and
+        /// no route is added; a .svc file at the address serves the service instead.
+        /// </summary>
+        private static void AddServiceRoute(RouteCollection routes, string address, ServiceHostFactoryBase factory, Type serviceType)
+        {
+            try
+            {
+                AddServiceRouteCore(routes, address, factory, serviceType);
+            }
+            catch (TypeLoadException)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Kept apart so that only this method, not RegisterRoutes, names ServiceRoute.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void AddServiceRouteCore(RouteCollection routes, string address, ServiceHostFactoryBase factory, Type serviceType)
+        {
+            routes.Add(new ServiceRoute(address, factory, serviceType));
         }
 
         public class RoutesFluentInterface

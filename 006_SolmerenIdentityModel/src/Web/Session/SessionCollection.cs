@@ -8,7 +8,7 @@ namespace Solmeren.IdentityModel.Web.Session
 {
     class SessionCollection : ICollection<ISession>
     {
-        readonly Dictionary<Type, ISession> innerDictionary;
+        readonly Dictionary<Type, ISession> innerDictionary = new Dictionary<Type, ISession>();
 
         /// <summary>
         /// Gets the number of elements contained in the <see cref="T:System.Collections.Generic.ICollection`1"/>.

@@ -1,0 +1,84 @@
+#!/usr/bin/env bash
+# Builds the identity provider (006) into the site's bin/, makes this machine's certificates and
+# web.config if missing, and starts fastcgi-mono-server4 and nginx (TLS) on 127.0.0.1.
+# Stop with stop.sh. Settings: IDP_RUN_DIR (certificates, logs, pids; default /tmp/solmeren-idp),
+# IDP_HOST (127.0.0.1), IDP_PORT (8443, https), IDP_FCGI_PORT (9001).
+set -euo pipefail
+SITE="$(cd "$(dirname "$0")" && pwd)"
+ROOT="$(cd "$SITE/../.." && pwd)"
+RUN="${IDP_RUN_DIR:-/tmp/solmeren-idp}"
+HOST="${IDP_HOST:-127.0.0.1}"
+PORT="${IDP_PORT:-8443}"
+FCGI_PORT="${IDP_FCGI_PORT:-9001}"
+mkdir -p "$RUN" "$SITE/bin"
+"$SITE/stop.sh"
+
+# The site's bin/ gets 006 and the assemblies it references (WIF and Security.Cryptography stand-ins).
+dotnet build "$ROOT/006_SolmerenIdentityModel/Solmeren.IdentityModel.csproj" -nologo -v q -o "$RUN/build"
+cp "$RUN/build/"*.dll "$SITE/bin/"
+
+# Signing certificate and service certificate (the latter also serves TLS), password-less PFX in
+# the 3DES/SHA1 form that Mono reads.
+make_cert() { # name subject [extensions]
+    [ -f "$RUN/$1.pfx" ] && return
+    openssl req -x509 -newkey rsa:2048 -sha256 -nodes -days 3650 -subj "$2" ${3:+-addext "$3"} \
+        -keyout "$RUN/$1.key" -out "$RUN/$1.crt" 2>/dev/null
+    openssl pkcs12 -export -inkey "$RUN/$1.key" -in "$RUN/$1.crt" -out "$RUN/$1.pfx" -passout pass: \
+        -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1
+}
+make_cert signing "/CN=Solmeren example signing"
+make_cert service "/CN=$HOST" "subjectAltName=IP:127.0.0.1,DNS:localhost"
+[ -f "$RUN/machinekey" ] || echo "$(openssl rand -hex 64) $(openssl rand -hex 32)" > "$RUN/machinekey"
+read -r VALIDATION_KEY DECRYPTION_KEY < "$RUN/machinekey"
+
+sed -e "s|@SIGNING_PFX@|$(base64 -w0 "$RUN/signing.pfx")|" -e "s|@SERVICE_PFX@|$(base64 -w0 "$RUN/service.pfx")|" \
+    -e "s|@VALIDATION_KEY@|$VALIDATION_KEY|" -e "s|@DECRYPTION_KEY@|$DECRYPTION_KEY|" \
+    -e "s|@HOST@|$HOST|g" -e "s|@PORT@|$PORT|g" "$SITE/web.template.config" > "$SITE/web.config"
+
+cat > "$RUN/nginx.conf" <<CONF
+pid $RUN/nginx.pid;
+error_log $RUN/nginx-error.log;
+events {}
+http {
+    access_log $RUN/nginx-access.log;
+    client_body_temp_path $RUN/client_body;
+    fastcgi_temp_path $RUN/fastcgi_temp;
+    proxy_temp_path $RUN/proxy_temp;
+    uwsgi_temp_path $RUN/uwsgi_temp;
+    scgi_temp_path $RUN/scgi_temp;
+    server {
+        listen 127.0.0.1:$PORT ssl;
+        server_name $HOST;
+        ssl_certificate $RUN/service.crt;
+        ssl_certificate_key $RUN/service.key;
+        root $SITE;
+        # Mono serves any file of the site: keep the assemblies and scripts to ourselves.
+        location ~ ^/bin/|\.sh\$ { return 404; }
+        location / {
+            fastcgi_pass 127.0.0.1:$FCGI_PORT;
+            # fastcgi_params passes HTTPS=on over TLS, which Mono turns into Request.IsSecureConnection.
+            include /etc/nginx/fastcgi_params;
+            fastcgi_param PATH_INFO "";
+            fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+        }
+    }
+}
+CONF
+
+nohup fastcgi-mono-server4 --applications=/:"$SITE" --socket=tcp:127.0.0.1:"$FCGI_PORT" \
+    --logfile="$RUN/fastcgi.log" --loglevels=Standard > "$RUN/fastcgi.out" 2>&1 &
+echo $! > "$RUN/fastcgi.pid"
+nginx -p "$RUN" -e "$RUN/nginx-error.log" -c "$RUN/nginx.conf"
+
+# The first request starts the application (Global.asax); wait for the federation metadata.
+URL="https://$HOST:$PORT/FederationMetadata/2007-06/FederationMetadata.xml"
+for _ in $(seq 1 60); do
+    if curl -ksf -o /dev/null "$URL"; then
+        echo "Identity provider site: https://$HOST:$PORT/ (signing certificate $RUN/signing.crt)"
+        exit 0
+    fi
+    sleep 2
+done
+echo "The site did not answer $URL; see $RUN/fastcgi.out, $RUN/fastcgi.log, $RUN/nginx-error.log" >&2
+curl -ks "$URL" | head -c 3000 >&2 || true
+exit 1

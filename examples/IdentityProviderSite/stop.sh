@@ -1,0 +1,9 @@
+#!/usr/bin/env bash
+# Stops the nginx and fastcgi-mono-server4 that start.sh started (by their pid files).
+RUN="${IDP_RUN_DIR:-/tmp/solmeren-idp}"
+for f in "$RUN/nginx.pid" "$RUN/fastcgi.pid"; do
+    if [ -f "$f" ]; then
+        kill "$(cat "$f")" 2>/dev/null || true
+        rm -f "$f"
+    fi
+done
