@@ -60,7 +60,7 @@ namespace Solmeren.Cmis.WcfBinding
         public virtual async Task<IAcl> ApplyAcl(RepositoryId repositoryId, ObjectId objectId, IAcl addAces, IAcl removeAces, AclPropagation? aclPropagation)
         {
             var invoker = GetInvoker<Contracts.IAclService>();
-            var request = new ApplyAclRequest(repositoryId, objectId, addAces, removeAces, aclPropagation, null);
+            var request = new ApplyAclRequest(repositoryId, objectId, addAces, removeAces, aclPropagation);
 
             return await invoker.InvokeAsync(() => invoker.Operations.ApplyAcl(request)).ConfigureAwait(false);
         }
@@ -68,7 +68,7 @@ namespace Solmeren.Cmis.WcfBinding
         public virtual async Task<IAcl> GetAcl(RepositoryId repositoryId, ObjectId objectId, bool? onlyBasicPermissions)
         {
             var invoker = GetInvoker<Contracts.IAclService>();
-            var request = new GetAclRequest(repositoryId, objectId, onlyBasicPermissions, null);
+            var request = new GetAclRequest(repositoryId, objectId, onlyBasicPermissions);
 
             return await invoker.InvokeAsync(() => invoker.Operations.GetAcl(request)).ConfigureAwait(false);
         }
@@ -77,7 +77,7 @@ namespace Solmeren.Cmis.WcfBinding
             bool? includeAcl, int? maxItems)
         {
             var invoker = GetInvoker<Contracts.IDiscoveryService>();
-            var request = new GetContentChangesRequest(repositoryId, changeLogToken, includeProperties, filter, includePolicyIds, includeAcl, maxItems, null);
+            var request = new GetContentChangesRequest(repositoryId, changeLogToken, includeProperties, filter, includePolicyIds, includeAcl, maxItems);
 
             return await invoker.InvokeAsync(() => invoker.Operations.GetContentChanges(request)).ConfigureAwait(false);
         }
@@ -100,7 +100,7 @@ namespace Solmeren.Cmis.WcfBinding
             var invoker = GetInvoker<Contracts.INavigationService>();
             // All filters and flags go to the service as given; a null nullable flag is sent
             // as null, not as false.
-            var request = new GetChildrenRequest(repositoryId, folderId, filter, orderBy, includeAllowableActions, includeRelationships, renditionFilter, includePathSegment, maxItems, skipCount, null);
+            var request = new GetChildrenRequest(repositoryId, folderId, filter, orderBy, includeAllowableActions, includeRelationships, renditionFilter, includePathSegment, maxItems, skipCount);
 
             return await invoker.InvokeAsync(() => invoker.Operations.GetChildren(request)).ConfigureAwait(false);
         }
@@ -112,7 +112,7 @@ namespace Solmeren.Cmis.WcfBinding
             var invoker = GetInvoker<Contracts.INavigationService>();
             // Depth is not validated here; whatever value the caller gives, including null, is
             // left to the service.
-            var request = new GetDescendantsRequest(repositoryId, folderId, depth, filter, includeAllowableActions, includeRelationships, renditionFilter, includePathSegment, null);
+            var request = new GetDescendantsRequest(repositoryId, folderId, depth, filter, includeAllowableActions, includeRelationships, renditionFilter, includePathSegment);
 
             return await invoker.InvokeAsync(() => invoker.Operations.GetDescendants(request)).ConfigureAwait(false);
         }
@@ -139,7 +139,7 @@ namespace Solmeren.Cmis.WcfBinding
         public async Task<IObjectInfo> GetFolderParent(RepositoryId repositoryId, FolderId folderId, string filter)
         {
             var invoker = GetInvoker<Contracts.INavigationService>();
-            var request = new GetFolderParentRequest(repositoryId, folderId, filter, null);
+            var request = new GetFolderParentRequest(repositoryId, folderId, filter);
 
             return await invoker.InvokeAsync(() => invoker.Operations.GetFolderParent(request)).ConfigureAwait(false);
         }

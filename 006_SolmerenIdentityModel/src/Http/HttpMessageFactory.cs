@@ -16,11 +16,6 @@ namespace Solmeren.IdentityModel.Http
             this.descriptions = messageTypes.Distinct().ToDictionary(t => t, t => new MessageDescription(t));
         }
 
-        public IEnumerable<MessageDescription> Descriptions
-        {
-            get { return this.descriptions.Values; }
-        }
-
         /// <summary>
         /// Gets the description of a message type, or null when this factory does not know it.
         /// </summary>

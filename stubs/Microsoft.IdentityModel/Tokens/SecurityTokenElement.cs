@@ -40,12 +40,5 @@ namespace Microsoft.IdentityModel.Tokens
             }
             return this.token;
         }
-
-        /// <summary>Validates the token with the handlers it was read with.</summary>
-        public ClaimsIdentityCollection GetIdentities()
-        {
-            if (this.handlers == null) throw new InvalidOperationException("The token was given as an object; no handlers are known to validate it.");
-            return this.handlers.ValidateToken(this.GetSecurityToken());
-        }
     }
 }

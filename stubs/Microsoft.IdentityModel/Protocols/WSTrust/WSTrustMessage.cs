@@ -264,7 +264,6 @@ namespace Microsoft.IdentityModel.Protocols.WSTrust
 
         public SecurityKeyIdentifier SecurityKeyIdentifier { get; private set; }
         public SecurityToken Token { get; private set; }
-        public string SignatureId { get; set; }
     }
 
     public class Renewing

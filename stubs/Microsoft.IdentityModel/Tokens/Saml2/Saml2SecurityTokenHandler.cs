@@ -15,7 +15,6 @@ namespace Microsoft.IdentityModel.Tokens.Saml2
 
     public class Saml2SecurityTokenHandler : SecurityTokenHandler
     {
-        public const string TokenProfile11ValueType = "http://docs.oasis-open.org/wss/oasis-wss-saml-token-profile-1.1#SAMLID";
         internal const string Namespace = "urn:oasis:names:tc:SAML:2.0:assertion";
         private const string BearerMethod = "urn:oasis:names:tc:SAML:2.0:cm:bearer";
         private const string HolderOfKeyMethod = "urn:oasis:names:tc:SAML:2.0:cm:holder-of-key";
