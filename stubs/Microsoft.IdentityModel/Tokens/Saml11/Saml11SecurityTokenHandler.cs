@@ -11,14 +11,11 @@ namespace Microsoft.IdentityModel.Tokens.Saml11
     using Microsoft.IdentityModel.Claims;
     using Microsoft.IdentityModel.Protocols.WSTrust;
 
-    public class Saml11SecurityTokenHandler : SecurityTokenHandler
+    public class Saml11SecurityTokenHandler : SamlTokenHandlerBase
     {
         internal const string Namespace = "urn:oasis:names:tc:SAML:1.0:assertion";
         private const string BearerMethod = "urn:oasis:names:tc:SAML:1.0:cm:bearer";
         private const string HolderOfKeyMethod = "urn:oasis:names:tc:SAML:1.0:cm:holder-of-key";
-
-        private SamlSecurityTokenRequirement requirement;
-        private SecurityTokenSerializer keyInfoSerializer;
 
         public Saml11SecurityTokenHandler()
             : this(new SamlSecurityTokenRequirement())
@@ -26,42 +23,13 @@ namespace Microsoft.IdentityModel.Tokens.Saml11
         }
 
         public Saml11SecurityTokenHandler(SamlSecurityTokenRequirement samlSecurityTokenRequirement)
+            : base(samlSecurityTokenRequirement)
         {
-            if (samlSecurityTokenRequirement == null) throw new ArgumentNullException("samlSecurityTokenRequirement");
-            this.requirement = samlSecurityTokenRequirement;
         }
 
         public Saml11SecurityTokenHandler(XmlNodeList customConfigElements)
-            : this(new SamlSecurityTokenRequirement())
+            : base(customConfigElements)
         {
-            if (customConfigElements == null) throw new ArgumentNullException("customConfigElements");
-            foreach (XmlNode node in customConfigElements)
-            {
-                var element = node as XmlElement;
-                if (element != null && element.LocalName == "samlSecurityTokenRequirement") this.requirement = new SamlSecurityTokenRequirement(element);
-            }
-        }
-
-        public SamlSecurityTokenRequirement SamlSecurityTokenRequirement
-        {
-            get { return this.requirement; }
-            set { this.requirement = value ?? throw new ArgumentNullException("value"); }
-        }
-
-        public X509CertificateValidator CertificateValidator
-        {
-            get
-            {
-                if (this.requirement.CertificateValidator != null) return this.requirement.CertificateValidator;
-                return this.Configuration != null ? this.Configuration.CertificateValidator : X509CertificateValidator.PeerOrChainTrust;
-            }
-            set { this.requirement.CertificateValidator = value; }
-        }
-
-        public SecurityTokenSerializer KeyInfoSerializer
-        {
-            get { return this.keyInfoSerializer ?? (this.keyInfoSerializer = WSSecurityTokenSerializer.DefaultInstance); }
-            set { this.keyInfoSerializer = value; }
         }
 
         public override Type TokenType { get { return typeof(SamlSecurityToken); } }
@@ -186,7 +154,7 @@ namespace Microsoft.IdentityModel.Tokens.Saml11
             var issuerToken = samlSecurityToken is Saml11Token ? ((Saml11Token)samlSecurityToken).IssuerToken : samlSecurityToken;
             string issuer = registry.GetIssuerName(issuerToken, assertion.Issuer);
             if (string.IsNullOrEmpty(issuer)) throw new SecurityTokenException("The issuer of the token is not trusted.");
-            var identity = new ClaimsIdentity("Federation") { NameClaimType = this.requirement.NameClaimType, RoleClaimType = this.requirement.RoleClaimType };
+            var identity = new ClaimsIdentity("Federation") { NameClaimType = this.SamlSecurityTokenRequirement.NameClaimType, RoleClaimType = this.SamlSecurityTokenRequirement.RoleClaimType };
             bool subjectDone = false;
             foreach (var statement in assertion.Statements)
             {
@@ -225,7 +193,7 @@ namespace Microsoft.IdentityModel.Tokens.Saml11
             var samlToken = token as SamlSecurityToken;
             if (samlToken == null) throw new ArgumentException("The token is not a SamlSecurityToken.", "token");
             if (this.Configuration == null) throw new InvalidOperationException("The handler has no configuration.");
-            this.ValidateConditions(samlToken.Assertion.Conditions, this.requirement.ShouldEnforceAudienceRestriction(this.Configuration.AudienceRestriction.AudienceMode, samlToken));
+            this.ValidateConditions(samlToken.Assertion.Conditions, this.SamlSecurityTokenRequirement.ShouldEnforceAudienceRestriction(this.Configuration.AudienceRestriction.AudienceMode, samlToken));
             IClaimsIdentity identity = this.CreateClaims(samlToken);
             if (this.Configuration.DetectReplayedTokens) this.DetectReplayedTokens(samlToken);
             if (this.Configuration.SaveBootstrapTokens) identity.BootstrapToken = token;
@@ -249,7 +217,7 @@ namespace Microsoft.IdentityModel.Tokens.Saml11
             }
             if (enforceAudienceRestriction)
             {
-                this.requirement.ValidateAudienceRestriction(this.Configuration.AudienceRestriction.AllowedAudienceUris, audiences);
+                this.SamlSecurityTokenRequirement.ValidateAudienceRestriction(this.Configuration.AudienceRestriction.AllowedAudienceUris, audiences);
             }
         }
 

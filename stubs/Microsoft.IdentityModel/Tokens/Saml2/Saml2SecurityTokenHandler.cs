@@ -13,14 +13,11 @@ namespace Microsoft.IdentityModel.Tokens.Saml2
     using Microsoft.IdentityModel.Protocols.WSTrust;
     using Microsoft.IdentityModel.SecurityTokenService;
 
-    public class Saml2SecurityTokenHandler : SecurityTokenHandler
+    public class Saml2SecurityTokenHandler : SamlTokenHandlerBase
     {
         internal const string Namespace = "urn:oasis:names:tc:SAML:2.0:assertion";
         private const string BearerMethod = "urn:oasis:names:tc:SAML:2.0:cm:bearer";
         private const string HolderOfKeyMethod = "urn:oasis:names:tc:SAML:2.0:cm:holder-of-key";
-
-        private SamlSecurityTokenRequirement requirement;
-        private SecurityTokenSerializer keyInfoSerializer;
 
         public Saml2SecurityTokenHandler()
             : this(new SamlSecurityTokenRequirement())
@@ -28,43 +25,13 @@ namespace Microsoft.IdentityModel.Tokens.Saml2
         }
 
         public Saml2SecurityTokenHandler(SamlSecurityTokenRequirement samlSecurityTokenRequirement)
+            : base(samlSecurityTokenRequirement)
         {
-            if (samlSecurityTokenRequirement == null) throw new ArgumentNullException("samlSecurityTokenRequirement");
-            this.requirement = samlSecurityTokenRequirement;
         }
 
-        /// <summary>Reads an optional &lt;samlSecurityTokenRequirement&gt; element from the handler's configuration.</summary>
         public Saml2SecurityTokenHandler(XmlNodeList customConfigElements)
-            : this(new SamlSecurityTokenRequirement())
+            : base(customConfigElements)
         {
-            if (customConfigElements == null) throw new ArgumentNullException("customConfigElements");
-            foreach (XmlNode node in customConfigElements)
-            {
-                var element = node as XmlElement;
-                if (element != null && element.LocalName == "samlSecurityTokenRequirement") this.requirement = new SamlSecurityTokenRequirement(element);
-            }
-        }
-
-        public SamlSecurityTokenRequirement SamlSecurityTokenRequirement
-        {
-            get { return this.requirement; }
-            set { this.requirement = value ?? throw new ArgumentNullException("value"); }
-        }
-
-        public X509CertificateValidator CertificateValidator
-        {
-            get
-            {
-                if (this.requirement.CertificateValidator != null) return this.requirement.CertificateValidator;
-                return this.Configuration != null ? this.Configuration.CertificateValidator : X509CertificateValidator.PeerOrChainTrust;
-            }
-            set { this.requirement.CertificateValidator = value; }
-        }
-
-        public SecurityTokenSerializer KeyInfoSerializer
-        {
-            get { return this.keyInfoSerializer ?? (this.keyInfoSerializer = WSSecurityTokenSerializer.DefaultInstance); }
-            set { this.keyInfoSerializer = value; }
         }
 
         public override Type TokenType { get { return typeof(Saml2SecurityToken); } }
@@ -213,7 +180,7 @@ namespace Microsoft.IdentityModel.Tokens.Saml2
             if (samlToken == null) throw new ArgumentNullException("samlToken");
             var assertion = samlToken.Assertion;
             string issuer = this.GetIssuerName(samlToken);
-            var identity = new ClaimsIdentity("Federation") { NameClaimType = this.requirement.NameClaimType, RoleClaimType = this.requirement.RoleClaimType };
+            var identity = new ClaimsIdentity("Federation") { NameClaimType = this.SamlSecurityTokenRequirement.NameClaimType, RoleClaimType = this.SamlSecurityTokenRequirement.RoleClaimType };
             if (assertion.Subject != null && assertion.Subject.NameId != null)
             {
                 var claim = new Claim(ClaimTypes.NameIdentifier, assertion.Subject.NameId.Value, ClaimValueTypes.String, issuer);
@@ -262,7 +229,7 @@ namespace Microsoft.IdentityModel.Tokens.Saml2
             var samlToken = token as Saml2SecurityToken;
             if (samlToken == null) throw new ArgumentException("The token is not a Saml2SecurityToken.", "token");
             if (this.Configuration == null) throw new InvalidOperationException("The handler has no configuration.");
-            this.ValidateConditions(samlToken.Assertion.Conditions, this.requirement.ShouldEnforceAudienceRestriction(this.Configuration.AudienceRestriction.AudienceMode, samlToken));
+            this.ValidateConditions(samlToken.Assertion.Conditions, this.SamlSecurityTokenRequirement.ShouldEnforceAudienceRestriction(this.Configuration.AudienceRestriction.AudienceMode, samlToken));
             if (samlToken.Assertion.Subject != null)
             {
                 foreach (var confirmation in samlToken.Assertion.Subject.SubjectConfirmations)
@@ -292,7 +259,7 @@ namespace Microsoft.IdentityModel.Tokens.Saml2
                 if (conditions == null || conditions.AudienceRestrictions.Count == 0) throw new AudienceUriValidationFailedException("The token has no audience restriction.");
                 foreach (var restriction in conditions.AudienceRestrictions)
                 {
-                    this.requirement.ValidateAudienceRestriction(this.Configuration.AudienceRestriction.AllowedAudienceUris, restriction.Audiences);
+                    this.SamlSecurityTokenRequirement.ValidateAudienceRestriction(this.Configuration.AudienceRestriction.AllowedAudienceUris, restriction.Audiences);
                 }
             }
         }
