@@ -1,6 +1,10 @@
+using System;
+
 namespace Solmeren.Cmis.Abstractions
 {
-    public interface IChangeEvent
+    public interface IChangeEvent : IExtensionData
     {
+        ChangeType ChangeType { get; }
+        DateTime ChangeTime { get; }
     }
 }

@@ -30,8 +30,8 @@ namespace Solmeren.Cmis.Abstractions {
                 throw new ArgumentNullException("objectInfo");
             }
             // Copies into this instance's own collections. The property, relationship and
-            // rendition objects and the Acl are shared, not cloned. A null Properties dictionary
-            // is accepted.
+            // rendition objects, the Acl and the change event are shared, not cloned. A null
+            // Properties dictionary is accepted.
             SetProperties(
                 objectInfo.Properties?.Values,
                 objectInfo.Relationships,
@@ -42,6 +42,7 @@ namespace Solmeren.Cmis.Abstractions {
                 objectInfo.Renditions,
                 objectInfo.Extensions
             );
+            ChangeEventInfo = objectInfo.ChangeEventInfo;
         }
 
         public ObjectInfo(IEnumerable<IProperty> properties, IEnumerable<IObjectInfo> relationships,
@@ -107,11 +108,7 @@ namespace Solmeren.Cmis.Abstractions {
         public ICollection<IObjectInfo> Relationships {
             get { return _relationships; }
         }
-        public IChangeEvent ChangeEventInfo {
-            get {
-                throw new NotImplementedException();
-            }
-        }
+        public IChangeEvent ChangeEventInfo { get; set; }
         public IAcl Acl { get; set; }
         public bool? IsExactAcl { get; set; }
         public ICollection<string> PolicyIds {

@@ -92,9 +92,7 @@ namespace Solmeren.Cmis.Abstractions
 		/// </summary>
 		/// <value>The values as string.</value>
 		public virtual ICollection<string> ValuesAsString {
-			get {
-				throw new NotImplementedException ();
-			}
+			get { return _values.Select (v => v?.ToString ()).ToList (); }
 		}
 
 		/// <summary>

@@ -204,6 +204,8 @@ namespace Solmeren.Cmis.XmlSerializer
             public static readonly string GetFolderParent = "getFolderParent";
             public static readonly string GetObjectParents = "getObjectParents";
             public static readonly string ChangeEventInfo = "changeEventInfo";
+            public static readonly string ChangeType = "changeType";
+            public static readonly string ChangeTime = "changeTime";
             /// <summary>
             /// These three are type names rather than ordinary element names. They carry the "cmis"
             /// word and "DefinitionType" suffix exactly as the wire expects.

@@ -34,7 +34,7 @@ namespace Solmeren.Stubs.CmisServer
 
         private readonly Dictionary<string, Entry> objects = new Dictionary<string, Entry>();
         private readonly Dictionary<string, ITypeDefinition> types = new Dictionary<string, ITypeDefinition>();
-        private readonly List<string> changeLog = new List<string>();
+        private readonly List<(string Id, ChangeEvent Event)> changeLog = new List<(string, ChangeEvent)>();
         private readonly string repositoryId, rootFolderId;
         private int lastId;
 
@@ -388,9 +388,9 @@ namespace Solmeren.Stubs.CmisServer
                     if (from < 0 || from > changeLog.Count) throw Invalid("Unknown change log token: " + r.ChangeLogToken + ".");
                     var all = changeLog.Skip(from).ToList();
                     var page = Page(all, r.MaxItems, null);
-                    var infos = page.Select(id => objects.TryGetValue(id, out Entry e) && r.IncludeProperties == true
-                        ? (IObjectInfo)Info(e, r.Filter, null, null, r.IncludePolicyIds, r.IncludeAcl)
-                        : new ObjectInfo(new[] { IdProperty("cmis:objectId", id) })).ToList();
+                    var infos = page.Select(change => (IObjectInfo)new ObjectInfo(objects.TryGetValue(change.Id, out Entry e) && r.IncludeProperties == true
+                        ? Info(e, r.Filter, null, null, r.IncludePolicyIds, r.IncludeAcl)
+                        : new ObjectInfo(new[] { IdProperty("cmis:objectId", change.Id) })) { ChangeEventInfo = change.Event }).ToList();
                     return new GetContentChangesResponse(infos, (from + page.Count).ToString(CultureInfo.InvariantCulture), page.Count < all.Count, all.Count, null);
                 }
 
@@ -423,7 +423,7 @@ namespace Solmeren.Stubs.CmisServer
                 {
                     Entry entry = Object(r.ObjectId);
                     ApplyAces(entry, r.AddAces, r.RemoveAces);
-                    Changed(entry);
+                    Changed(entry, ChangeType.Security);
                     return new ApplyAclResponse(entry.Aces, true, null);
                 }
 
@@ -433,14 +433,14 @@ namespace Solmeren.Stubs.CmisServer
                     Entry policy = Object(r.PolicyId, Policy);
                     Entry entry = Object(r.ObjectId);
                     if (!entry.Policies.Contains(policy.Id)) entry.Policies.Add(policy.Id);
-                    Changed(entry);
+                    Changed(entry, ChangeType.Security);
                     return new ApplyPolicyResponse();
                 }
                 case RemovePolicyRequest r:
                 {
                     Entry entry = Object(r.ObjectId);
                     if (!entry.Policies.Remove(r.PolicyId.Id)) throw Invalid("The policy is not applied to the object.");
-                    Changed(entry);
+                    Changed(entry, ChangeType.Security);
                     return new RemovePolicyResponse();
                 }
                 case GetAppliedPoliciesRequest r:
@@ -660,7 +660,7 @@ namespace Solmeren.Stubs.CmisServer
             foreach (string policyId in policies ?? Enumerable.Empty<string>()) entry.Policies.Add(Object(policyId, Policy).Id);
             ApplyAces(entry, addAces, null);
             objects[entry.Id] = entry;
-            changeLog.Add(entry.Id);
+            changeLog.Add((entry.Id, new ChangeEvent(ChangeType.Created, DateTime.UtcNow)));
             return entry;
         }
 
@@ -743,7 +743,7 @@ namespace Solmeren.Stubs.CmisServer
                 }
             }
 
-            changeLog.Add(entry.Id);
+            changeLog.Add((entry.Id, new ChangeEvent(ChangeType.Deleted, DateTime.UtcNow)));
         }
 
         private void DeleteTree(Entry folder, UnfileObject unfileObjects)
@@ -768,11 +768,11 @@ namespace Solmeren.Stubs.CmisServer
             Delete(folder);
         }
 
-        private void Changed(Entry entry)
+        private void Changed(Entry entry, ChangeType changeType = ChangeType.Updated)
         {
             entry.ChangeToken++;
             entry.Modified = DateTime.UtcNow;
-            changeLog.Add(entry.Id);
+            changeLog.Add((entry.Id, new ChangeEvent(changeType, entry.Modified)));
         }
 
         private static string Token(Entry entry)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -211,6 +212,21 @@ namespace Solmeren.Tests.Cmis
         }
 
         [Fact]
+        public async Task ContentChangesTellTheTypeAndTimeOfEachChange()
+        {
+            string token = (await Service<IRepositoryService>().GetRepositoryInfo(Repo)).LatestChangeLogToken;
+            DateTime before = DateTime.UtcNow.AddSeconds(-1);
+            DocumentId document = await NewDocument(Root, "changed.txt", "c");
+            await Service<IObjectService>().UpdateProperties(Repo, document, null, Properties("cmis:document", "changed2.txt"));
+            await Service<IObjectService>().DeleteObject(Repo, document, true);
+
+            var changes = await Service<IDiscoveryService>().GetContentChanges(Repo, token, false, null, false, false, null);
+            Assert.All(changes, c => Assert.Equal(document.Id, c.Id));
+            Assert.Equal(new List<ChangeType> { ChangeType.Created, ChangeType.Updated, ChangeType.Deleted }, changes.Select(c => c.ChangeEventInfo.ChangeType).ToList());
+            Assert.All(changes, c => Assert.InRange(c.ChangeEventInfo.ChangeTime.ToUniversalTime(), before, DateTime.UtcNow));
+        }
+
+        [Fact]
         public async Task MultiFilingServiceFilesInTwoFolders()
         {
             var service = Service<IMultiFilingService>();
@@ -249,6 +265,17 @@ namespace Solmeren.Tests.Cmis
         }
 
         [Fact]
+        public async Task GetObjectReturnsTheAppliedPolicyIds()
+        {
+            DocumentId document = await NewDocument(Root, "policy-ids.txt", "p");
+            PolicyId policy = await Service<IObjectService>().CreatePolicy(Repo, Properties("cmis:policy", "hold"), null, null, null, null);
+            await Service<IPolicyService>().ApplyPolicy(Repo, policy, document);
+
+            IObjectInfo read = await Service<IObjectService>().GetObject(Repo, document, null, false, null, null, true, false);
+            Assert.Equal(new[] { policy.Id }, read.PolicyIds);
+        }
+
+        [Fact]
         public async Task RelationshipServiceListsRelationshipsByDirection()
         {
             var service = Service<IRelationshipService>();
@@ -267,6 +294,31 @@ namespace Solmeren.Tests.Cmis
 
             await Assert.ThrowsAsync<CmisObjectNotFoundException>(() => service.GetObject(Repo, new ObjectId("no-such-object"), null, false, null, null, false, false));
             await Assert.ThrowsAsync<CmisInvalidArgumentException>(() => service.GetObjectByPath(Repo, "relative/path", null, false, null, null, false, false));
+        }
+
+        [Fact]
+        public async Task FaultWithoutDetailReachesTheCallerAsFaultException()
+        {
+            using (var listener = new HttpListener())
+            {
+                string url = "http://127.0.0.1:" + Solmeren.Tests.Edk.EdkStandInServerFixture.FreePort() + "/";
+                listener.Prefixes.Add(url);
+                listener.Start();
+                Task answered = listener.GetContextAsync().ContinueWith(context =>
+                {
+                    byte[] fault = Encoding.UTF8.GetBytes("<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body><s:Fault>"
+                        + "<faultcode>s:Server</faultcode><faultstring>No detail</faultstring></s:Fault></s:Body></s:Envelope>");
+                    HttpListenerResponse response = context.Result.Response;
+                    response.StatusCode = 500;
+                    response.ContentType = "text/xml; charset=utf-8";
+                    response.Close(fault, false);
+                });
+                var service = new CmisWcfBinding(new CmisClientFactory(new CmisConfiguration())).GetService<IRepositoryService>(new BasicHttpBinding(), new EndpointAddress(url));
+
+                FaultException error = await Assert.ThrowsAsync<FaultException>(() => service.GetRepositories());
+                Assert.Equal("No detail", error.Message);
+                await answered;
+            }
         }
 
         [Fact]

@@ -94,6 +94,10 @@ namespace Solmeren.Tests.Cmis
             Assert.Equal("hello", new StreamReader(create.ContentStream.Stream).ReadToEnd());
 
             Assert.Equal("a.txt", Name(RoundTrip(new GetObjectResponse(Info("doc-1", "a.txt")))));
+            var described = new ObjectInfo(Info("doc-1", "a.txt").Properties.Values, null, null, null, null, new[] { "pol-1" }, new[] { new Rendition("s-1", "image/png", 1, "cmis:thumbnail") }, null);
+            var read = RoundTrip(new GetObjectResponse(described));
+            Assert.Equal("cmis:thumbnail", Assert.Single(read.Renditions).Kind);
+            Assert.Equal(new[] { "pol-1" }, read.PolicyIds);
 
             var renditions = RoundTrip(new GetRenditionsRequest("repo", "doc-1", "image/*", 3, null));
             Assert.Equal("image/*", renditions.RenditionFilter);

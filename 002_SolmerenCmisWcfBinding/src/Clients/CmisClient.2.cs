@@ -315,13 +315,16 @@ namespace Solmeren.Cmis.WcfBinding.Clients
                 var faultException = (FaultException)exception;
                 // The fault detail is read from a MessageFault so the CMIS fault element can be
                 // parsed directly. If the detail is not a CMIS fault element, ReadFault throws an
-                // XML exception rather than returning null.
+                // XML exception rather than returning null; a fault without detail is returned as is.
                 var messageFault = faultException.CreateMessageFault();
-                var serializer = new CmisFaultSerializer();
-                var cmisFault = serializer.ReadFault(messageFault.GetReaderAtDetailContents());
-                if (cmisFault != null)
+                if (messageFault.HasDetail)
                 {
-                    return cmisFault.ToCmisException();
+                    var serializer = new CmisFaultSerializer();
+                    var cmisFault = serializer.ReadFault(messageFault.GetReaderAtDetailContents());
+                    if (cmisFault != null)
+                    {
+                        return cmisFault.ToCmisException();
+                    }
                 }
             }
             return exception;

@@ -597,7 +597,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
     /// <summary>
     /// Reads an object description whose optional parts must appear in schema order; a missing part
-    /// is left null, or empty for relationships.
+    /// is left null, or empty for relationships, policy ids and renditions.
     /// </summary>
     protected virtual ObjectInfo ReadObjectInfo(XmlReader reader, string localName, string localNamespace)
     {
@@ -621,6 +621,9 @@ namespace Solmeren.Cmis.XmlSerializer.Message
       IAcl acl = null;
       var relationship = new List<ObjectInfo>();
       bool? exactAcl = null;
+      IChangeEvent changeEvent = null;
+      var policyIds = new List<string>();
+      var renditions = new List<IRendition>();
       IDictionary<string, object> extensions = null;
 
       if (nonEmptyElement)
@@ -640,9 +643,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
         }
         if (reader.IsStartElement(CmisConstants.Elements.ChangeEventInfo, CmisConstants.CmisCoreNamespace))
         {
-          // Change event info, policy ids and renditions are consumed and discarded so that the
-          // reader moves past them to the later parts.
-          reader.ReadInnerXml();
+          changeEvent = ReadChangeEvent(reader, CmisConstants.Elements.ChangeEventInfo, CmisConstants.CmisCoreNamespace);
         }
         if (reader.IsStartElement(CmisConstants.Elements.Acl, CmisConstants.CmisCoreNamespace))
         {
@@ -654,11 +655,21 @@ namespace Solmeren.Cmis.XmlSerializer.Message
         }
         if (reader.IsStartElement(CmisConstants.Elements.PolicyIds, CmisConstants.CmisCoreNamespace))
         {
-          reader.ReadInnerXml();
+          var emptyPolicyIds = reader.IsEmptyElement;
+          reader.ReadStartElement();
+          if (!emptyPolicyIds)
+          {
+            while (reader.IsStartElement(CmisConstants.Elements.Id, CmisConstants.CmisCoreNamespace))
+            {
+              policyIds.Add(reader.ReadElementContentAsString());
+            }
+            ReadAny(reader);
+            reader.ReadEndElement();
+          }
         }
         while (reader.IsStartElement(CmisConstants.Elements.Rendition, CmisConstants.CmisCoreNamespace))
         {
-          reader.ReadInnerXml();
+          renditions.Add(ReadRendition(reader, CmisConstants.Elements.Rendition, CmisConstants.CmisCoreNamespace));
         }
         // Extensions are read last, after every known element, so unknown trailing elements land
         // here instead of breaking the end tag read.
@@ -667,9 +678,56 @@ namespace Solmeren.Cmis.XmlSerializer.Message
         reader.ReadEndElement();
       }
 
-      // Only the property values are passed on; the two null arguments leave those parts of the
-      // object unset.
-      return new ObjectInfo(properties == null ? null : properties.Values, relationship, allowableActions, acl, exactAcl, null, null, extensions);
+      // Only the property values are passed on.
+      return new ObjectInfo(properties == null ? null : properties.Values, relationship, allowableActions, acl, exactAcl, policyIds, renditions, extensions) { ChangeEventInfo = changeEvent };
+    }
+
+    /// <summary>
+    /// Reads a change event: changeType (created, updated, deleted or security) and changeTime,
+    /// both required and in this order.
+    /// </summary>
+    protected virtual IChangeEvent ReadChangeEvent(XmlReader reader, string localName, string localNamespace)
+    {
+      if (null == reader)
+      {
+        throw new ArgumentNullException("reader");
+      }
+
+      if (!reader.IsStartElement(localName, localNamespace))
+      {
+        throw CreateXmlExceptionWithCurrentLineInfo(reader, string.Format(CmisSerializerExceptionMessages.Element0FromNamespace1Expected, localName, localNamespace), null);
+      }
+
+      reader.ReadStartElement();
+      if (!reader.IsStartElement(CmisConstants.Elements.ChangeType, localNamespace))
+      {
+        throw CreateXmlExceptionWithCurrentLineInfo(reader, string.Format(CmisSerializerExceptionMessages.Element0FromNamespace1Expected, CmisConstants.Elements.ChangeType, localNamespace), null);
+      }
+
+      ChangeType changeType;
+      var value = reader.ReadElementContentAsString();
+      switch (value)
+      {
+        case "created":
+          changeType = ChangeType.Created;
+          break;
+        case "updated":
+          changeType = ChangeType.Updated;
+          break;
+        case "deleted":
+          changeType = ChangeType.Deleted;
+          break;
+        case "security":
+          changeType = ChangeType.Security;
+          break;
+        default:
+          throw CreateXmlExceptionWithCurrentLineInfo(reader, string.Format(CmisSerializerExceptionMessages.IsNotAValidValue0ForElement1OfNamespace2, value, CmisConstants.Elements.ChangeType, localNamespace), null);
+      }
+
+      var changeTime = reader.ReadElementContentAsDateTime(CmisConstants.Elements.ChangeTime, localNamespace);
+      var changeEvent = new ChangeEvent(changeType, changeTime) { Extensions = ReadAny(reader) };
+      reader.ReadEndElement();
+      return changeEvent;
     }
 
     protected virtual ObjectInFolder ReadObjectToInFolderType(XmlReader reader, string localName, string localNamespace)

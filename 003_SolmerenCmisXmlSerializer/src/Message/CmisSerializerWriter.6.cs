@@ -84,15 +84,40 @@ namespace Solmeren.Cmis.XmlSerializer.Message
             if(data.Relationships!=null && data.Relationships.Any())
                 foreach(var rel in data.Relationships)
                     WriteObjectInfo(writer, rel, CmisConstants.Elements.Relationship, CmisConstants.PrefixCore, CmisConstants.CmisCoreNamespace);
+            if (data.ChangeEventInfo != null)
+                WriteChangeEvent(writer, data.ChangeEventInfo, CmisConstants.PrefixCore, CmisConstants.Elements.ChangeEventInfo, CmisConstants.CmisCoreNamespace);
             if(data.Acl!=null)
                 WriteCmisAccessControlEntryType(writer, data.Acl, CmisConstants.Elements.Acl, CmisConstants.CmisCoreNamespace, CmisConstants.PrefixCore);
             // A null flag leaves out the element. Otherwise XmlConvert writes lowercase "true" or
             // "false".
             if (data.IsExactAcl != null)
                 writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.ExactACL, CmisConstants.CmisCoreNamespace, XmlConvert.ToString(data.IsExactAcl.Value));
+            // An empty list leaves out the PolicyIds element.
+            if (data.PolicyIds != null && data.PolicyIds.Any())
+            {
+                writer.WriteStartElement(CmisConstants.PrefixCore, CmisConstants.Elements.PolicyIds, CmisConstants.CmisCoreNamespace);
+                foreach (var policyId in data.PolicyIds)
+                    writer.WriteElementString(CmisConstants.PrefixCore, CmisConstants.Elements.Id, CmisConstants.CmisCoreNamespace, policyId);
+                writer.WriteEndElement();
+            }
+            if (data.Renditions != null)
+                foreach (var rendition in data.Renditions)
+                    WriteRendition(writer, rendition, CmisConstants.PrefixCore, CmisConstants.Elements.Rendition, CmisConstants.CmisCoreNamespace);
 
             WriteAny(writer, data.Extensions);
 
+            writer.WriteEndElement();
+        }
+
+        protected virtual void WriteChangeEvent(XmlWriter writer, IChangeEvent data, string localPrefix, string localName, string localNamespace)
+        {
+            if (writer == null) throw new ArgumentNullException("writer");
+            if (data == null) throw new ArgumentNullException("data");
+            writer.WriteStartElement(localPrefix, localName, localNamespace);
+            // The enum member names in lower case are the CMIS values: created, updated, deleted, security.
+            writer.WriteElementString(localPrefix, CmisConstants.Elements.ChangeType, localNamespace, data.ChangeType.ToString().ToLowerInvariant());
+            writer.WriteElementString(localPrefix, CmisConstants.Elements.ChangeTime, localNamespace, XmlConvert.ToString(data.ChangeTime, XmlDateTimeSerializationMode.Utc));
+            WriteAny(writer, data.Extensions);
             writer.WriteEndElement();
         }
 

@@ -1,0 +1,10 @@
+namespace Solmeren.Cmis.Abstractions
+{
+    public enum ChangeType
+    {
+        Created,
+        Updated,
+        Deleted,
+        Security
+    }
+}
