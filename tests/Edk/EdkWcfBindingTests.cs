@@ -3,7 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
 using System.Text;
 using System.Threading.Tasks;
 using System.Xml;
@@ -16,6 +20,7 @@ using Solmeren.Edk.Abstractions;
 using Solmeren.Edk.Abstractions.Bindings.Services;
 using Solmeren.Edk.WcfBinding;
 using Solmeren.Edk.XmlSerializer.Message;
+using Solmeren.IdentityModel.Protocols.WSTrust.Caching;
 using Solmeren.Stubs.CmisServer;
 using Xunit;
 
@@ -177,6 +182,52 @@ namespace Solmeren.Tests.Edk
             Assert.Throws<ArgumentException>(() => new DocumentId("URN:IVIS:123456:DOC-12345"));
             Assert.Equal("URN:IVIS:123456:DOC-0123456789-V1.2", new DocumentId("URN:IVIS:123456:DOC-0123456789-V1.2").Id);
             Assert.Equal(CmisStandInRepository.EdkRepositoryId, Repo.Id);
+        }
+
+        [Fact]
+        public async Task ClientWithTokenCacheAndCertificateHoldsTheCertificate()
+        {
+            var certificate = new X509Certificate2(Convert.FromBase64String(CertificateDer));
+            var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadWrite);
+            store.Add(certificate);
+            try
+            {
+                var configuration = new EdkConfiguration { IsSecurityTokenCacheEnabled = true };
+                configuration.SetClientCreditals(StoreLocation.CurrentUser, StoreName.My, X509FindType.FindByThumbprint, certificate.Thumbprint);
+                var probe = new CredentialsProbe();
+                using (var server = new CmisStandInServer(edk: true))
+                {
+                    server.Start(EdkStandInServerFixture.FreePort());
+                    var advanced = new EdkWcfBinding(configuration).GetService<IAdvancedService>(new BasicHttpBinding(), new EndpointAddress(server.Url), new[] { probe });
+                    Assert.Matches(EdkFolderId, (await advanced.GetOrCreateFolder(Repo, "/Certified")).Id);
+                }
+
+                Assert.IsType<CachedClientCredentials>(probe.Credentials);
+                Assert.Equal(certificate.Thumbprint, probe.Credentials.ClientCertificate.Certificate.Thumbprint);
+            }
+            finally
+            {
+                store.Remove(certificate);
+                store.Close();
+            }
+        }
+
+        /// <summary>A self-signed certificate without its key, put in the user's store for the test.</summary>
+        private const string CertificateDer = "MIICFjCCAX+gAwIBAgIUDrQahdyPpXGiO321D0llNiuDgVYwDQYJKoZIhvcNAQELBQAwHDEaMBgGA1UEAwwRU29sbWVyZW4gRWRrIHRlc3QwIBcNMjYxMjEzMjI0OTQ1WhgPMjEyNjExMTkyMjQ5NDVaMBwxGjAYBgNVBAMMEVNvbG1lcmVuIEVkayB0ZXN0MIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQC+rqVOvR1BznfpiJ2zbqz8TGBRpFobA7xWNCScCcdXzA2+QW8KqHKIl04UXIPaBccUIMhpKVwkXs4FUqFIPOuIArjfcfrlmHUsfAIgxns4Oj2noKWWb5+fL9fd7ayyiDPzhNrnhSfDzjAcL+vAbZJEIETdtuZhSOnn6W7CUailAwIDAQABo1MwUTAdBgNVHQ4EFgQUmLGTp3Xo0uxIsVhU/SYRUWFI1tQwHwYDVR0jBBgwFoAUmLGTp3Xo0uxIsVhU/SYRUWFI1tQwDwYDVR0TAQH/BAUwAwEB/zANBgkqhkiG9w0BAQsFAAOBgQBMDs6XrnOyVGqTFaWIeZ9Ikkeeno5W9dEmEo0p3dNHb+7M/sKXNC2AQJzXuhzMzcZvl4C1FjbxRBiDQp7z3SSQ8vgIvf0Qxw+nlwmXnUeaTnOIricGL7fXq0syg5gqNb2CC90RURoha+wElhYEWx+O0pXmBXfqqErKT0KBHmE20w==";
+
+        /// <summary>Holds the client credentials of the endpoint when the channel is built.</summary>
+        private sealed class CredentialsProbe : IEndpointBehavior
+        {
+            public ClientCredentials Credentials { get; private set; }
+
+            public void AddBindingParameters(ServiceEndpoint endpoint, BindingParameterCollection bindingParameters) { }
+
+            public void ApplyClientBehavior(ServiceEndpoint endpoint, ClientRuntime clientRuntime) => Credentials = endpoint.Behaviors.Find<ClientCredentials>();
+
+            public void ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher) { }
+
+            public void Validate(ServiceEndpoint endpoint) { }
         }
 
         private static IEnumerable<Exception> Chain(Exception exception)

@@ -124,7 +124,7 @@ namespace Solmeren.Edk.WcfBinding.Clients
                 // FindType and FindValue.
                 if (this.configuration.Certificate.SubjectName != null)
                 {
-                    (Endpoint.EndpointBehaviors[typeof(System.ServiceModel.Description.ClientCredentials)] as System.ServiceModel.Description.ClientCredentials)
+                    Endpoint.Behaviors.Find<System.ServiceModel.Description.ClientCredentials>()
                         .ClientCertificate.SetCertificate(
                             this.configuration.Certificate.SubjectName,
                             this.configuration.Certificate.StoreLocation,
@@ -133,7 +133,7 @@ namespace Solmeren.Edk.WcfBinding.Clients
                 }
                 else
                 {
-                    (Endpoint.EndpointBehaviors[typeof(System.ServiceModel.Description.ClientCredentials)] as System.ServiceModel.Description.ClientCredentials)
+                    Endpoint.Behaviors.Find<System.ServiceModel.Description.ClientCredentials>()
                         .ClientCertificate.SetCertificate(
                             this.configuration.Certificate.StoreLocation,
                             this.configuration.Certificate.StoreName,
