@@ -1,4 +1,4 @@
-<%@ Page Language="C#" %>
+<%@ Page Language="C#" Inherits="Solmeren.IdentityModel.Web.UI.PageBase" %>
 <%@ Import Namespace="System.Configuration" %>
 <%@ Import Namespace="Microsoft.IdentityModel.Claims" %>
 <%@ Import Namespace="Microsoft.IdentityModel.Tokens" %>
@@ -15,7 +15,8 @@
             return;
         }
 
-        var identity = new ClaimsIdentity(new[] { new Claim(ClaimTypes.Name, UserName.Text) }, "Password");
+        // The name identifier becomes the subject of the issued tokens.
+        var identity = new ClaimsIdentity(new[] { new Claim(ClaimTypes.Name, UserName.Text), new Claim(ClaimTypes.NameIdentifier, UserName.Text) }, "Password");
         PassiveAuthentication.SignIn(new SessionSecurityToken(new ClaimsPrincipal(identity)));
     }
 </script>

@@ -37,7 +37,7 @@ namespace Microsoft.IdentityModel.Configuration
         }
 
         /// <summary>
-        /// An instance of the configured type: built with (XmlNodeList) from the child elements when the element has any,
+        /// An instance of the configured type: built with (XmlNodeList) from the child elements (no text or comments) when the element has any,
         /// else with the given arguments when one of them is set, else with the parameterless constructor.
         /// </summary>
         public static T Resolve<T>(CustomTypeElement customTypeElement, params object[] arguments)
@@ -57,7 +57,7 @@ namespace Microsoft.IdentityModel.Configuration
             {
                 if (hasChildren)
                 {
-                    return (T)Activator.CreateInstance(type, new object[] { customTypeElement.elementAsXml.ChildNodes });
+                    return (T)Activator.CreateInstance(type, new object[] { customTypeElement.elementAsXml.SelectNodes("*") });
                 }
                 if (arguments != null && Array.Exists(arguments, a => a != null))
                 {

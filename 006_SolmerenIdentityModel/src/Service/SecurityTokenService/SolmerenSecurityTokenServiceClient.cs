@@ -55,6 +55,8 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
             if (request == null)
                 throw new ArgumentNullException("request");
             IClaimsPrincipal callerPrincipal;
+            // A non-Windows sign-on token comes as OnBehalfOf: its user is the caller.
+            token = token ?? request.OnBehalfOf;
             if (token == null)
             {
                 // With no token, the caller is the thread's current Windows identity, which is the
