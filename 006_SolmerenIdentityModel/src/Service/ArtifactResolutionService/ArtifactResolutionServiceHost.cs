@@ -1,9 +1,15 @@
 namespace Solmeren.IdentityModel.Service.ArtifactResolutionService
 {
     using System;
+    using System.Collections.Specialized;
+    using System.Net;
     using System.ServiceModel;
     using System.ServiceModel.Activation;
+    using System.ServiceModel.Channels;
     using System.ServiceModel.Description;
+    using System.ServiceModel.Dispatcher;
+    using System.Web;
+    using System.Xml.Linq;
     using Solmeren.IdentityModel.Configuration;
 
     /// <summary>
@@ -127,7 +133,7 @@ namespace Solmeren.IdentityModel.Service.ArtifactResolutionService
             SecurityTokenServiceElement stsConfiguration = TokenIssuerSection.Current.SecurityTokenService;
             // The help page follows the MEX endpoint switch, and faults are returned as WCF
             // faults.
-            endpoint.Behaviors.Add(new WebHttpBehavior { HelpEnabled = stsConfiguration.MexEndpoint.Enabled, FaultExceptionEnabled = true });
+            endpoint.Behaviors.Add(new WsFedReferenceWebHttpBehavior { HelpEnabled = stsConfiguration.MexEndpoint.Enabled, FaultExceptionEnabled = true });
 
             ServiceDebugBehavior debugBehavior = this.Description.Behaviors.Find<ServiceDebugBehavior>();
             if (debugBehavior == null)
@@ -138,6 +144,87 @@ namespace Solmeren.IdentityModel.Service.ArtifactResolutionService
 
             debugBehavior.HttpHelpPageEnabled = true;
             debugBehavior.HttpsHelpPageEnabled = true;
+        }
+    }
+
+    /// <summary>
+    /// Web behavior of the reference endpoint on Mono: its query string converter reads the realm
+    /// (Uri) and the signature (base64), and a refused request is answered with 400 and the
+    /// reason rather than a fault, which Mono's web encoder cannot write.
+    /// </summary>
+    internal class WsFedReferenceWebHttpBehavior : WebHttpBehavior
+    {
+        protected override QueryStringConverter GetQueryStringConverter(OperationDescription operationDescription)
+        {
+            return new WsFedReferenceQueryStringConverter();
+        }
+
+        protected override void AddServerErrorHandlers(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher)
+        {
+            endpointDispatcher.ChannelDispatcher.ErrorHandlers.Add(new WsFedReferenceErrorHandler());
+        }
+
+        private class WsFedReferenceQueryStringConverter : QueryStringConverter
+        {
+            public override bool CanConvert(Type type)
+            {
+                return type == typeof(Uri) || type == typeof(byte[]) || base.CanConvert(type);
+            }
+
+            public override object ConvertStringToValue(string parameter, Type parameterType)
+            {
+                parameter = WholeValue(parameter);
+                if (parameterType == typeof(Uri))
+                {
+                    return parameter == null ? null : new Uri(parameter, UriKind.RelativeOrAbsolute);
+                }
+
+                if (parameterType == typeof(byte[]))
+                {
+                    return parameter == null ? null : Convert.FromBase64String(parameter);
+                }
+
+                return base.ConvertStringToValue(parameter, parameterType);
+            }
+
+            /// <summary>
+            /// Mono's UriTemplate cuts a query value at its first '=' (base64 padding): the whole
+            /// value is taken from the request address.
+            /// </summary>
+            private static string WholeValue(string parameter)
+            {
+                OperationContext context = OperationContext.Current;
+                if (parameter == null || context == null)
+                {
+                    return parameter;
+                }
+
+                NameValueCollection query = HttpUtility.ParseQueryString(context.IncomingMessageHeaders.To.Query);
+                foreach (string key in query)
+                {
+                    string value = query[key];
+                    if (value != null && value.StartsWith(parameter + "=", StringComparison.Ordinal))
+                    {
+                        return value;
+                    }
+                }
+
+                return parameter;
+            }
+        }
+
+        private class WsFedReferenceErrorHandler : IErrorHandler
+        {
+            public bool HandleError(Exception error)
+            {
+                return true;
+            }
+
+            public void ProvideFault(Exception error, MessageVersion version, ref Message fault)
+            {
+                fault = Message.CreateMessage(version, null, new XElement("Error", error.Message));
+                fault.Properties[HttpResponseMessageProperty.Name] = new HttpResponseMessageProperty { StatusCode = HttpStatusCode.BadRequest };
+            }
         }
     }
 }
