@@ -131,8 +131,8 @@ namespace Solmeren.IdentityModel.Service.ArtifactResolutionService
             stsBinding.Security.Transport.ClientCredentialType = HttpClientCredentialType.None;
             ServiceEndpoint endpoint = this.AddServiceEndpoint(typeof(IWsFedReferenceContract), stsBinding, string.Empty);
             SecurityTokenServiceElement stsConfiguration = TokenIssuerSection.Current.SecurityTokenService;
-            // The help page follows the MEX endpoint switch, and faults are returned as WCF
-            // faults.
+            // The help page follows the MEX endpoint switch; a refused request is answered with 400
+            // and its reason (see WsFedReferenceWebHttpBehavior).
             endpoint.Behaviors.Add(new WsFedReferenceWebHttpBehavior { HelpEnabled = stsConfiguration.MexEndpoint.Enabled, FaultExceptionEnabled = true });
 
             ServiceDebugBehavior debugBehavior = this.Description.Behaviors.Find<ServiceDebugBehavior>();
