@@ -2,6 +2,8 @@
 <%@ Import Namespace="System.Configuration" %>
 <%@ Import Namespace="Microsoft.IdentityModel.Claims" %>
 <%@ Import Namespace="Microsoft.IdentityModel.Tokens" %>
+<%@ Import Namespace="Microsoft.IdentityModel.SecurityTokenService" %>
+<%@ Import Namespace="Solmeren.IdentityModel.Service.SecurityTokenService" %>
 <%@ Import Namespace="Solmeren.IdentityModel.Web" %>
 <script runat="server">
     // The protocol handlers transfer here when the user has no single sign-on session yet.
@@ -15,9 +17,28 @@
             return;
         }
 
-        // The name identifier becomes the subject of the issued tokens.
-        var identity = new ClaimsIdentity(new[] { new Claim(ClaimTypes.Name, UserName.Text), new Claim(ClaimTypes.NameIdentifier, UserName.Text) }, "Password");
-        PassiveAuthentication.SignIn(new SessionSecurityToken(new ClaimsPrincipal(identity)));
+        // The name identifier becomes the subject of the issued tokens; the authentication method
+        // gives SAML assertions their authentication statement (and SAML 2.0 its session index).
+        var identity = new ClaimsIdentity(new[] { new Claim(ClaimTypes.Name, UserName.Text), new Claim(ClaimTypes.NameIdentifier, UserName.Text),
+            new Claim(ClaimTypes.AuthenticationMethod, "http://schemas.microsoft.com/ws/2008/06/identity/authenticationmethod/password") }, "Password");
+        try
+        {
+            PassiveAuthentication.SignIn(new SessionSecurityToken(new ClaimsPrincipal(identity)));
+        }
+        catch (RequestFailedException ex)
+        {
+            // The provider refused the request: its error response goes to the relying party, and a
+            // request from an unknown relying party, which has nowhere to receive it, gets 400 and the message.
+            try
+            {
+                PassiveAuthentication.ReturnError(ex);
+            }
+            catch (InvalidScopeException scope)
+            {
+                Response.StatusCode = 400;
+                Message.Text = scope.Message;
+            }
+        }
     }
 </script>
 <html>

@@ -171,7 +171,6 @@ namespace Microsoft.IdentityModel.Tokens
         private void Register(SecurityTokenHandler item)
         {
             if (item == null) throw new ArgumentNullException("item");
-            if (item.ContainingCollection != null && item.ContainingCollection != this) throw new InvalidOperationException("The handler already belongs to another collection.");
             if (item.TokenType != null)
             {
                 if (this.byType.ContainsKey(item.TokenType)) throw new InvalidOperationException("A handler for token type " + item.TokenType + " is already registered.");

@@ -27,7 +27,7 @@ namespace Solmeren.IdentityModel.Service.ArtifactResolutionService
         }
 
         public Saml2ArtifactResolutionService(ArtifactResolutionServiceConfiguration configuration)
-            : this(configuration, new SoapSaml2BindingSerializer(new Protocols.Saml2.Saml2ProtocolSerializer(configuration.SignatureTokenResolver, null, null)))
+            : this(configuration, new SoapSaml2BindingSerializer(new Protocols.Saml2.Saml2ProtocolSerializer(configuration.SignatureTokenResolver, SamlUtil.CreateDefaultX509KeyInfoSerializer(null), TokenIssuerSection.Current.SecurityTokenService.SecurityTokenServiceConfiguration.SecurityTokenHandlerCollectionManager["OnBehalfOf"])))
         {
         }
 
