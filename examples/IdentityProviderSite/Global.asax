@@ -11,6 +11,12 @@
         PassiveAuthentication.RegisterRoutes(RouteTable.Routes);
     }
 
+    protected void Application_BeginRequest(object sender, EventArgs e)
+    {
+        // A WAYF request (?ID=<mapping>&TARGET=<t>) becomes a SAML 1.1 request before routing.
+        WayfUtility.RewritePath();
+    }
+
     protected void Application_PostAuthenticateRequest(object sender, EventArgs e)
     {
         PassiveAuthentication.SkipRoutesAuthorization(RouteTable.Routes, new HttpContextWrapper(Context));

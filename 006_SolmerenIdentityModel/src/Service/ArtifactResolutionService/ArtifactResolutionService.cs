@@ -258,7 +258,7 @@ namespace Solmeren.IdentityModel.Service.ArtifactResolutionService
         }
 
         public SamlArtifactResolutionService(ArtifactResolutionServiceConfiguration configuration)
-            : this(configuration, new SoapSamlBindingSerializer(new Protocols.Saml11.SamlProtocolSerializer(configuration.SignatureTokenResolver, null, null)))
+            : this(configuration, new SoapSamlBindingSerializer(new Protocols.Saml11.SamlProtocolSerializer(configuration.SignatureTokenResolver, SamlUtil.CreateDefaultX509KeyInfoSerializer(null), TokenIssuerSection.Current.SecurityTokenService.SecurityTokenServiceConfiguration.SecurityTokenHandlerCollectionManager["OnBehalfOf"])))
         {
         }
 
