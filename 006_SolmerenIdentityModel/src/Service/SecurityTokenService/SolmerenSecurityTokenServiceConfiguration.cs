@@ -102,7 +102,9 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
                 // Register the token handlers which can serialize and deserialize our issued tokens
                 SecurityTokenHandlerCollection coll = this.SecurityTokenHandlers;
                 coll.AddOrReplace(new SolmerenSaml11SecurityTokenHandler());
-                coll.AddOrReplace(new SolmerenSaml2SecurityTokenHandler());
+                // The key info serializer writes the certificate and encrypted key of an encrypted
+                // assertion, as the SAML protocol serializers set it.
+                coll.AddOrReplace(new SolmerenSaml2SecurityTokenHandler() { KeyInfoSerializer = Protocols.SamlUtil.CreateDefaultX509KeyInfoSerializer() });
                 coll.AddOrReplace(new SolmerenSessionSecurityTokenHandler());
                 coll.AddOrReplace(new Solmeren.IdentityModel.Tokens.SimpleWebToken.SimpleWebTokenHandler());
                 coll.AddOrReplace(new SolmerenEncryptedSecurityTokenHandler());

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Specialized;
 using System.Globalization;
+using System.IdentityModel.Selectors;
 using System.IdentityModel.Tokens;
 using System.Linq;
 using System.Text;
@@ -70,6 +71,19 @@ namespace Solmeren.IdentityModel.Tokens.SimpleWebToken
             token.SigningCredentials = tokenDescriptor.SigningCredentials;
             token.Sign(GetSigningKey(token), BuildUnsignedString(token));
             return token;
+        }
+
+        /// <summary>
+        /// The token is referred to by its wsu:Id.
+        /// </summary>
+        public override SecurityKeyIdentifierClause CreateSecurityTokenReference(SecurityToken token, bool attached)
+        {
+            if (token == null)
+            {
+                throw new ArgumentNullException("token");
+            }
+
+            return new LocalIdKeyIdentifierClause(token.Id);
         }
 
         public override void WriteToken(XmlWriter writer, SecurityToken token)
@@ -150,6 +164,60 @@ namespace Solmeren.IdentityModel.Tokens.SimpleWebToken
                 claims,
                 unsignedString,
                 signature);
+        }
+
+        public override bool CanValidateToken
+        {
+            get { return true; }
+        }
+
+        /// <summary>
+        /// Checks the HMACSHA256 signature with the symmetric key that the issuer token resolver
+        /// gives for the token's issuer realm, then the expiry and the audience;
+        /// the claims are issued by the name the issuer name registry gives.
+        /// </summary>
+        public override ClaimsIdentityCollection ValidateToken(SecurityToken token)
+        {
+            var swt = token as SimpleWebToken;
+            if (swt == null)
+            {
+                throw new ArgumentException("The token is not a simple web token.", "token");
+            }
+
+            SecurityKey key;
+            var symmetricKey = this.Configuration.IssuerTokenResolver.TryResolveSecurityKey(new SolmerenSecurityKeyIdentifierClause(new Uri(swt.Issuer)), out key) ? key as SymmetricSecurityKey : null;
+            if (symmetricKey == null || !swt.VerifySignature(symmetricKey.GetSymmetricKey()))
+            {
+                throw new SecurityTokenValidationException("The simple web token's signature does not verify.");
+            }
+
+            if (swt.ValidTo + this.Configuration.MaxClockSkew <= DateTime.UtcNow)
+            {
+                throw new SecurityTokenExpiredException("The simple web token has expired.");
+            }
+
+            var audiences = this.Configuration.AudienceRestriction;
+            if (audiences.AudienceMode != AudienceUriMode.Never && (swt.Audience == null || !audiences.AllowedAudienceUris.Contains(swt.Audience)))
+            {
+                throw new AudienceUriValidationFailedException("The simple web token's audience is not allowed.");
+            }
+
+            string issuer = this.Configuration.IssuerNameRegistry.GetIssuerName(swt);
+            if (string.IsNullOrEmpty(issuer))
+            {
+                throw new SecurityTokenException("The issuer of the token is not trusted.");
+            }
+
+            var identity = new ClaimsIdentity("Federation");
+            foreach (string claimType in swt.Claims.AllKeys)
+            {
+                foreach (string value in swt.Claims[claimType].Split(SimpleWebTokenConstants.DefaultCompoundClaimDelimiter))
+                {
+                    identity.Claims.Add(new Claim(claimType, value, ClaimValueTypes.String, issuer));
+                }
+            }
+
+            return new ClaimsIdentityCollection(new IClaimsIdentity[] { identity });
         }
 
         private static byte[] GetSigningKey(SimpleWebToken token)
