@@ -31,11 +31,17 @@ make_cert service "/CN=$HOST" "subjectAltName=IP:127.0.0.1,DNS:localhost"
 # The artifact relying party's own certificate: it signs the pointer requests (wsign), the site
 # holds only the certificate.
 make_cert rp-artifact "/CN=Solmeren example artifact relying party"
+# The encrypting relying party's certificate (the site encrypts its tokens to it) and the symmetric
+# key that signs simple web tokens.
+make_cert rp-encryption "/CN=Solmeren example encrypting relying party"
+[ -f "$RUN/swt.key" ] || openssl rand -base64 32 > "$RUN/swt.key"
 [ -f "$RUN/machinekey" ] || echo "$(openssl rand -hex 64) $(openssl rand -hex 32)" > "$RUN/machinekey"
 read -r VALIDATION_KEY DECRYPTION_KEY < "$RUN/machinekey"
 
 sed -e "s|@SIGNING_PFX@|$(base64 -w0 "$RUN/signing.pfx")|" -e "s|@SERVICE_PFX@|$(base64 -w0 "$RUN/service.pfx")|" \
     -e "s|@RP_ARTIFACT_CRT@|$(openssl x509 -in "$RUN/rp-artifact.crt" -outform der | base64 -w0)|" \
+    -e "s|@RP_ENCRYPTION_CRT@|$(openssl x509 -in "$RUN/rp-encryption.crt" -outform der | base64 -w0)|" \
+    -e "s|@SWT_KEY@|$(cat "$RUN/swt.key")|" \
     -e "s|@VALIDATION_KEY@|$VALIDATION_KEY|" -e "s|@DECRYPTION_KEY@|$DECRYPTION_KEY|" \
     -e "s|@HOST@|$HOST|g" -e "s|@PORT@|$PORT|g" "$SITE/web.template.config" > "$SITE/web.config"
 
