@@ -17,6 +17,11 @@ namespace Microsoft.IdentityModel.Configuration
         {
         }
 
+        internal CustomTypeElement(XmlElement element)
+        {
+            this.elementAsXml = element;
+        }
+
         /// <summary>The element as read from the configuration file, with all its attributes (e.g. initializeData) and children.</summary>
         public XmlElement ElementAsXml { get { return this.elementAsXml; } }
 

@@ -5,10 +5,11 @@ namespace Microsoft.IdentityModel.Configuration
     using System.IdentityModel.Selectors;
     using System.IdentityModel.Tokens;
     using System.Security.Cryptography.X509Certificates;
+    using Microsoft.IdentityModel.Claims;
     using Microsoft.IdentityModel.Protocols.WSTrust;
     using Microsoft.IdentityModel.Tokens;
 
-    public class ServiceConfiguration
+    public partial class ServiceConfiguration
     {
         private readonly SecurityTokenHandlerCollectionManager manager;
 
@@ -19,6 +20,8 @@ namespace Microsoft.IdentityModel.Configuration
         }
 
         public string Name { get; set; }
+
+        public ClaimsAuthenticationManager ClaimsAuthenticationManager { get; set; } = new ClaimsAuthenticationManager();
 
         public bool IsInitialized { get; protected set; }
 

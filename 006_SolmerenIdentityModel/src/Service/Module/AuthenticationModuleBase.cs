@@ -429,8 +429,36 @@ namespace Solmeren.IdentityModel.Service.Module
             return StringComparer.OrdinalIgnoreCase.Equals(replyHost, issuerHost) || replyHost.EndsWith("." + issuerHost, StringComparison.OrdinalIgnoreCase);
         }
 
+        /// <summary>
+        /// The relying party's client: it reads tokens with the federated service configuration's handlers, but has no
+        /// security token service to request tokens from.
+        /// </summary>
         partial class DefaultSecurityTokenServiceClient : ISecurityTokenServiceClient
         {
+            public SecurityTokenElement RequestSessionToken(RequestSecurityToken request, SecurityTokenElement securityToken, out string singleSignOnToken)
+            {
+                throw DiagnosticTools.ExceptionUtil.ThrowHelperError(new NotSupportedException("A relying party has no security token service."));
+            }
+
+            public RequestSecurityTokenResponse RequestBearerToken(RequestSecurityToken request, SecurityTokenElement signOnSecurityToken, EndpointType endpointType, out PassiveBinding passiveBidning)
+            {
+                throw DiagnosticTools.ExceptionUtil.ThrowHelperError(new NotSupportedException("A relying party has no security token service."));
+            }
+
+            public SecurityTokenElement ReadTokenFromString(string xmlToken)
+            {
+                if (String.IsNullOrEmpty(xmlToken))
+                {
+                    return null;
+                }
+
+                System.Xml.XmlDocument doc = new System.Xml.XmlDocument { PreserveWhitespace = true, XmlResolver = null };
+                doc.LoadXml(xmlToken);
+                SecurityTokenHandlerCollection handlers = FederatedAuthentication.ServiceConfiguration.SecurityTokenHandlers;
+                SecurityTokenElement token = new SecurityTokenElement(doc.DocumentElement, handlers);
+                handlers.ValidateToken(token.GetSecurityToken());
+                return token;
+            }
         }
     }
 

@@ -65,7 +65,7 @@ namespace Solmeren.IdentityModel.Service.Module
                 throw new ConfigurationErrorsException("Must be defined at least one ClaimsProvider");
             }
 
-            ClaimsProviderElement claimsProvider = section.ClaimsProviderTrusts.GetItemAt(1);
+            ClaimsProviderElement claimsProvider = section.ClaimsProviderTrusts.GetItemAt(0);
             // The first SAML2 passive endpoint of the chosen claims provider is used. Other
             // endpoint types are ignored.
             PassiveEndpointElement samlPassiveEndpoint = claimsProvider.PassiveEndpoints.Cast<PassiveEndpointElement>().FirstOrDefault(pe => pe.EndpointType == EndpointType.Saml2);
