@@ -1,8 +1,10 @@
 #!/usr/bin/env bash
 # Builds the identity provider (006) into the site's bin/, makes this machine's certificates and
-# web.config if missing, and starts fastcgi-mono-server4 and nginx (TLS) on 127.0.0.1.
+# web.config if missing, and starts fastcgi-mono-server4 and nginx (TLS) on 127.0.0.1; the same for
+# the relying-party site ../RelyingPartySite (applications / and /saml11/) on a port of its own.
 # Stop with stop.sh. Settings: IDP_RUN_DIR (certificates, logs, pids; default /tmp/solmeren-idp),
-# IDP_HOST (127.0.0.1), IDP_PORT (8443, https), IDP_FCGI_PORT (9001).
+# IDP_HOST (127.0.0.1), IDP_PORT (8443, https), IDP_FCGI_PORT (9001), RP_PORT (IDP_PORT + 10, https),
+# RP_FCGI_PORT (IDP_FCGI_PORT + 10).
 set -euo pipefail
 SITE="$(cd "$(dirname "$0")" && pwd)"
 ROOT="$(cd "$SITE/../.." && pwd)"
@@ -10,12 +12,15 @@ RUN="${IDP_RUN_DIR:-/tmp/solmeren-idp}"
 HOST="${IDP_HOST:-127.0.0.1}"
 PORT="${IDP_PORT:-8443}"
 FCGI_PORT="${IDP_FCGI_PORT:-9001}"
-mkdir -p "$RUN" "$SITE/bin"
+RP_SITE="$(cd "$SITE/../RelyingPartySite" && pwd)"
+RP_PORT="${RP_PORT:-$((PORT + 10))}"
+RP_FCGI_PORT="${RP_FCGI_PORT:-$((FCGI_PORT + 10))}"
+mkdir -p "$RUN" "$SITE/bin" "$RP_SITE/bin" "$RP_SITE/saml11/bin"
 "$SITE/stop.sh"
 
 # The site's bin/ gets 006 and the assemblies it references (WIF and Security.Cryptography stand-ins).
 dotnet build "$ROOT/006_SolmerenIdentityModel/Solmeren.IdentityModel.csproj" -nologo -v q -o "$RUN/build"
-cp "$RUN/build/"*.dll "$SITE/bin/"
+for bin in "$SITE/bin" "$RP_SITE/bin" "$RP_SITE/saml11/bin"; do cp "$RUN/build/"*.dll "$bin/"; done
 
 # Signing certificate and service certificate (the latter also serves TLS), password-less PFX in
 # the 3DES/SHA1 form that Mono reads.
@@ -31,9 +36,15 @@ make_cert service "/CN=$HOST" "subjectAltName=IP:127.0.0.1,DNS:localhost"
 [ -f "$RUN/machinekey" ] || echo "$(openssl rand -hex 64) $(openssl rand -hex 32)" > "$RUN/machinekey"
 read -r VALIDATION_KEY DECRYPTION_KEY < "$RUN/machinekey"
 
-sed -e "s|@SIGNING_PFX@|$(base64 -w0 "$RUN/signing.pfx")|" -e "s|@SERVICE_PFX@|$(base64 -w0 "$RUN/service.pfx")|" \
-    -e "s|@VALIDATION_KEY@|$VALIDATION_KEY|" -e "s|@DECRYPTION_KEY@|$DECRYPTION_KEY|" \
-    -e "s|@HOST@|$HOST|g" -e "s|@PORT@|$PORT|g" "$SITE/web.template.config" > "$SITE/web.config"
+# The relying party trusts the signing certificate (its DER form and SHA-1 thumbprint).
+SIGNING_CRT="$(openssl x509 -in "$RUN/signing.crt" -outform der | base64 -w0)"
+SIGNING_THUMBPRINT="$(openssl x509 -in "$RUN/signing.crt" -noout -fingerprint -sha1 | sed 's/.*=//; s/://g')"
+for dir in "$SITE" "$RP_SITE" "$RP_SITE/saml11"; do
+    sed -e "s|@SIGNING_PFX@|$(base64 -w0 "$RUN/signing.pfx")|" -e "s|@SERVICE_PFX@|$(base64 -w0 "$RUN/service.pfx")|" \
+        -e "s|@SIGNING_CRT@|$SIGNING_CRT|" -e "s|@SIGNING_THUMBPRINT@|$SIGNING_THUMBPRINT|" \
+        -e "s|@VALIDATION_KEY@|$VALIDATION_KEY|" -e "s|@DECRYPTION_KEY@|$DECRYPTION_KEY|" \
+        -e "s|@HOST@|$HOST|g" -e "s|@PORT@|$PORT|g" -e "s|@RP_PORT@|$RP_PORT|g" "$dir/web.template.config" > "$dir/web.config"
+done
 
 cat > "$RUN/nginx.conf" <<CONF
 pid $RUN/nginx.pid;
@@ -62,23 +73,43 @@ http {
             fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
         }
     }
+    server {
+        listen 127.0.0.1:$RP_PORT ssl;
+        server_name $HOST;
+        ssl_certificate $RUN/service.crt;
+        ssl_certificate_key $RUN/service.key;
+        root $RP_SITE;
+        location ~ /bin/ { return 404; }
+        location / {
+            fastcgi_pass 127.0.0.1:$RP_FCGI_PORT;
+            include /etc/nginx/fastcgi_params;
+            fastcgi_param PATH_INFO "";
+            fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+        }
+    }
 }
 CONF
 
 nohup fastcgi-mono-server4 --applications=/:"$SITE" --socket=tcp:127.0.0.1:"$FCGI_PORT" \
     --logfile="$RUN/fastcgi.log" --loglevels=Standard > "$RUN/fastcgi.out" 2>&1 &
 echo $! > "$RUN/fastcgi.pid"
+nohup fastcgi-mono-server4 --applications=/:"$RP_SITE",/saml11:"$RP_SITE/saml11" --socket=tcp:127.0.0.1:"$RP_FCGI_PORT" \
+    --logfile="$RUN/rp-fastcgi.log" --loglevels=Standard > "$RUN/rp-fastcgi.out" 2>&1 &
+echo $! > "$RUN/rp-fastcgi.pid"
 nginx -p "$RUN" -e "$RUN/nginx-error.log" -c "$RUN/nginx.conf"
 
-# The first request starts the application (Global.asax); wait for the federation metadata.
-URL="https://$HOST:$PORT/FederationMetadata/2007-06/FederationMetadata.xml"
-for _ in $(seq 1 60); do
-    if curl -ksf -o /dev/null "$URL"; then
-        echo "Identity provider site: https://$HOST:$PORT/ (signing certificate $RUN/signing.crt)"
-        exit 0
-    fi
-    sleep 2
+# The first request starts an application; wait for the federation metadata and the relying party's sign-out pages.
+for URL in "https://$HOST:$PORT/FederationMetadata/2007-06/FederationMetadata.xml" \
+           "https://$HOST:$RP_PORT/SignOut.aspx" "https://$HOST:$RP_PORT/saml11/SignOut.aspx"; do
+    for i in $(seq 1 60); do
+        curl -ksf -o /dev/null "$URL" && break
+        if [ "$i" = 60 ]; then
+            echo "The site did not answer $URL; see $RUN/*fastcgi.out, $RUN/*fastcgi.log, $RUN/nginx-error.log" >&2
+            curl -ks "$URL" | head -c 3000 >&2 || true
+            exit 1
+        fi
+        sleep 2
+    done
 done
-echo "The site did not answer $URL; see $RUN/fastcgi.out, $RUN/fastcgi.log, $RUN/nginx-error.log" >&2
-curl -ks "$URL" | head -c 3000 >&2 || true
-exit 1
+echo "Identity provider site: https://$HOST:$PORT/ (signing certificate $RUN/signing.crt)"
+echo "Relying-party site: https://$HOST:$RP_PORT/ (SAML 2.0, sign-in control SignIn.aspx), https://$HOST:$RP_PORT/saml11/ (SAML 1.1)"

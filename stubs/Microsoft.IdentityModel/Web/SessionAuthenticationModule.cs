@@ -4,6 +4,7 @@ namespace Microsoft.IdentityModel.Web
 {
     using System;
     using System.IO;
+    using System.Runtime.CompilerServices;
     using System.Text;
     using System.Threading;
     using System.Web;
@@ -45,6 +46,12 @@ namespace Microsoft.IdentityModel.Web
         private static readonly object Sync = new object();
         private static ServiceConfiguration serviceConfiguration;
 
+        /// <summary>
+        /// The session module of each application, recorded by its Init: Mono initializes the modules before it fills
+        /// HttpApplication.Modules.
+        /// </summary>
+        private static readonly ConditionalWeakTable<HttpApplication, SessionAuthenticationModule> SessionModules = new ConditionalWeakTable<HttpApplication, SessionAuthenticationModule>();
+
         /// <summary>The application whose modules are being initialized on this thread (its context may not be current yet).</summary>
         [ThreadStatic]
         internal static HttpApplication InitializingApplication;
@@ -82,13 +89,15 @@ namespace Microsoft.IdentityModel.Web
                     application = context.ApplicationInstance;
                 }
                 if (application == null) throw new InvalidOperationException("There is no current HTTP application.");
-                foreach (string name in application.Modules)
-                {
-                    var module = application.Modules[name] as SessionAuthenticationModule;
-                    if (module != null) return module;
-                }
-                return null;
+                SessionAuthenticationModule module;
+                return SessionModules.TryGetValue(application, out module) ? module : null;
             }
+        }
+
+        internal static void AddSessionAuthenticationModule(HttpApplication application, SessionAuthenticationModule module)
+        {
+            SessionModules.Remove(application);
+            SessionModules.Add(application, module);
         }
     }
 
@@ -144,6 +153,7 @@ namespace Microsoft.IdentityModel.Web
 
         protected override void InitializeModule(HttpApplication context)
         {
+            FederatedAuthentication.AddSessionAuthenticationModule(context, this);
             context.AuthenticateRequest += this.OnAuthenticateRequest;
         }
 

@@ -1,0 +1,1 @@
+../SignOut.aspx
