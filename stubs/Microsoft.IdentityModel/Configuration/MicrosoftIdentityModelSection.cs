@@ -1,5 +1,5 @@
 // Stand-in for Windows Identity Foundation 3.5 (Microsoft.IdentityModel): the microsoft.identityModel configuration section,
-// its service elements (audienceUris, issuerNameRegistry, issuerTokenResolver, securityTokenHandlers, federatedAuthentication) and their loading
+// its service elements (audienceUris, issuerNameRegistry, securityTokenHandlers, federatedAuthentication) and their loading
 // into a ServiceConfiguration.
 namespace Microsoft.IdentityModel.Configuration
 {
@@ -86,12 +86,6 @@ namespace Microsoft.IdentityModel.Configuration
             get { return (CustomTypeElement)this["issuerNameRegistry"]; }
         }
 
-        [ConfigurationProperty("issuerTokenResolver")]
-        public CustomTypeElement IssuerTokenResolver
-        {
-            get { return (CustomTypeElement)this["issuerTokenResolver"]; }
-        }
-
         /// <summary>&lt;securityTokenHandlers&gt; with &lt;clear/&gt;, &lt;remove type/&gt; and &lt;add type/&gt;, applied in order to the default handlers.</summary>
         [ConfigurationProperty("securityTokenHandlers")]
         public XmlConfigurationElement SecurityTokenHandlers
@@ -119,7 +113,7 @@ namespace Microsoft.IdentityModel.Configuration
 
     public partial class ServiceConfiguration
     {
-        /// <summary>Applies the element's name, audience URIs, issuer name registry, issuer token resolver and token handlers.</summary>
+        /// <summary>Applies the element's name, audience URIs, issuer name registry and token handlers.</summary>
         internal void LoadConfiguration(ServiceElement element)
         {
             if (element == null) throw new ArgumentNullException("element");
@@ -136,10 +130,6 @@ namespace Microsoft.IdentityModel.Configuration
             if (element.IssuerNameRegistry.IsConfigured)
             {
                 this.IssuerNameRegistry = CustomTypeElement.Resolve<IssuerNameRegistry>(element.IssuerNameRegistry);
-            }
-            if (element.IssuerTokenResolver.IsConfigured)
-            {
-                this.IssuerTokenResolver = CustomTypeElement.Resolve<SecurityTokenResolver>(element.IssuerTokenResolver);
             }
             XmlElement handlers = element.SecurityTokenHandlers.ElementAsXml;
             if (handlers == null) return;

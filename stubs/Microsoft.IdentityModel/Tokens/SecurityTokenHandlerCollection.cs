@@ -223,7 +223,8 @@ namespace Microsoft.IdentityModel.Tokens
             this.AudienceRestriction = new AudienceRestriction();
             this.CertificateValidator = X509CertificateValidator.PeerOrChainTrust;
             this.IssuerNameRegistry = new ConfigurationBasedIssuerNameRegistry();
-            this.IssuerTokenResolver = EmptySecurityTokenResolver.Instance;
+            // As WIF: resolves the certificate a signature carries; whether it is trusted is the issuer name registry's call.
+            this.IssuerTokenResolver = new IssuerTokenResolver();
             this.ServiceTokenResolver = EmptySecurityTokenResolver.Instance;
             this.MaxClockSkew = DefaultMaxClockSkew;
             this.TokenReplayCache = new TokenReplayCache();
