@@ -50,6 +50,28 @@ for dir in "$SITE" "$RP_SITE" "$RP_SITE/saml11"; do
         -e "s|@HOST@|$HOST|g" -e "s|@PORT@|$PORT|g" -e "s|@RP_PORT@|$RP_PORT|g" "$dir/web.template.config" > "$dir/web.config"
 done
 
+# One TLS server of the nginx configuration: port, site folder, fastcgi port.
+server_block() {
+    cat <<BLOCK
+    server {
+        listen 127.0.0.1:$1 ssl;
+        server_name $HOST;
+        ssl_certificate $RUN/service.crt;
+        ssl_certificate_key $RUN/service.key;
+        root $2;
+        # Mono serves any file of the site: keep the assemblies and scripts to ourselves.
+        location ~ /bin/|\.sh\$ { return 404; }
+        location / {
+            fastcgi_pass 127.0.0.1:$3;
+            # fastcgi_params passes HTTPS=on over TLS, which Mono turns into Request.IsSecureConnection.
+            include /etc/nginx/fastcgi_params;
+            fastcgi_param PATH_INFO "";
+            fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+        }
+    }
+BLOCK
+}
+
 cat > "$RUN/nginx.conf" <<CONF
 pid $RUN/nginx.pid;
 error_log $RUN/nginx-error.log;
@@ -61,36 +83,8 @@ http {
     proxy_temp_path $RUN/proxy_temp;
     uwsgi_temp_path $RUN/uwsgi_temp;
     scgi_temp_path $RUN/scgi_temp;
-    server {
-        listen 127.0.0.1:$PORT ssl;
-        server_name $HOST;
-        ssl_certificate $RUN/service.crt;
-        ssl_certificate_key $RUN/service.key;
-        root $SITE;
-        # Mono serves any file of the site: keep the assemblies and scripts to ourselves.
-        location ~ ^/bin/|\.sh\$ { return 404; }
-        location / {
-            fastcgi_pass 127.0.0.1:$FCGI_PORT;
-            # fastcgi_params passes HTTPS=on over TLS, which Mono turns into Request.IsSecureConnection.
-            include /etc/nginx/fastcgi_params;
-            fastcgi_param PATH_INFO "";
-            fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
-        }
-    }
-    server {
-        listen 127.0.0.1:$RP_PORT ssl;
-        server_name $HOST;
-        ssl_certificate $RUN/service.crt;
-        ssl_certificate_key $RUN/service.key;
-        root $RP_SITE;
-        location ~ /bin/ { return 404; }
-        location / {
-            fastcgi_pass 127.0.0.1:$RP_FCGI_PORT;
-            include /etc/nginx/fastcgi_params;
-            fastcgi_param PATH_INFO "";
-            fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
-        }
-    }
+$(server_block "$PORT" "$SITE" "$FCGI_PORT")
+$(server_block "$RP_PORT" "$RP_SITE" "$RP_FCGI_PORT")
 }
 CONF
 

@@ -128,7 +128,7 @@ namespace Solmeren.Tests.IdentityModel
                 var next = signature.NextSibling;
                 string method = signature.GetElementsByTagName("SignatureMethod", SignedXml.XmlDsigNamespaceUrl)[0].Attributes["Algorithm"].Value;
                 signed.RemoveChild(signature);
-                var signedXml = new IdSignedXml(signed) { SigningKey = certificate.PrivateKey };
+                var signedXml = new SamlSite.SamlSignedXml(document) { SigningKey = certificate.PrivateKey };
                 signedXml.SignedInfo.SignatureMethod = method;
                 signedXml.SignedInfo.CanonicalizationMethod = SignedXml.XmlDsigExcC14NTransformUrl;
                 var reference = new Reference("#" + new[] { "ID", "ResponseID", "AssertionID" }.Select(signed.GetAttribute).First(v => v.Length > 0));
@@ -140,21 +140,6 @@ namespace Solmeren.Tests.IdentityModel
                 signed.InsertBefore(document.ImportNode(signedXml.GetXml(), true), next);
             }
             return Convert.ToBase64String(Encoding.UTF8.GetBytes(document.OuterXml));
-        }
-
-        /// <summary>SAML 1.1 names its ids ResponseID and AssertionID.</summary>
-        private sealed class IdSignedXml : SignedXml
-        {
-            public IdSignedXml(XmlElement element)
-                : base(element)
-            {
-            }
-
-            public override XmlElement GetIdElement(XmlDocument document, string idValue)
-            {
-                return base.GetIdElement(document, idValue)
-                    ?? (XmlElement)document.SelectSingleNode("//*[@ResponseID='" + idValue + "' or @AssertionID='" + idValue + "']");
-            }
         }
     }
 }

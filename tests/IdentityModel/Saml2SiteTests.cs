@@ -267,7 +267,7 @@ namespace Solmeren.Tests.IdentityModel
         }
 
         /// <summary>SAML 1.1 names its ids ResponseID and AssertionID.</summary>
-        private sealed class SamlSignedXml : SignedXml
+        internal sealed class SamlSignedXml : SignedXml
         {
             public SamlSignedXml(XmlDocument document)
                 : base(document)
