@@ -1,11 +1,8 @@
 using System;
-using System.IO;
+using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Web;
 using System.Xml;
 using Xunit;
@@ -21,43 +18,43 @@ namespace Solmeren.Tests.IdentityModel
     {
         private const string SignedInAsAlice = "Signed in as <span id=\"user\">alice</span>";
 
-        private static readonly Uri IdpUrl = new Uri(Environment.GetEnvironmentVariable("IDP_SITE_URL") ?? "https://127.0.0.1:8443/");
+        private static readonly Uri IdpUrl = SiteClient.SiteUrl;
 
         private static readonly Uri RpUrl = new Uri(Environment.GetEnvironmentVariable("RP_SITE_URL") ?? new UriBuilder(IdpUrl) { Port = IdpUrl.Port + 10 }.Uri.AbsoluteUri);
 
         [Fact]
         public void Saml2ModuleSignsTheUserInAndOut()
         {
-            var site = new SamlSite();
+            var site = new SiteClient();
             // The refused request is answered with a page that posts the AuthnRequest to the identity provider.
-            var reply = site.Get(Rp("Default.aspx"));
-            Assert.Equal(new Uri(IdpUrl, "sts/saml2"), Action(reply));
+            var page = site.Get(Rp("Default.aspx"));
+            Assert.Equal(new Uri(IdpUrl, "sts/saml2"), page.FormAction);
             var authnRequest = new XmlDocument();
-            authnRequest.LoadXml(Encoding.UTF8.GetString(Convert.FromBase64String(SamlSite.FormFields(reply.Body)["SAMLRequest"])));
+            authnRequest.LoadXml(Encoding.UTF8.GetString(Convert.FromBase64String(page.Fields["SAMLRequest"])));
             Assert.Equal("AuthnRequest", authnRequest.DocumentElement.LocalName);
 
-            SignInAndOut(site, PostForm(site, reply), "Default.aspx");
+            SignInAndOut(site, site.Submit(page), "Default.aspx");
         }
 
         [Fact]
         public void Saml11ModuleSignsTheUserInAndOut()
         {
-            var site = new SamlSite();
-            var reply = site.Get(Rp("saml11/Default.aspx"));
-            Assert.StartsWith(new Uri(IdpUrl, "sts/saml?providerId=").AbsoluteUri, reply.Location.AbsoluteUri);
+            var site = new SiteClient();
+            var page = site.Get(Rp("saml11/Default.aspx"));
+            Assert.StartsWith(new Uri(IdpUrl, "sts/saml?providerId=").AbsoluteUri, page.Location.AbsoluteUri);
 
-            SignInAndOut(site, site.Get(reply.Location.AbsoluteUri), "saml11/Default.aspx");
+            SignInAndOut(site, site.Get(page.Location.AbsoluteUri), "saml11/Default.aspx");
         }
 
         [Fact]
         public void SignInControlSignsTheUserIn()
         {
-            var site = new SamlSite();
-            var reply = site.Get(Rp("SignIn.aspx"));
-            Assert.Equal(new Uri(IdpUrl, "sts/wsfed").AbsoluteUri, reply.Location.GetLeftPart(UriPartial.Path));
-            Assert.Equal("wsignin1.0", HttpUtility.ParseQueryString(reply.Location.Query)["wa"]);
+            var site = new SiteClient();
+            var page = site.Get(Rp("SignIn.aspx"));
+            Assert.Equal(new Uri(IdpUrl, "sts/wsfed").AbsoluteUri, page.Location.GetLeftPart(UriPartial.Path));
+            Assert.Equal("wsignin1.0", HttpUtility.ParseQueryString(page.Location.Query)["wa"]);
 
-            Assert.Contains(SignedInAsAlice, PostForm(site, ResponseForm(site, site.Get(reply.Location.AbsoluteUri))).Body);
+            Assert.Contains(SignedInAsAlice, site.Submit(ResponseForm(site, site.Get(page.Location.AbsoluteUri))).Body);
             // The control wrote the session: the site's protected page shows the user too.
             Assert.Contains(SignedInAsAlice, site.Get(Rp("Default.aspx")).Body);
         }
@@ -67,46 +64,34 @@ namespace Solmeren.Tests.IdentityModel
         [InlineData("saml11/Default.aspx")]
         public void ResponseSignedByAnotherKeyIsRefused(string protectedPage)
         {
-            var site = new SamlSite();
-            var reply = site.Get(Rp(protectedPage));
-            var response = ResponseForm(site, reply.Location == null ? PostForm(site, reply) : site.Get(reply.Location.AbsoluteUri));
-            var resigned = response.Body.Replace(SamlSite.FormFields(response.Body)["SAMLResponse"], ResignWithServiceKey(SamlSite.FormFields(response.Body)["SAMLResponse"]));
+            var site = new SiteClient();
+            var page = site.Get(Rp(protectedPage));
+            var response = ResponseForm(site, page.Location == null ? site.Submit(page) : site.Get(page.Location.AbsoluteUri));
 
-            Assert.DoesNotContain("Signed in as", PostForm(site, new SamlSite.Reply { Body = resigned }).Body);
+            var resigned = new Dictionary<string, string> { { "SAMLResponse", ResignWithServiceKey(response.Fields["SAMLResponse"]) } };
+            Assert.DoesNotContain("Signed in as", site.Submit(response, resigned).Body);
             Assert.DoesNotContain("Signed in as", site.Get(Rp(protectedPage)).Body);
         }
 
-        private static void SignInAndOut(SamlSite site, SamlSite.Reply signInPage, string protectedPage)
+        private static void SignInAndOut(SiteClient site, SiteClient.Page signInPage, string protectedPage)
         {
-            var page = PostForm(site, ResponseForm(site, signInPage));
+            var page = site.Submit(ResponseForm(site, signInPage));
             Assert.Contains(SignedInAsAlice, page.Body);
             Assert.Contains("nameidentifier: alice", page.Body);
             Assert.Contains(SignedInAsAlice, site.Get(Rp(protectedPage)).Body);
 
             site.Get(Rp(protectedPage.Replace("Default.aspx", "SignOut.aspx")));
-            var reply = site.Get(Rp(protectedPage));
-            Assert.DoesNotContain("Signed in as", reply.Body);
-            Assert.StartsWith(IdpUrl.AbsoluteUri, (reply.Location ?? Action(reply)).AbsoluteUri);
+            page = site.Get(Rp(protectedPage));
+            Assert.DoesNotContain("Signed in as", page.Body);
+            Assert.StartsWith(IdpUrl.AbsoluteUri, (page.Location ?? page.FormAction).AbsoluteUri);
         }
 
         /// <summary>Signs alice in on the identity provider's sign-in page; its answer is the form that posts her token to the relying party.</summary>
-        private static SamlSite.Reply ResponseForm(SamlSite site, SamlSite.Reply signInPage)
+        private static SiteClient.Page ResponseForm(SiteClient site, SiteClient.Page signInPage)
         {
-            var reply = site.SignIn(signInPage, "alice", "alice-password");
-            Assert.Equal(RpUrl.Port, Action(reply).Port);
-            return reply;
-        }
-
-        private static SamlSite.Reply PostForm(SamlSite site, SamlSite.Reply reply)
-        {
-            return site.Post(Action(reply).AbsoluteUri, SamlSite.FormFields(reply.Body));
-        }
-
-        private static Uri Action(SamlSite.Reply reply)
-        {
-            var action = Regex.Match(reply.Body, "<form[^>]* action=\"([^\"]*)\"");
-            Assert.True(action.Success, "no form in " + reply.Body);
-            return new Uri(HttpUtility.HtmlDecode(action.Groups[1].Value));
+            var page = site.Submit(signInPage, new Dictionary<string, string> { { "UserName", "alice" }, { "Password", "alice-password" } });
+            Assert.Equal(RpUrl.Port, page.FormAction.Port);
+            return page;
         }
 
         private static string Rp(string address)
@@ -117,7 +102,7 @@ namespace Solmeren.Tests.IdentityModel
         /// <summary>The base64 SAML response with every signature replaced by one made with the identity provider's service (TLS) key.</summary>
         private static string ResignWithServiceKey(string samlResponse)
         {
-            var certificate = new X509Certificate2(SamlSite.RunFile("service.pfx"), string.Empty, X509KeyStorageFlags.Exportable);
+            var certificate = SiteClient.Certificate("service");
             var document = new XmlDocument { PreserveWhitespace = true };
             document.LoadXml(Encoding.UTF8.GetString(Convert.FromBase64String(samlResponse)));
             var signatures = document.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl).Cast<XmlElement>().Reverse().ToList();
