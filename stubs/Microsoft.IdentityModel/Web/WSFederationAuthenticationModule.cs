@@ -126,12 +126,13 @@ namespace Microsoft.IdentityModel.Web
 
     public static class FederatedPassiveSecurityTokenServiceOperations
     {
-        /// <summary>Writes the response as a page that posts it to its base URL.</summary>
+        /// <summary>Writes the response as a page that posts it to its base URL, and ends the HTTP response, as WIF's does.</summary>
         public static void ProcessSignInResponse(SignInResponseMessage signInResponseMessage, HttpResponse httpResponse)
         {
             if (signInResponseMessage == null) throw new ArgumentNullException("signInResponseMessage");
             if (httpResponse == null) throw new ArgumentNullException("httpResponse");
             httpResponse.Write(signInResponseMessage.WriteFormPost());
+            httpResponse.End();
         }
     }
 }

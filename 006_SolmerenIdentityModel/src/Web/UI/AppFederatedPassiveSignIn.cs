@@ -1128,7 +1128,7 @@ namespace Solmeren.IdentityModel.Web.UI
 
 
             }
-            // This runs after the challenge answer as well.
+            // Not reached after the challenge answer: ProcessSignInResponse ends the response.
             this.RedirectToIdentityProvider();
         }
 

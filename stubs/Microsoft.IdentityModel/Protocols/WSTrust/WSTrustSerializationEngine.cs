@@ -92,13 +92,15 @@ namespace Microsoft.IdentityModel.Protocols.WSTrust
             writer.WriteEndElement();
         }
 
-        public void WriteResponse(RequestSecurityTokenResponse rstr, XmlWriter writer, Action writeKnown)
+        /// <summary>The known elements, then, as WIF does, each property by the serializer's WriteXmlElement under its name.</summary>
+        public void WriteResponse(RequestSecurityTokenResponse rstr, XmlWriter writer, Action writeKnown, Action<string, object> writeElement)
         {
             if (rstr == null) throw new ArgumentNullException("rstr");
             if (writer == null) throw new ArgumentNullException("writer");
             writer.WriteStartElement(this.Prefix, ResponseElement, this.TrustNamespace);
             if (!string.IsNullOrEmpty(rstr.Context)) writer.WriteAttributeString("Context", rstr.Context);
             writeKnown();
+            foreach (var property in rstr.Properties) writeElement(property.Key, property.Value);
             writer.WriteEndElement();
         }
 

@@ -156,7 +156,7 @@ namespace Microsoft.IdentityModel.Protocols.WSTrust
 
         public override void WriteXml(RequestSecurityTokenResponse response, XmlWriter writer, WSTrustSerializationContext context)
         {
-            this.engine.WriteResponse(response, writer, () => this.WriteKnownResponseElement(response, writer, context));
+            this.engine.WriteResponse(response, writer, () => this.WriteKnownResponseElement(response, writer, context), (n, v) => this.WriteXmlElement(writer, n, v, response, context));
         }
 
         public override void WriteKnownResponseElement(RequestSecurityTokenResponse rstr, XmlWriter writer, WSTrustSerializationContext context)
@@ -206,7 +206,7 @@ namespace Microsoft.IdentityModel.Protocols.WSTrust
             if (response == null) throw new ArgumentNullException("response");
             if (writer == null) throw new ArgumentNullException("writer");
             if (response.IsFinal) writer.WriteStartElement(this.engine.Prefix, WSTrustSerializationEngine.ResponseCollectionElement, this.engine.TrustNamespace);
-            this.engine.WriteResponse(response, writer, () => this.WriteKnownResponseElement(response, writer, context));
+            this.engine.WriteResponse(response, writer, () => this.WriteKnownResponseElement(response, writer, context), (n, v) => this.WriteXmlElement(writer, n, v, response, context));
             if (response.IsFinal) writer.WriteEndElement();
         }
 
