@@ -146,7 +146,7 @@ namespace Solmeren.Tests.IdentityModel
         }
 
         /// <summary>The subject of the SAML 1.1 assertion in the RSTR, whose signature must verify with the signing certificate.</summary>
-        private static string SignedAssertionName(string response)
+        internal static string SignedAssertionName(string response)
         {
             var document = new XmlDocument { PreserveWhitespace = true };
             document.LoadXml(response.TrimStart('\uFEFF'));
