@@ -11,11 +11,11 @@ namespace Solmeren.Tests.IdentityModel
     /// <summary>
     /// The interactive challenge through the running sites: the identity provider's claims provider challenges the sign-in
     /// of the relying party whose page (examples/RelyingPartySite/Challenge.aspx) hosts the sign-in control, which shows
-    /// the choices and posts the answer back. RP_SITE_URL names the relying-party site (default: the port of IDP_SITE_URL + 10).
+    /// the choices and posts the answer back.
     /// </summary>
     public class InteractiveChallengeSiteTests
     {
-        private static readonly Uri ChallengePage = new Uri(new Uri(Environment.GetEnvironmentVariable("RP_SITE_URL") ?? new UriBuilder(SiteClient.SiteUrl) { Port = SiteClient.SiteUrl.Port + 10 }.Uri.AbsoluteUri), "Challenge.aspx");
+        private static readonly Uri ChallengePage = new Uri(RelyingPartySiteTests.Rp("Challenge.aspx"));
 
         [Fact]
         public void TheAnswerOfTheSignInControlBringsTheSignedTokenOfTheUser()

@@ -94,7 +94,7 @@ namespace Solmeren.Tests.IdentityModel
             return page;
         }
 
-        private static string Rp(string address)
+        internal static string Rp(string address)
         {
             return new Uri(RpUrl, address).AbsoluteUri;
         }
