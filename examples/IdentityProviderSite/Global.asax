@@ -1,4 +1,6 @@
 <%@ Application Language="C#" %>
+<%@ Import Namespace="System.Configuration" %>
+<%@ Import Namespace="System.Security.Principal" %>
 <%@ Import Namespace="System.Web.Routing" %>
 <%@ Import Namespace="Solmeren.IdentityModel.Configuration" %>
 <%@ Import Namespace="Solmeren.IdentityModel.Web" %>
@@ -9,6 +11,27 @@
         // tables that RegisterRoutes reads.
         var protocols = TokenIssuerSection.Current.Protocols;
         PassiveAuthentication.RegisterRoutes(RouteTable.Routes);
+    }
+
+    // The active token service (Services/Trust.svc) has no page to sign in on: its callers send HTTP Basic
+    // credentials of a user of appSettings, as STS/SignIn.aspx checks them.
+    protected void Application_AuthenticateRequest(object sender, EventArgs e)
+    {
+        if (!Request.Path.StartsWith("/Services/Trust.svc", StringComparison.OrdinalIgnoreCase))
+        {
+            return;
+        }
+
+        string userName, password;
+        if (PassiveAuthentication.ExtractCredentialsFromHttpAuthorizationHeader(Context, out userName, out password)
+            && password == ConfigurationManager.AppSettings["user:" + userName])
+        {
+            Context.User = new GenericPrincipal(new GenericIdentity(userName, "Basic"), null);
+        }
+        else
+        {
+            PassiveAuthentication.RequestCredentialsViaHttpAuthorizationHeader(Context, "Solmeren");
+        }
     }
 
     protected void Application_PostAuthenticateRequest(object sender, EventArgs e)

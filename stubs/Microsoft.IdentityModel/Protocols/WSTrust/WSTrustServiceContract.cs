@@ -3,9 +3,18 @@
 namespace Microsoft.IdentityModel.Protocols.WSTrust
 {
     using System;
+    using System.IdentityModel.Selectors;
+    using System.IdentityModel.Tokens;
+    using System.Linq;
+    using System.Net;
+    using System.Security.Principal;
     using System.ServiceModel;
     using System.ServiceModel.Channels;
+    using System.ServiceModel.Description;
+    using System.ServiceModel.Security;
+    using System.Text;
     using System.Threading;
+    using System.Web.Hosting;
     using System.Xml;
     using Microsoft.IdentityModel.Claims;
     using Microsoft.IdentityModel.Configuration;
@@ -128,7 +137,7 @@ namespace Microsoft.IdentityModel.Protocols.WSTrust
             }
             catch (Exception e)
             {
-                FaultException fault = new ExceptionMapper().FromException(e, message.Version.Envelope == EnvelopeVersion.Soap11 ? "http://schemas.xmlsoap.org/soap/envelope/" : "http://www.w3.org/2003/05/soap-envelope", trustNamespace);
+                FaultException fault = new Microsoft.IdentityModel.ExceptionMapper().FromException(e, message.Version.Envelope == EnvelopeVersion.Soap11 ? "http://schemas.xmlsoap.org/soap/envelope/" : "http://www.w3.org/2003/05/soap-envelope", trustNamespace);
                 if (fault != null) throw fault;
                 throw;
             }
@@ -138,12 +147,40 @@ namespace Microsoft.IdentityModel.Protocols.WSTrust
         {
             var current = Thread.CurrentPrincipal as IClaimsPrincipal;
             if (current != null) return current;
-            var securityContext = OperationContext.Current == null ? null : OperationContext.Current.ServiceSecurityContext;
-            if (securityContext != null && securityContext.PrimaryIdentity != null)
+            // Mono's OperationContext.ServiceSecurityContext throws when the message has no security property.
+            var context = OperationContext.Current;
+            var security = context == null ? null : context.IncomingMessageProperties.Security;
+            if (security != null && security.ServiceSecurityContext != null && security.ServiceSecurityContext.PrimaryIdentity != null)
             {
-                return ClaimsPrincipal.CreateFromIdentity(securityContext.PrimaryIdentity);
+                return ClaimsPrincipal.CreateFromIdentity(security.ServiceSecurityContext.PrimaryIdentity);
+            }
+            string userName = context == null ? null : BasicTransportUserName(context);
+            if (userName != null)
+            {
+                return ClaimsPrincipal.CreateFromIdentity(new GenericIdentity(userName, "Basic"));
             }
             return new ClaimsPrincipal(new IClaimsIdentity[] { new ClaimsIdentity() });
+        }
+
+        /// <summary>
+        /// Mono's HTTP transport attaches no security property for the caller it authenticated: on an endpoint whose
+        /// transport demands Basic, the caller is the user of the request's Basic credentials.
+        /// </summary>
+        private static string BasicTransportUserName(OperationContext context)
+        {
+            var endpoint = context.Host.Description.Endpoints.FirstOrDefault(e => e.ListenUri == context.EndpointDispatcher.EndpointAddress.Uri);
+            var transport = endpoint == null ? null : endpoint.Binding.CreateBindingElements().Find<HttpTransportBindingElement>();
+            object property;
+            if (transport == null || transport.AuthenticationScheme != AuthenticationSchemes.Basic
+                || !context.IncomingMessageProperties.TryGetValue(HttpRequestMessageProperty.Name, out property))
+            {
+                return null;
+            }
+            string header = ((HttpRequestMessageProperty)property).Headers[HttpRequestHeader.Authorization];
+            if (header == null || !header.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase)) return null;
+            string credentials = Encoding.GetEncoding("Windows-1252").GetString(Convert.FromBase64String(header.Substring(6).Trim()));
+            int colon = credentials.IndexOf(':');
+            return colon > 0 ? credentials.Substring(0, colon) : null;
         }
 
         protected virtual IAsyncResult BeginDispatchRequest(DispatchContext dispatchContext, AsyncCallback asyncCallback, object asyncState)
@@ -238,8 +275,30 @@ namespace Microsoft.IdentityModel.Protocols.WSTrust
             {
                 this.Credentials.ServiceCertificate.Certificate = certificate;
             }
+            // Mono keeps the host's Credentials out of the description, and its HTTP transport then refuses every
+            // caller of an authenticating endpoint. Under ASP.NET it hands the user name validator the user the site
+            // signed in, with no password, and its Windows validator refuses that.
+            if (this.Description.Behaviors.Find<ServiceCredentials>() == null)
+            {
+                this.Description.Behaviors.Add(this.Credentials);
+            }
+            var userNames = this.Credentials.UserNameAuthentication;
+            if (HostingEnvironment.IsHosted && userNames.UserNamePasswordValidationMode == UserNamePasswordValidationMode.Windows)
+            {
+                userNames.UserNamePasswordValidationMode = UserNamePasswordValidationMode.Custom;
+                userNames.CustomUserNamePasswordValidator = new SignedInUserValidator();
+            }
             this.ConfigureMetadata();
             base.InitializeRuntime();
+        }
+
+        /// <summary>Accepts the user the hosting site signed in; an anonymous request has no user name.</summary>
+        private sealed class SignedInUserValidator : UserNamePasswordValidator
+        {
+            public override void Validate(string userName, string password)
+            {
+                if (string.IsNullOrEmpty(userName)) throw new SecurityTokenValidationException("The site signed in no user.");
+            }
         }
 
         protected virtual void ConfigureMetadata()
