@@ -15,10 +15,14 @@ namespace Microsoft.IdentityModel.Configuration
         public ServiceConfiguration()
         {
             this.Name = string.Empty;
+            this.ExceptionMapper = new ExceptionMapper();
             this.manager = SecurityTokenHandlerCollectionManager.CreateDefaultSecurityTokenHandlerCollectionManager();
         }
 
         public string Name { get; set; }
+
+        /// <summary>Turns the exceptions of the token service into the faults it answers with.</summary>
+        public ExceptionMapper ExceptionMapper { get; set; }
 
         public bool IsInitialized { get; protected set; }
 

@@ -94,6 +94,7 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
                 this.TokenIssuerName = config.IssuerUri.OriginalString;
                 this.DefaultTokenLifetime = config.SecurityTokenService.TokenLifeTime;
                 this.ServiceCertificate = config.ServiceCertificate.Certificate;
+                this.ExceptionMapper = new SolmerenExceptionMapper();
 
                 // setup the service token resolver.
                 List<SecurityToken> serviceTokens = new List<SecurityToken> { new X509SecurityToken(config.ServiceCertificate.Certificate) };
