@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
 using System.Text;
 using System.Xml;
@@ -11,15 +10,11 @@ namespace Solmeren.Tests.IdentityModel
 {
     /// <summary>
     /// Asks the active token service of the running identity provider site (Services/Trust.svc/basic, WS-Trust 1.3,
-    /// HTTP Basic sign-in) for tokens. IDP_SITE_URL names the site, IDP_RUN_DIR the folder of its signing certificate.
+    /// HTTP Basic sign-in) for tokens (see <see cref="SiteClient"/> for the site and its certificates).
     /// </summary>
     public class WSTrustSiteTests
     {
         private const string RelyingParty = "https://127.0.0.1/rp/";
-
-        private static readonly Uri SiteUrl = new Uri(Environment.GetEnvironmentVariable("IDP_SITE_URL") ?? "https://127.0.0.1:8443/");
-
-        private static readonly string RunDirectory = Environment.GetEnvironmentVariable("IDP_RUN_DIR") ?? "/tmp/solmeren-idp";
 
         [Fact]
         public void IssueAnswersWithATokenSignedWithTheSigningCertificateNamingTheUser()
@@ -39,7 +34,7 @@ namespace Solmeren.Tests.IdentityModel
             var signedXml = new SignedXml(token);
             signedXml.LoadXml((XmlElement)token.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl)[0]);
             Assert.Equal("#" + assertion.GetAttribute("ID"), ((Reference)signedXml.SignedInfo.References[0]).Uri);
-            Assert.True(signedXml.CheckSignature(SigningCertificate(), true));
+            Assert.True(signedXml.CheckSignature(SiteClient.Certificate("signing"), true));
         }
 
         [Theory]
@@ -71,7 +66,7 @@ namespace Solmeren.Tests.IdentityModel
         /// <summary>Posts a WS-Trust 1.3 Issue request for a bearer SAML 2.0 token for the realm, signed in with HTTP Basic.</summary>
         private static XmlDocument Post(string realm, string credentials, out HttpStatusCode status)
         {
-            var url = new Uri(SiteUrl, "Services/Trust.svc/basic");
+            var url = new Uri(SiteClient.SiteUrl, "Services/Trust.svc/basic");
             var body = "<s:Envelope xmlns:s='http://www.w3.org/2003/05/soap-envelope' xmlns:a='http://www.w3.org/2005/08/addressing'><s:Header>"
                 + "<a:Action s:mustUnderstand='1'>http://docs.oasis-open.org/ws-sx/ws-trust/200512/RST/Issue</a:Action>"
                 + "<a:MessageID>urn:uuid:" + Guid.NewGuid() + "</a:MessageID><a:To s:mustUnderstand='1'>" + url + "</a:To></s:Header><s:Body>"
@@ -127,15 +122,6 @@ namespace Solmeren.Tests.IdentityModel
             names.AddNamespace("trust", "http://docs.oasis-open.org/ws-sx/ws-trust/200512");
             names.AddNamespace("saml", "urn:oasis:names:tc:SAML:2.0:assertion");
             return names;
-        }
-
-        private static X509Certificate2 SigningCertificate()
-        {
-            // start.sh writes the certificate as PEM.
-            var pem = File.ReadAllText(Path.Combine(RunDirectory, "signing.crt"));
-            var begin = pem.IndexOf("-----BEGIN CERTIFICATE-----", StringComparison.Ordinal) + "-----BEGIN CERTIFICATE-----".Length;
-            var end = pem.IndexOf("-----END CERTIFICATE-----", StringComparison.Ordinal);
-            return new X509Certificate2(Convert.FromBase64String(pem.Substring(begin, end - begin)));
         }
     }
 }
