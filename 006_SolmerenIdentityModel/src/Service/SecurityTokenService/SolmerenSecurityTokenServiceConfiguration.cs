@@ -203,7 +203,9 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
                 var onBehalfOfHandlers = this.SecurityTokenHandlerCollectionManager["OnBehalfOf"];
                 onBehalfOfHandlers.Add(new X509SecurityTokenHandler());
                 onBehalfOfHandlers.Add(new SolmerenSaml11SecurityTokenHandler());
-                onBehalfOfHandlers.Add(new SolmerenSaml2SecurityTokenHandler());
+                // PassiveAuthentication.SignIn also issues with this handler (SAML 2.0 sign-ins put it in
+                // SecurityTokenHandlers), so it writes encrypted assertions as the one registered there.
+                onBehalfOfHandlers.Add(new SolmerenSaml2SecurityTokenHandler() { KeyInfoSerializer = Protocols.SamlUtil.CreateDefaultX509KeyInfoSerializer() });
                 onBehalfOfHandlers.Add(new SolmerenSessionSecurityTokenHandler());
                 onBehalfOfHandlers.Add(new SolmerenEncryptedSecurityTokenHandler());
 
