@@ -49,7 +49,7 @@ namespace Solmeren.Tests.IdentityModel
         private static SiteClient.Page Answer(SiteClient client, string choice)
         {
             var page = client.Submit(client.Get(ChallengePage.AbsoluteUri));
-            page = client.Submit(client.Get(page.Location.AbsoluteUri), new Dictionary<string, string> { { "UserName", "alice" }, { "Password", "alice-password" } });
+            page = client.SignIn(client.Get(page.Location.AbsoluteUri), "alice");
             Assert.Equal(ChallengePage, page.FormAction);
             var challenge = new XmlDocument();
             challenge.LoadXml(page.Fields["wresult"]);

@@ -89,7 +89,7 @@ namespace Solmeren.Tests.IdentityModel
         /// <summary>Signs alice in on the identity provider's sign-in page; its answer is the form that posts her token to the relying party.</summary>
         private static SiteClient.Page ResponseForm(SiteClient site, SiteClient.Page signInPage)
         {
-            var page = site.Submit(signInPage, new Dictionary<string, string> { { "UserName", "alice" }, { "Password", "alice-password" } });
+            var page = site.SignIn(signInPage, "alice");
             Assert.Equal(RpUrl.Port, page.FormAction.Port);
             return page;
         }

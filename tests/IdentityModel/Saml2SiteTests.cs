@@ -8,7 +8,6 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Web;
 using System.Xml;
 using Xunit;
@@ -32,15 +31,15 @@ namespace Solmeren.Tests.IdentityModel
         [InlineData(true)]
         public void AuthnRequestGivesASignedResponseForTheSignedInUser(bool post)
         {
-            var site = new SamlSite();
+            var site = new SiteClient();
             string id;
             var request = AuthnRequest(RelyingParty, out id);
             var form = post
                 ? site.Post("sts/saml2", new Dictionary<string, string> { { "SAMLRequest", Convert.ToBase64String(Encoding.UTF8.GetBytes(request)) }, { "RelayState", "state-1" } })
                 : site.Get("sts/saml2?" + RedirectQuery("SAMLRequest", request, "state-1"));
-            var reply = site.SignIn(form, "alice", "alice-password");
+            var reply = site.SignIn(form, "alice");
 
-            var fields = SamlSite.FormFields(reply.Body);
+            var fields = reply.Fields;
             Assert.Equal("state-1", fields["RelayState"]);
             var response = Load(Encoding.UTF8.GetString(Convert.FromBase64String(fields["SAMLResponse"])));
             var names = Names(response);
@@ -57,10 +56,10 @@ namespace Solmeren.Tests.IdentityModel
         [Fact]
         public void AuthnRequestOfAnUnknownIssuerIsRefusedWithItsMessage()
         {
-            var site = new SamlSite();
+            var site = new SiteClient();
             string id;
             var form = site.Get("sts/saml2?" + RedirectQuery("SAMLRequest", AuthnRequest("https://unknown.example/", out id), null));
-            var reply = site.SignIn(form, "alice", "alice-password");
+            var reply = site.SignIn(form, "alice");
 
             Assert.Equal(HttpStatusCode.BadRequest, reply.Status);
             Assert.Contains("The request Scope 'https://unknown.example/' is not valid or is unsupported.", reply.Body);
@@ -69,10 +68,10 @@ namespace Solmeren.Tests.IdentityModel
         [Fact]
         public void ArtifactResolveReturnsTheResponseOnlyWhenSigned()
         {
-            var site = new SamlSite();
+            var site = new SiteClient();
             string id;
             var form = site.Get("sts/saml2?" + RedirectQuery("SAMLRequest", AuthnRequest(ArtifactRelyingParty, out id), "state-2"));
-            var reply = site.SignIn(form, "alice", "alice-password");
+            var reply = site.SignIn(form, "alice");
             Assert.Equal(HttpStatusCode.Found, reply.Status);
             var query = HttpUtility.ParseQueryString(reply.Location.Query);
             Assert.StartsWith(ArtifactRelyingParty + "saml2", reply.Location.AbsoluteUri);
@@ -82,7 +81,7 @@ namespace Solmeren.Tests.IdentityModel
             var unsigned = ResolveArtifact(query["SAMLart"], null);
             Assert.Equal("urn:oasis:names:tc:SAML:2.0:status:Requester", unsigned.SelectSingleNode("//samlp:ArtifactResponse/samlp:Status/samlp:StatusCode/@Value", Names(unsigned)).Value);
 
-            var resolved = ResolveArtifact(query["SAMLart"], SamlSite.RunFile("rp-artifact.pfx"));
+            var resolved = ResolveArtifact(query["SAMLart"], SiteClient.Certificate("rp-artifact"));
             var names = Names(resolved);
             Assert.Equal("urn:oasis:names:tc:SAML:2.0:status:Success", resolved.SelectSingleNode("//samlp:ArtifactResponse/samlp:Status/samlp:StatusCode/@Value", names).Value);
             var response = (XmlElement)resolved.SelectSingleNode("//samlp:ArtifactResponse/samlp:Response", names);
@@ -94,10 +93,10 @@ namespace Solmeren.Tests.IdentityModel
         [Fact]
         public void SingleLogoutAnswersSuccessAndEndsTheSession()
         {
-            var site = new SamlSite();
+            var site = new SiteClient();
             string id;
             var form = site.Get("sts/saml2?" + RedirectQuery("SAMLRequest", AuthnRequest(RelyingParty, out id), null));
-            site.SignIn(form, "alice", "alice-password");
+            site.SignIn(form, "alice");
 
             string logoutId;
             var reply = site.Get("sts/saml2?" + RedirectQuery("SAMLRequest", LogoutRequest(out logoutId), "state-3"));
@@ -158,19 +157,19 @@ namespace Solmeren.Tests.IdentityModel
             var parts = query.TrimStart('?').Split('&').ToDictionary(p => p.Substring(0, p.IndexOf('=')), p => p.Substring(p.IndexOf('=') + 1));
             var signed = "SAMLResponse=" + parts["SAMLResponse"] + (parts.ContainsKey("RelayState") ? "&RelayState=" + parts["RelayState"] : "") + "&SigAlg=" + parts["SigAlg"];
             var algorithm = HttpUtility.UrlDecode(parts["SigAlg"]).EndsWith("sha256", StringComparison.Ordinal) ? "SHA256" : "SHA1";
-            var key = (RSACryptoServiceProvider)SamlSite.SigningCertificate().PublicKey.Key;
+            var key = (RSACryptoServiceProvider)SiteClient.Certificate("signing").PublicKey.Key;
             return key.VerifyData(Encoding.UTF8.GetBytes(signed), algorithm, Convert.FromBase64String(HttpUtility.UrlDecode(parts["Signature"])));
         }
 
-        /// <summary>A SOAP 1.1 ArtifactResolve to the artifact resolution service, signed with the PFX when one is given.</summary>
-        private static XmlDocument ResolveArtifact(string artifact, string pfx)
+        /// <summary>A SOAP 1.1 ArtifactResolve to the artifact resolution service, signed with the certificate when one is given.</summary>
+        private static XmlDocument ResolveArtifact(string artifact, X509Certificate2 signer)
         {
             var document = Load("<samlp:ArtifactResolve xmlns:samlp=\"" + Protocol + "\" xmlns:saml=\"" + Assertion + "\" ID=\"_" + Guid.NewGuid().ToString("N")
                 + "\" Version=\"2.0\" IssueInstant=\"" + XmlConvert.ToString(DateTime.UtcNow, XmlDateTimeSerializationMode.Utc) + "\"><saml:Issuer>" + ArtifactRelyingParty
                 + "</saml:Issuer><samlp:Artifact>" + artifact + "</samlp:Artifact></samlp:ArtifactResolve>");
-            if (pfx != null)
+            if (signer != null)
             {
-                SamlSite.Sign(document.DocumentElement, new X509Certificate2(File.ReadAllBytes(pfx), "", X509KeyStorageFlags.Exportable), document.DocumentElement.FirstChild);
+                SamlSite.Sign(document.DocumentElement, signer, document.DocumentElement.FirstChild);
             }
 
             return SamlSite.Soap("Services/Saml2ArtifactResolution.svc", document.DocumentElement.OuterXml);
@@ -192,67 +191,18 @@ namespace Solmeren.Tests.IdentityModel
         }
     }
 
-    /// <summary>A browser (cookies, no redirects followed) and a SOAP client of the running site, and the SAML signature checks.</summary>
-    internal sealed class SamlSite
+    /// <summary>A SOAP client of the running site, and the SAML signature checks.</summary>
+    internal static class SamlSite
     {
-        private static readonly Uri SiteUrl = new Uri(Environment.GetEnvironmentVariable("IDP_SITE_URL") ?? "https://127.0.0.1:8443/");
-
-        private readonly CookieContainer cookies = new CookieContainer();
-
-        internal sealed class Reply
-        {
-            public HttpStatusCode Status;
-            public Uri Location;
-            public string Body;
-        }
-
-        public Reply Get(string address)
-        {
-            return this.Send(address, null, null);
-        }
-
-        public Reply Post(string address, IDictionary<string, string> fields)
-        {
-            return this.Send(address, "application/x-www-form-urlencoded", string.Join("&", fields.Select(f => f.Key + "=" + HttpUtility.UrlEncode(f.Value))));
-        }
-
-        /// <summary>Posts the SignIn.aspx form of the reply with the user's name and password.</summary>
-        public Reply SignIn(Reply form, string user, string password)
-        {
-            var fields = FormFields(form.Body);
-            fields["UserName"] = user;
-            fields["Password"] = password;
-            var button = Regex.Match(form.Body, "<input type=\"submit\" name=\"([^\"]+)\" value=\"([^\"]*)\"");
-            fields[button.Groups[1].Value] = button.Groups[2].Value;
-            var action = HttpUtility.HtmlDecode(Regex.Match(form.Body, "<form[^>]* action=\"([^\"]*)\"").Groups[1].Value);
-            return this.Post(action.TrimStart('/'), fields);
-        }
-
-        public static Dictionary<string, string> FormFields(string html)
-        {
-            return Regex.Matches(html, "<input type=\"hidden\" name=\"([^\"]+)\"(?: id=\"[^\"]*\")? value=\"([^\"]*)\"").Cast<Match>()
-                .ToDictionary(m => m.Groups[1].Value, m => HttpUtility.HtmlDecode(m.Groups[2].Value));
-        }
-
         /// <summary>Posts a SOAP 1.1 envelope holding the message and returns the reply envelope.</summary>
         public static XmlDocument Soap(string address, string message)
         {
-            var reply = new SamlSite().Send(address, "text/xml; charset=utf-8",
+            var reply = new SiteClient().Post(address, "text/xml; charset=utf-8",
                 "<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body>" + message + "</s:Body></s:Envelope>");
             Assert.Equal(HttpStatusCode.OK, reply.Status);
             var document = new XmlDocument { PreserveWhitespace = true };
             document.LoadXml(reply.Body);
             return document;
-        }
-
-        public static string RunFile(string name)
-        {
-            return Path.Combine(Environment.GetEnvironmentVariable("IDP_RUN_DIR") ?? "/tmp/solmeren-idp", name);
-        }
-
-        public static X509Certificate2 SigningCertificate()
-        {
-            return new X509Certificate2(RunFile("signing.crt"));
         }
 
         /// <summary>Whether the element's enveloped signature verifies with the site's signing certificate.</summary>
@@ -263,7 +213,7 @@ namespace Solmeren.Tests.IdentityModel
             var signature = document.DocumentElement.ChildNodes.OfType<XmlElement>().First(e => e.LocalName == "Signature" && e.NamespaceURI == SignedXml.XmlDsigNamespaceUrl);
             var signedXml = new SamlSignedXml(document);
             signedXml.LoadXml(signature);
-            return signedXml.CheckSignature(SigningCertificate(), true);
+            return signedXml.CheckSignature(SiteClient.Certificate("signing"), true);
         }
 
         /// <summary>SAML 1.1 names its ids ResponseID and AssertionID.</summary>
@@ -294,42 +244,6 @@ namespace Solmeren.Tests.IdentityModel
             signedXml.KeyInfo.AddClause(new KeyInfoX509Data(certificate));
             signedXml.ComputeSignature();
             element.InsertAfter(element.OwnerDocument.ImportNode(signedXml.GetXml(), true), after);
-        }
-
-        private Reply Send(string address, string contentType, string body)
-        {
-            var request = (HttpWebRequest)WebRequest.Create(new Uri(SiteUrl, address));
-            // The site's TLS certificate is made by start.sh for this machine.
-            request.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => true;
-            request.AllowAutoRedirect = false;
-            request.CookieContainer = this.cookies;
-            if (body != null)
-            {
-                request.Method = "POST";
-                request.ContentType = contentType;
-                var bytes = Encoding.UTF8.GetBytes(body);
-                using (var stream = request.GetRequestStream())
-                {
-                    stream.Write(bytes, 0, bytes.Length);
-                }
-            }
-
-            HttpWebResponse response;
-            try
-            {
-                response = (HttpWebResponse)request.GetResponse();
-            }
-            catch (WebException e) when (e.Response != null)
-            {
-                response = (HttpWebResponse)e.Response;
-            }
-
-            using (response)
-            using (var reader = new StreamReader(response.GetResponseStream()))
-            {
-                var location = response.Headers["Location"];
-                return new Reply { Status = response.StatusCode, Location = location == null ? null : new Uri(location), Body = reader.ReadToEnd() };
-            }
         }
     }
 }

@@ -21,12 +21,12 @@ namespace Solmeren.Tests.IdentityModel
         [InlineData("sts/saml?ID=example&TARGET=target-1")]
         public void ShibbolethAndWayfRequestsGiveASignedResponseForTheSignedInUser(string address)
         {
-            var site = new SamlSite();
+            var site = new SiteClient();
             var form = site.Get(string.Format(address, (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds));
-            var reply = site.SignIn(form, "alice", "alice-password");
+            var reply = site.SignIn(form, "alice");
 
             Assert.Contains("action=\"https://127.0.0.1/rp/saml\"", reply.Body);
-            var fields = SamlSite.FormFields(reply.Body);
+            var fields = reply.Fields;
             Assert.Equal("target-1", fields["TARGET"]);
             var response = new XmlDocument { PreserveWhitespace = true };
             response.LoadXml(Encoding.UTF8.GetString(Convert.FromBase64String(fields["SAMLResponse"])));
@@ -36,7 +36,7 @@ namespace Solmeren.Tests.IdentityModel
         [Fact]
         public void WayfRequestWithAnUnmappedIdGetsTheHandlersError()
         {
-            var reply = new SamlSite().Get("sts/saml?ID=unmapped&TARGET=target-1");
+            var reply = new SiteClient().Get("sts/saml?ID=unmapped&TARGET=target-1");
 
             Assert.Equal(HttpStatusCode.BadRequest, reply.Status);
             Assert.Contains("Cannot get protocol message from HTTP query", reply.Body);
@@ -45,10 +45,10 @@ namespace Solmeren.Tests.IdentityModel
         [Fact]
         public void ArtifactIsResolvedToTheResponse()
         {
-            var site = new SamlSite();
+            var site = new SiteClient();
             var form = site.Get("sts/saml?providerId=https%3A%2F%2F127.0.0.1%2Frp-artifact%2F&shire=https%3A%2F%2F127.0.0.1%2Frp-artifact%2Fsaml&target=target-2&time="
                 + (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds);
-            var reply = site.SignIn(form, "alice", "alice-password");
+            var reply = site.SignIn(form, "alice");
             Assert.Equal(HttpStatusCode.Found, reply.Status);
             var query = HttpUtility.ParseQueryString(reply.Location.Query);
             Assert.Equal("target-2", query["TARGET"]);

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
-using System.Text;
 using System.Text.RegularExpressions;
 
 namespace Solmeren.Tests.IdentityModel
@@ -30,7 +30,19 @@ namespace Solmeren.Tests.IdentityModel
         /// <summary>GET of an address relative to the site, or absolute.</summary>
         public Page Get(string address)
         {
-            return this.Send(new Uri(SiteUrl, address), null);
+            return this.Send(new Uri(SiteUrl, address), null, null);
+        }
+
+        /// <summary>POST of a body of the content type to an address relative to the site, or absolute.</summary>
+        public Page Post(string address, string contentType, string body)
+        {
+            return this.Send(new Uri(SiteUrl, address), contentType, body);
+        }
+
+        /// <summary>POST of the fields as a form to an address relative to the site, or absolute.</summary>
+        public Page Post(string address, IDictionary<string, string> fields)
+        {
+            return this.Post(address, "application/x-www-form-urlencoded", string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value))));
         }
 
         /// <summary>Posts the page's form with its fields, changed or added to by the given ones.</summary>
@@ -42,28 +54,28 @@ namespace Solmeren.Tests.IdentityModel
                 values[field.Key] = field.Value;
             }
 
-            var body = new StringBuilder();
-            foreach (var field in values)
-            {
-                body.Append(body.Length == 0 ? string.Empty : "&").Append(Uri.EscapeDataString(field.Key)).Append('=').Append(Uri.EscapeDataString(field.Value));
-            }
-
-            return this.Send(page.FormAction, body.ToString());
+            return this.Post(page.FormAction.AbsoluteUri, values);
         }
 
-        private Page Send(Uri url, string form)
+        /// <summary>Posts the sign-in page's form with the user's name and password (the name + "-password").</summary>
+        public Page SignIn(Page page, string user)
+        {
+            return this.Submit(page, new Dictionary<string, string> { { "UserName", user }, { "Password", user + "-password" } });
+        }
+
+        private Page Send(Uri url, string contentType, string body)
         {
             var request = (HttpWebRequest)WebRequest.Create(url);
             request.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => true;
             request.CookieContainer = this.cookies;
             request.AllowAutoRedirect = false;
-            if (form != null)
+            if (body != null)
             {
                 request.Method = "POST";
-                request.ContentType = "application/x-www-form-urlencoded";
+                request.ContentType = contentType;
                 using (var writer = new StreamWriter(request.GetRequestStream()))
                 {
-                    writer.Write(form);
+                    writer.Write(body);
                 }
             }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IdentityModel.Selectors;
 using System.IdentityModel.Tokens;
 using System.IO;
@@ -90,7 +89,7 @@ namespace Solmeren.Tests.IdentityModel
         {
             var client = new SiteClient();
             var page = client.Get("sts/wsfed?wa=wsignin1.0&wtrealm=" + Uri.EscapeDataString(realm));
-            page = client.Submit(page, new Dictionary<string, string> { { "UserName", user }, { "Password", user + "-password" } });
+            page = client.SignIn(page, user);
             Assert.Equal(new Uri(realm + "wsfed"), page.FormAction);
             var response = new XmlDocument { PreserveWhitespace = true };
             response.LoadXml(page.Fields["wresult"].TrimStart('\uFEFF'));
@@ -100,9 +99,7 @@ namespace Solmeren.Tests.IdentityModel
         /// <summary>The assertion's NameID, once its signature verifies with the signing certificate.</summary>
         private static string SignedAssertionName(XmlElement assertion)
         {
-            var signedXml = new SignedXml(assertion);
-            signedXml.LoadXml((XmlElement)assertion.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl)[0]);
-            Assert.True(signedXml.CheckSignature(SiteClient.Certificate("signing"), true));
+            Assert.True(SamlSite.Verifies(assertion));
             return assertion.GetElementsByTagName("NameID", Saml2Namespace)[0].InnerText;
         }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using System.Security.Cryptography.Xml;
 using System.Web;
 using System.Xml;
 using Microsoft.IdentityModel.Claims;
@@ -32,11 +31,11 @@ namespace Solmeren.Tests.IdentityModel
             var client = new SiteClient();
             Assert.Equal("false", client.Get(SingleSignOnProbe).Body);
 
-            var wrong = client.Submit(client.Get(SignInAddress(PostRealm)), Credentials("alice", "wrong"));
+            var wrong = client.Submit(client.Get(SignInAddress(PostRealm)), new Dictionary<string, string> { { "UserName", "alice" }, { "Password", "wrong" } });
             Assert.Contains("Unknown user or wrong password.", wrong.Body);
             Assert.True(wrong.Fields.ContainsKey("Password"));
 
-            AssertTokenPostedFor("alice", client.Submit(wrong, Credentials("alice", "alice-password")));
+            AssertTokenPostedFor("alice", client.SignIn(wrong, "alice"));
             Assert.Equal("true", client.Get(SingleSignOnProbe).Body);
 
             // The single sign-on cookie answers the second sign-in without the form.
@@ -125,16 +124,11 @@ namespace Solmeren.Tests.IdentityModel
             return "sts/wsfed?wa=wsignin1.0&wctx=ctx&wtrealm=" + Uri.EscapeDataString(realm);
         }
 
-        private static Dictionary<string, string> Credentials(string user, string password)
-        {
-            return new Dictionary<string, string> { { "UserName", user }, { "Password", password } };
-        }
-
         /// <summary>Signs in to the relying party, through the form unless single sign-on answers.</summary>
         private static SiteClient.Page SignIn(SiteClient client, string realm, string user)
         {
             var page = client.Get(SignInAddress(realm));
-            return page.Fields.ContainsKey("Password") ? client.Submit(page, Credentials(user, user + "-password")) : page;
+            return page.Fields.ContainsKey("Password") ? client.SignIn(page, user) : page;
         }
 
         private static void AssertTokenPostedFor(string user, SiteClient.Page page)
@@ -151,9 +145,7 @@ namespace Solmeren.Tests.IdentityModel
             var document = new XmlDocument { PreserveWhitespace = true };
             document.LoadXml(response.TrimStart('\uFEFF'));
             var assertion = (XmlElement)document.GetElementsByTagName("Assertion", "urn:oasis:names:tc:SAML:1.0:assertion")[0];
-            var signedXml = new AssertionSignedXml(assertion);
-            signedXml.LoadXml((XmlElement)assertion.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl)[0]);
-            Assert.True(signedXml.CheckSignature(SiteClient.Certificate("signing"), true));
+            Assert.True(SamlSite.Verifies(assertion));
             return assertion.GetElementsByTagName("NameIdentifier", assertion.NamespaceURI)[0].InnerText;
         }
 
@@ -162,20 +154,6 @@ namespace Solmeren.Tests.IdentityModel
             using (var key = SiteClient.Certificate(certificate).GetRSAPrivateKey())
             {
                 return key.SignData(data, HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1);
-            }
-        }
-
-        /// <summary>A SAML 1.1 assertion names its signed element by AssertionID.</summary>
-        private sealed class AssertionSignedXml : SignedXml
-        {
-            public AssertionSignedXml(XmlElement element)
-                : base(element)
-            {
-            }
-
-            public override XmlElement GetIdElement(XmlDocument document, string idValue)
-            {
-                return document.SelectSingleNode("//*[@AssertionID='" + idValue + "']") as XmlElement ?? base.GetIdElement(document, idValue);
             }
         }
 
