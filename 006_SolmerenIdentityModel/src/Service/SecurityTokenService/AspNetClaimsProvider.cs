@@ -39,8 +39,8 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
             Contract.Requires(principal.Identities != null);
             Contract.Ensures(Contract.Result<IClaimsIdentity>() != null);
 
-            AttributeStoreCollection attributeStoresCollection = new AttributeStoreCollection();
-            ClaimDescriptionCollection definedClaimDescription = new ClaimDescriptionCollection();
+            AttributeStoreCollection attributeStoresCollection = TokenIssuerSection.Current.AttributeStore.AttrbuteStores;
+            ClaimDescriptionCollection definedClaimDescription = TokenIssuerSection.Current.AttributeStore.ClaimDescriptions;
 
             Func<Claim, string, bool> match = (Claim c, string t) => c.ClaimType.Equals(t, StringComparison.OrdinalIgnoreCase);
 
@@ -84,7 +84,7 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
                     List<string> parameters = new List<string>();
                     parameters.Add(nameIdentifier);
                     parameters.AddRange(key.Select(c => c.Parameter));
-                    string[][] result = attributeStore.EndExecuteQuery(attributeStore.BeginExecuteQuery(attributeStoreElement.InitializeData, parameters.ToArray(), null, null));
+                    string[][] result = attributeStore.EndExecuteQuery(attributeStore.BeginExecuteQuery(null, parameters.ToArray(), null, null));
 
                     if (result.Length != 0)
                     {
@@ -115,7 +115,7 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
         {
             Contract.Ensures(Contract.Result<ReadOnlyCollection<DisplayClaim>>() != null);
             List<DisplayClaim> displayClaims = new List<DisplayClaim>();
-            ClaimDescriptionCollection cdc = new ClaimDescriptionCollection();
+            ClaimDescriptionCollection cdc = TokenIssuerSection.Current.AttributeStore.ClaimDescriptions;
             DisplayClaim displayClaim;
             foreach (ClaimDescriptionElement claimDescription in cdc)
             {
