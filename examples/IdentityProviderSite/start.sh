@@ -1,8 +1,9 @@
 #!/usr/bin/env bash
 # Builds the identity provider (006) into the site's bin/, makes this machine's certificates and
 # web.config if missing, and starts fastcgi-mono-server4 and nginx (TLS) on 127.0.0.1.
+# Before the site it starts the SQL Server stand-in (stubs/SqlServer) and makes the role database.
 # Stop with stop.sh. Settings: IDP_RUN_DIR (certificates, logs, pids; default /tmp/solmeren-idp),
-# IDP_HOST (127.0.0.1), IDP_PORT (8443, https), IDP_FCGI_PORT (9001).
+# IDP_HOST (127.0.0.1), IDP_PORT (8443, https), IDP_FCGI_PORT (9001), IDP_SQL_PORT (14330).
 set -euo pipefail
 SITE="$(cd "$(dirname "$0")" && pwd)"
 ROOT="$(cd "$SITE/../.." && pwd)"
@@ -10,12 +11,27 @@ RUN="${IDP_RUN_DIR:-/tmp/solmeren-idp}"
 HOST="${IDP_HOST:-127.0.0.1}"
 PORT="${IDP_PORT:-8443}"
 FCGI_PORT="${IDP_FCGI_PORT:-9001}"
+SQL_PORT="${IDP_SQL_PORT:-14330}"
 mkdir -p "$RUN" "$SITE/bin"
 "$SITE/stop.sh"
 
 # The site's bin/ gets 006 and the assemblies it references (WIF and Security.Cryptography stand-ins).
 dotnet build "$ROOT/006_SolmerenIdentityModel/Solmeren.IdentityModel.csproj" -nologo -v q -o "$RUN/build"
 cp "$RUN/build/"*.dll "$SITE/bin/"
+
+# The SQL Server stand-in for SqlAttributeStore and SqlArtifactStorage: it runs 006's artifact store
+# schema and the site's attribute table, then listens on 127.0.0.1:$SQL_PORT.
+dotnet build "$ROOT/stubs/SqlServer/SqlServer.csproj" -nologo -v q -o "$RUN/sqlserver"
+nohup mono "$RUN/sqlserver/SqlServer.exe" "$SQL_PORT" "$ROOT/006_SolmerenIdentityModel/sql/ArtifactStore.sql" \
+    "$SITE/App_Data/Attributes.sql" > "$RUN/sqlserver.out" 2>&1 &
+echo $! > "$RUN/sqlserver.pid"
+for _ in $(seq 1 30); do
+    grep -q listening "$RUN/sqlserver.out" && break
+    sleep 1
+done
+# The role database of Mono's SqliteRoleProvider.
+rm -f "$RUN/roles.sqlite"
+sqlite3 "$RUN/roles.sqlite" < "$SITE/App_Data/Roles.sql"
 
 # Signing certificate and service certificate (the latter also serves TLS), password-less PFX in
 # the 3DES/SHA1 form that Mono reads.
@@ -33,6 +49,7 @@ read -r VALIDATION_KEY DECRYPTION_KEY < "$RUN/machinekey"
 
 sed -e "s|@SIGNING_PFX@|$(base64 -w0 "$RUN/signing.pfx")|" -e "s|@SERVICE_PFX@|$(base64 -w0 "$RUN/service.pfx")|" \
     -e "s|@VALIDATION_KEY@|$VALIDATION_KEY|" -e "s|@DECRYPTION_KEY@|$DECRYPTION_KEY|" \
+    -e "s|@SQL_PORT@|$SQL_PORT|" -e "s|@RUN_DIR@|$RUN|" \
     -e "s|@HOST@|$HOST|g" -e "s|@PORT@|$PORT|g" "$SITE/web.template.config" > "$SITE/web.config"
 
 cat > "$RUN/nginx.conf" <<CONF

@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
-# Stops the nginx and fastcgi-mono-server4 that start.sh started (by their pid files).
+# Stops the nginx, fastcgi-mono-server4 and SQL Server stand-in that start.sh started (by their pid files).
 RUN="${IDP_RUN_DIR:-/tmp/solmeren-idp}"
-for f in "$RUN/nginx.pid" "$RUN/fastcgi.pid"; do
+for f in "$RUN/nginx.pid" "$RUN/fastcgi.pid" "$RUN/sqlserver.pid"; do
     if [ -f "$f" ]; then
         kill "$(cat "$f")" 2>/dev/null || true
         rm -f "$f"

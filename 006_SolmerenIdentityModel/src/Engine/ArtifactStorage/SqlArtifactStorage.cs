@@ -4,6 +4,15 @@ namespace Solmeren.IdentityModel.Engine.ArtifactStorage
     using System.Configuration;
     using System.Data;
     using System.Data.SqlClient;
+    using System.Globalization;
+    using System.IO;
+    using System.ServiceModel.Security;
+    using System.Xml;
+    using Solmeren.IdentityModel.Configuration;
+    using Solmeren.IdentityModel.Protocols.Saml2;
+    using Solmeren.IdentityModel.Protocols.WSTrust;
+    using Microsoft.IdentityModel.Protocols.WSTrust;
+    using Microsoft.IdentityModel.Tokens;
     using Solmeren.IdentityModel.Threading;
     using Microsoft.IdentityModel.Threading;
     using System.Diagnostics.Contracts;
@@ -24,6 +33,12 @@ namespace Solmeren.IdentityModel.Engine.ArtifactStorage
         private const string SqlGetArtifact = "ArtifactStore.GetArtifact";
         private const string SqlExpireArtifact = "ArtifactStore.Expire";
         #endregion
+
+        /// <summary>
+        /// The message property the WS-Federation provider and the reference service keep the
+        /// WS-Trust version in.
+        /// </summary>
+        private const string TrustVersionKey = "TrustVersion";
 
         /// <summary>
         /// Sql connection string
@@ -112,7 +127,7 @@ namespace Solmeren.IdentityModel.Engine.ArtifactStorage
             // Kind is sent as a single byte, so ArtifactKind values must fit in 0 to 255 to
             // survive the round trip through GetByte.
             query.Parameters.Add(new SqlParameter("Kind", (byte)data.Kind));
-            query.Parameters.Add(new SqlParameter("Data", data.Data));
+            query.Parameters.Add(new SqlParameter("Data", WriteData(data.Data)));
             query.CommandType = CommandType.StoredProcedure;
 
             var asyncResult = new TypedAsyncResult<byte[]>(callback, state);
@@ -373,7 +388,7 @@ namespace Solmeren.IdentityModel.Engine.ArtifactStorage
                     // constructor set.
                     if (!reader.IsDBNull(dataOrdinal))
                     {
-                        result.Data = reader.GetString(dataOrdinal);
+                        result.Data = ReadData(result.Kind, reader.GetString(dataOrdinal));
                     }
                 }
             }
@@ -390,6 +405,72 @@ namespace Solmeren.IdentityModel.Engine.ArtifactStorage
 
             Contract.Assert(asyncState.AsyncResult is TypedAsyncResult<ArtifactStorageData>, "asyncResult");
             ((TypedAsyncResult<ArtifactStorageData>)asyncState.AsyncResult).Complete(result, false, exception);
+        }
+
+        /// <summary>
+        /// Writes the artifact's data in the XML form the protocols send it in: a token (kind
+        /// SecurityToken) as its XML, a SAML 2.0 message or a WS-Trust message (kind SamlMessage)
+        /// as their serializers write them.
+        /// </summary>
+        private static string WriteData(object data)
+        {
+            var handlers = TokenIssuerSection.Current.SecurityTokenService.SecurityTokenServiceConfiguration.SecurityTokenHandlerCollectionManager;
+            var text = new StringWriter(CultureInfo.InvariantCulture);
+            using (var writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                var token = data as SecurityTokenElement;
+                var trustMessage = data as WSTrustMessage;
+                if (token != null && token.SecurityTokenXml != null)
+                {
+                    token.SecurityTokenXml.WriteTo(writer);
+                }
+                else if (token != null)
+                {
+                    handlers["OnBehalfOf"].WriteToken(writer, token.GetSecurityToken());
+                }
+                else if (trustMessage != null)
+                {
+                    object version;
+                    trustMessage.Properties.TryGetValue(TrustVersionKey, out version);
+                    new WSTrustProtocolSerializer(new WSTrustSerializationContext(handlers)).WriteWsTrustMessage(writer, trustMessage, (version as TrustVersion) ?? TrustVersion.Default);
+                }
+                else
+                {
+                    new Saml2ProtocolSerializer(null, null, handlers["OnBehalfOf"]).WriteSamlMessage(writer, (Saml2Message)data);
+                }
+            }
+
+            return text.ToString();
+        }
+
+        /// <summary>
+        /// Reads back what <see cref="WriteData"/> wrote, to the object the resolution services
+        /// expect for the kind.
+        /// </summary>
+        private static object ReadData(ArtifactKind kind, string text)
+        {
+            var handlers = TokenIssuerSection.Current.SecurityTokenService.SecurityTokenServiceConfiguration.SecurityTokenHandlerCollectionManager;
+            var document = new XmlDocument { PreserveWhitespace = true, XmlResolver = null };
+            document.LoadXml(text);
+            if (kind == ArtifactKind.SecurityToken)
+            {
+                return new SecurityTokenElement(document.DocumentElement, handlers["OnBehalfOf"]);
+            }
+
+            using (var reader = new XmlNodeReader(document))
+            {
+                reader.MoveToContent();
+                var trustSerializer = new WSTrustProtocolSerializer(new WSTrustSerializationContext(handlers));
+                if (!trustSerializer.CanReadWsTrustMesage(reader))
+                {
+                    return new Saml2ProtocolSerializer(null, null, handlers["OnBehalfOf"]).ReadSamlMessage(reader);
+                }
+
+                TrustVersion version;
+                WSTrustMessage message = trustSerializer.ReadWsTrustMessage(reader, out version);
+                message.Properties[TrustVersionKey] = version;
+                return message;
+            }
         }
 
         /// <summary>
