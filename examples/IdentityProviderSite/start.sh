@@ -77,6 +77,9 @@ http {
         location ~ ^/bin/|\.sh\$ { return 404; }
         location / {
             fastcgi_pass 127.0.0.1:$FCGI_PORT;
+            # The sign-in replies set session cookies larger than nginx's default header buffer.
+            fastcgi_buffer_size 64k;
+            fastcgi_buffers 8 64k;
             # fastcgi_params passes HTTPS=on over TLS, which Mono turns into Request.IsSecureConnection.
             include /etc/nginx/fastcgi_params;
             fastcgi_param PATH_INFO "";

@@ -61,7 +61,9 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
             string dateType = "http://www.w3.org/2001/XMLSchema#dateTime";
             claims.Add(new Claim(ClaimTypes.AuthenticationInstant, XmlConvert.ToString(DateTime.UtcNow, "yyyy-MM-ddTHH:mm:ss.fffZ"), dateType));
 
-            foreach (Claim claim in principal.FindAll(claim => claim.ValueType != ClaimTypes.AuthenticationMethod && claim.ValueType != ClaimTypes.AuthenticationInstant))
+            // The claims added here (authentication method and instant, the attribute stores' claims)
+            // are not copied from the principal, which holds them when it comes from an earlier token.
+            foreach (Claim claim in principal.FindAll(claim => claim.ClaimType != ClaimTypes.AuthenticationMethod && claim.ClaimType != ClaimTypes.AuthenticationInstant && definedClaimDescription[claim.ClaimType] == null))
             {
                 claims.Add(claim);
             }
