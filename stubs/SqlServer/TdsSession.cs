@@ -1,7 +1,9 @@
 // Stands in for the network side of a SQL Server: one client connection speaking TDS 7.4 as far
 // as System.Data.SqlClient needs it: PRELOGIN (no encryption), LOGIN7, SQL batches, RPC
-// (sp_executesql and stored procedures by name), ATTENTION; replies are COLMETADATA/ROW/DONE
-// tokens of the types varchar, nvarchar, tinyint, int, bigint and datetime, or ERROR.
+// (sp_executesql and stored procedures by name), ATTENTION and transaction manager requests (a
+// pooled connection leaving a transaction; answered with DONE, there are no transactions). Replies
+// are COLMETADATA/ROW/DONE tokens of the types varchar, nvarchar, tinyint, int, bigint and
+// datetime, or ERROR.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,11 +14,10 @@ namespace Solmeren.Stubs.SqlServer
 {
     public sealed class TdsSession
     {
-        const byte SqlBatch = 0x01, Rpc = 0x03, Reply = 0x04, Attention = 0x06, Login7 = 0x10, PreLogin = 0x12;
+        const byte SqlBatch = 0x01, Rpc = 0x03, Reply = 0x04, Attention = 0x06, TransactionManager = 0x0E, Login7 = 0x10, PreLogin = 0x12;
         const byte BigVarChar = 0xA7, NVarChar = 0xE7, BigVarBinary = 0xA5, IntN = 0x26, BitN = 0x68, FltN = 0x6D, DateTimeN = 0x6F;
         const ushort DoneMore = 0x01, DoneError = 0x02, DoneCount = 0x10, DoneAttention = 0x20;
         const ushort ProcSpExecuteSql = 10;
-        const int PacketSize = 4096;
 
         /// <summary>Latin1_General_CI_AS: LCID 0x0409, code page 1252.</summary>
         static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
@@ -25,6 +26,9 @@ namespace Solmeren.Stubs.SqlServer
 
         readonly NetworkStream stream;
         readonly StandInDatabase database;
+
+        /// <summary>The packet size the client asks for in LOGIN7, as a SQL Server grants it.</summary>
+        int packetSize = 4096;
 
         public TdsSession(TcpClient client, StandInDatabase database)
         {
@@ -56,10 +60,11 @@ namespace Solmeren.Stubs.SqlServer
                     switch (type)
                     {
                         case PreLogin: WritePreLogin(reply); break;
-                        case Login7: WriteLoginAck(reply); break;
+                        case Login7: packetSize = BitConverter.ToInt32(message, 8); WriteLoginAck(reply, packetSize); break;
                         case SqlBatch:
                         case Rpc: Execute(type, message, reply); break;
                         case Attention: WriteDone(reply, 0xFD, DoneAttention, 0); break;
+                        case TransactionManager: WriteDone(reply, 0xFD, 0, 0); break;
                         default: WriteError(reply, "Unsupported TDS message type " + type + "."); WriteDone(reply, 0xFD, DoneError, 0); break;
                     }
                     Send(((MemoryStream)reply.BaseStream).ToArray());
@@ -110,7 +115,7 @@ namespace Solmeren.Stubs.SqlServer
             int offset = 0;
             do
             {
-                int length = Math.Min(PacketSize - 8, payload.Length - offset);
+                int length = Math.Min(packetSize - 8, payload.Length - offset);
                 bool last = offset + length == payload.Length;
                 var packet = new byte[length + 8];
                 packet[0] = Reply;
@@ -151,11 +156,11 @@ namespace Solmeren.Stubs.SqlServer
             w.Write((byte)value);
         }
 
-        static void WriteLoginAck(BinaryWriter w)
+        static void WriteLoginAck(BinaryWriter w, int packetSize)
         {
             WriteEnvChange(w, 1, Encoding.Unicode.GetBytes("master"), true);
             WriteEnvChange(w, 7, Collation, false);
-            WriteEnvChange(w, 4, Encoding.Unicode.GetBytes(PacketSize.ToString()), true);
+            WriteEnvChange(w, 4, Encoding.Unicode.GetBytes(packetSize.ToString()), true);
             const string program = "SqlServer stand-in";
             w.Write((byte)0xAD);
             w.Write((ushort)(1 + 4 + 1 + program.Length * 2 + 4));

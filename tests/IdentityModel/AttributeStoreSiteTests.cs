@@ -5,6 +5,8 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
@@ -23,6 +25,8 @@ namespace Solmeren.Tests.IdentityModel
         private const string Realm = "https://127.0.0.1/rp/";
 
         private const string ArtifactRealm = "https://127.0.0.1/rp-artifact/";
+
+        private static readonly string RunDirectory = Environment.GetEnvironmentVariable("IDP_RUN_DIR") ?? "/tmp/solmeren-idp";
 
         private static readonly Uri SiteUrl = new Uri(Environment.GetEnvironmentVariable("IDP_SITE_URL") ?? "https://127.0.0.1:8443/");
 
@@ -60,6 +64,22 @@ namespace Solmeren.Tests.IdentityModel
             var second = Soap("Services/SamlArtifactResolution.svc", request);
             Assert.DoesNotContain("saml:Assertion", second);
             Assert.False(Stored(artifact, 22));
+        }
+
+        [Fact]
+        public void AWsFedArtifactResolvesOnceFromTheSqlStorage()
+        {
+            var pointer = new Uri(Redirect(SignIn("sts/wsfed?wa=wsignin1.0&wtrealm=" + Encode(ArtifactRealm), "alice"))["wresultptr"]);
+            var artifact = HttpUtility.ParseQueryString(pointer.Query)["art"];
+            // The relying party signs the artifact with its key (start.sh made rp-artifact.pfx).
+            var key = (RSACryptoServiceProvider)new X509Certificate2(Path.Combine(RunDirectory, "rp-artifact.pfx"), string.Empty).PrivateKey;
+            var signature = key.SignData(Convert.FromBase64String(artifact), "SHA1");
+            var reference = new Uri(pointer.AbsoluteUri + "&wtrealm=" + Encode(ArtifactRealm) + "&wsign=" + Encode(Convert.ToBase64String(signature)));
+
+            // The artifact (type code, assertion handle, source location) is kept in the SQL table until resolved.
+            Assert.True(Stored(artifact, 2));
+            Assert.Contains("employeenumber", Read(Send(reference, new CookieContainer(), null)));
+            Assert.False(Stored(artifact, 2));
         }
 
         /// <summary>Whether the SQL artifact storage holds the artifact whose handle starts at the offset.</summary>
@@ -120,7 +140,7 @@ namespace Solmeren.Tests.IdentityModel
         private static HttpWebResponse Send(Uri url, CookieContainer cookies, string form)
         {
             var request = Request(url, cookies);
-            return form == null ? (HttpWebResponse)request.GetResponse() : Post(request, "application/x-www-form-urlencoded", form);
+            return form == null ? Response(request) : Post(request, "application/x-www-form-urlencoded", form);
         }
 
         private static HttpWebRequest Request(Uri url, CookieContainer cookies)
@@ -142,6 +162,12 @@ namespace Solmeren.Tests.IdentityModel
             {
                 stream.Write(bytes, 0, bytes.Length);
             }
+            return Response(request);
+        }
+
+        /// <summary>The response, also when its status is an error.</summary>
+        private static HttpWebResponse Response(HttpWebRequest request)
+        {
             try
             {
                 return (HttpWebResponse)request.GetResponse();
