@@ -4,7 +4,8 @@
 # the relying-party site ../RelyingPartySite (applications / and /saml11/) on a port of its own.
 # Stop with stop.sh. Settings: IDP_RUN_DIR (certificates, logs, pids; default /tmp/solmeren-idp),
 # IDP_HOST (127.0.0.1), IDP_PORT (8443, https), IDP_FCGI_PORT (9001), RP_PORT (IDP_PORT + 10, https),
-# RP_FCGI_PORT (IDP_FCGI_PORT + 10).
+# RP_FCGI_PORT (IDP_FCGI_PORT + 10), IDP_SQL_PORT (14330). Before the sites it starts the SQL Server stand-in
+# (stubs/SqlServer) and makes the role database.
 set -euo pipefail
 SITE="$(cd "$(dirname "$0")" && pwd)"
 ROOT="$(cd "$SITE/../.." && pwd)"
@@ -12,6 +13,7 @@ RUN="${IDP_RUN_DIR:-/tmp/solmeren-idp}"
 HOST="${IDP_HOST:-127.0.0.1}"
 PORT="${IDP_PORT:-8443}"
 FCGI_PORT="${IDP_FCGI_PORT:-9001}"
+SQL_PORT="${IDP_SQL_PORT:-14330}"
 RP_SITE="$(cd "$SITE/../RelyingPartySite" && pwd)"
 RP_PORT="${RP_PORT:-$((PORT + 10))}"
 RP_FCGI_PORT="${RP_FCGI_PORT:-$((FCGI_PORT + 10))}"
@@ -21,6 +23,20 @@ mkdir -p "$RUN" "$SITE/bin" "$RP_SITE/bin" "$RP_SITE/saml11/bin"
 # The site's bin/ gets 006 and the assemblies it references (WIF and Security.Cryptography stand-ins).
 dotnet build "$ROOT/006_SolmerenIdentityModel/Solmeren.IdentityModel.csproj" -nologo -v q -o "$RUN/build"
 for bin in "$SITE/bin" "$RP_SITE/bin" "$RP_SITE/saml11/bin"; do cp "$RUN/build/"*.dll "$bin/"; done
+
+# The SQL Server stand-in for SqlAttributeStore and SqlArtifactStorage: it runs 006's artifact store
+# schema and the site's attribute table, then listens on 127.0.0.1:$SQL_PORT.
+dotnet build "$ROOT/stubs/SqlServer/SqlServer.csproj" -nologo -v q -o "$RUN/sqlserver"
+nohup mono "$RUN/sqlserver/SqlServer.exe" "$SQL_PORT" "$ROOT/006_SolmerenIdentityModel/sql/ArtifactStore.sql" \
+    "$SITE/App_Data/Attributes.sql" > "$RUN/sqlserver.out" 2>&1 &
+echo $! > "$RUN/sqlserver.pid"
+for _ in $(seq 1 30); do
+    grep -q listening "$RUN/sqlserver.out" && break
+    sleep 1
+done
+# The role database of Mono's SqliteRoleProvider.
+rm -f "$RUN/roles.sqlite"
+sqlite3 "$RUN/roles.sqlite" < "$SITE/App_Data/Roles.sql"
 
 # Signing certificate and service certificate (the latter also serves TLS), password-less PFX in
 # the 3DES/SHA1 form that Mono reads.
@@ -51,7 +67,7 @@ for dir in "$SITE" "$RP_SITE" "$RP_SITE/saml11"; do
         -e "s|@SIGNING_CRT@|$SIGNING_CRT|" -e "s|@SIGNING_THUMBPRINT@|$SIGNING_THUMBPRINT|" \
         -e "s|@RP_ARTIFACT_CRT@|$(openssl x509 -in "$RUN/rp-artifact.crt" -outform der | base64 -w0)|" \
         -e "s|@RP_ENCRYPTION_CRT@|$(openssl x509 -in "$RUN/rp-encryption.crt" -outform der | base64 -w0)|" \
-        -e "s|@SWT_KEY@|$(cat "$RUN/swt.key")|" \
+        -e "s|@SWT_KEY@|$(cat "$RUN/swt.key")|" -e "s|@SQL_PORT@|$SQL_PORT|" -e "s|@RUN_DIR@|$RUN|" \
         -e "s|@VALIDATION_KEY@|$VALIDATION_KEY|" -e "s|@DECRYPTION_KEY@|$DECRYPTION_KEY|" \
         -e "s|@HOST@|$HOST|g" -e "s|@PORT@|$PORT|g" -e "s|@RP_PORT@|$RP_PORT|g" "$dir/web.template.config" > "$dir/web.config"
 done
@@ -69,6 +85,9 @@ server_block() {
         location ~ /bin/|\.sh\$ { return 404; }
         location / {
             fastcgi_pass 127.0.0.1:$3;
+            # The sign-in replies set session cookies larger than nginx's default header buffer.
+            fastcgi_buffer_size 64k;
+            fastcgi_buffers 8 64k;
             # fastcgi_params passes HTTPS=on over TLS, which Mono turns into Request.IsSecureConnection.
             include /etc/nginx/fastcgi_params;
             fastcgi_param PATH_INFO "";

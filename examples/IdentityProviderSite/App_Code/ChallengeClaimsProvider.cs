@@ -5,11 +5,11 @@ using Solmeren.IdentityModel.Protocols.WSTrust;
 using Solmeren.IdentityModel.Service.SecurityTokenService;
 
 /// <summary>
-/// The site's claims provider: the user's claims as DefaultClaimsProvider gives them. A sign-in for the relying party
+/// The site's claims provider: the user's claims as AspNetClaimsProvider gives them. A sign-in for the relying party
 /// whose realm ends in "/Challenge.aspx" first asks the user a choice (a WS-Trust 1.4 choice challenge); the token service
 /// asks no more once the request carries the answer.
 /// </summary>
-public class ChallengeClaimsProvider : DefaultClaimsProvider
+public class ChallengeClaimsProvider : AspNetClaimsProvider
 {
     public override InteractiveChallenge GetInteraciveChallenge(IClaimsPrincipal principal, RequestSecurityToken request)
     {

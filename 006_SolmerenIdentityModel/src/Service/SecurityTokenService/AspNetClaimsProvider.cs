@@ -39,8 +39,8 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
             Contract.Requires(principal.Identities != null);
             Contract.Ensures(Contract.Result<IClaimsIdentity>() != null);
 
-            AttributeStoreCollection attributeStoresCollection = new AttributeStoreCollection();
-            ClaimDescriptionCollection definedClaimDescription = new ClaimDescriptionCollection();
+            AttributeStoreCollection attributeStoresCollection = TokenIssuerSection.Current.AttributeStore.AttrbuteStores;
+            ClaimDescriptionCollection definedClaimDescription = TokenIssuerSection.Current.AttributeStore.ClaimDescriptions;
 
             Func<Claim, string, bool> match = (Claim c, string t) => c.ClaimType.Equals(t, StringComparison.OrdinalIgnoreCase);
 
@@ -61,7 +61,9 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
             string dateType = "http://www.w3.org/2001/XMLSchema#dateTime";
             claims.Add(new Claim(ClaimTypes.AuthenticationInstant, XmlConvert.ToString(DateTime.UtcNow, "yyyy-MM-ddTHH:mm:ss.fffZ"), dateType));
 
-            foreach (Claim claim in principal.FindAll(claim => claim.ValueType != ClaimTypes.AuthenticationMethod && claim.ValueType != ClaimTypes.AuthenticationInstant))
+            // The claims added here (authentication method and instant, the attribute stores' claims)
+            // are not copied from the principal, which holds them when it comes from an earlier token.
+            foreach (Claim claim in principal.FindAll(claim => claim.ClaimType != ClaimTypes.AuthenticationMethod && claim.ClaimType != ClaimTypes.AuthenticationInstant && definedClaimDescription[claim.ClaimType] == null))
             {
                 claims.Add(claim);
             }
@@ -84,7 +86,7 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
                     List<string> parameters = new List<string>();
                     parameters.Add(nameIdentifier);
                     parameters.AddRange(key.Select(c => c.Parameter));
-                    string[][] result = attributeStore.EndExecuteQuery(attributeStore.BeginExecuteQuery(attributeStoreElement.InitializeData, parameters.ToArray(), null, null));
+                    string[][] result = attributeStore.EndExecuteQuery(attributeStore.BeginExecuteQuery(null, parameters.ToArray(), null, null));
 
                     if (result.Length != 0)
                     {
@@ -115,7 +117,7 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
         {
             Contract.Ensures(Contract.Result<ReadOnlyCollection<DisplayClaim>>() != null);
             List<DisplayClaim> displayClaims = new List<DisplayClaim>();
-            ClaimDescriptionCollection cdc = new ClaimDescriptionCollection();
+            ClaimDescriptionCollection cdc = TokenIssuerSection.Current.AttributeStore.ClaimDescriptions;
             DisplayClaim displayClaim;
             foreach (ClaimDescriptionElement claimDescription in cdc)
             {
