@@ -81,6 +81,8 @@ server_block() {
         ssl_certificate $RUN/service.crt;
         ssl_certificate_key $RUN/service.key;
         root $2;
+        # Both sites share the host 127.0.0.1, so a browser sends each the other's session cookies too.
+        large_client_header_buffers 4 64k;
         # Mono serves any file of the site: keep the assemblies and scripts to ourselves.
         location ~ /bin/|\.sh\$ { return 404; }
         location / {
