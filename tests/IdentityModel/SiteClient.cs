@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Text.RegularExpressions;
 
 namespace Solmeren.Tests.IdentityModel
@@ -20,6 +21,9 @@ namespace Solmeren.Tests.IdentityModel
         public static readonly string RunDirectory = Environment.GetEnvironmentVariable("IDP_RUN_DIR") ?? "/tmp/solmeren-idp";
 
         private readonly CookieContainer cookies = new CookieContainer();
+
+        /// <summary>"user:password" sent as HTTP Basic credentials with each request, when set.</summary>
+        public string BasicCredentials { get; set; }
 
         /// <summary>A certificate start.sh made (signing, service, rp-artifact), with its private key.</summary>
         public static X509Certificate2 Certificate(string name)
@@ -69,6 +73,11 @@ namespace Solmeren.Tests.IdentityModel
             request.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => true;
             request.CookieContainer = this.cookies;
             request.AllowAutoRedirect = false;
+            if (this.BasicCredentials != null)
+            {
+                request.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(this.BasicCredentials));
+            }
+
             if (body != null)
             {
                 request.Method = "POST";

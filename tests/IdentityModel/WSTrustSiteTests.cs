@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Net;
 using System.Security.Cryptography.Xml;
-using System.Text;
 using System.Xml;
 using Xunit;
 
@@ -77,42 +75,15 @@ namespace Solmeren.Tests.IdentityModel
                 + "<trust:TokenType>urn:oasis:names:tc:SAML:2.0:assertion</trust:TokenType>"
                 + "</trust:RequestSecurityToken></s:Body></s:Envelope>";
 
-            var request = (HttpWebRequest)WebRequest.Create(url);
-            // The site's TLS certificate is made by start.sh for this machine (curl -k).
-            request.ServerCertificateValidationCallback = (sender, certificate, chain, errors) => true;
-            request.Method = "POST";
-            request.ContentType = "application/soap+xml; charset=utf-8";
-            if (credentials != null)
+            var reply = new SiteClient { BasicCredentials = credentials }.Post(url.AbsoluteUri, "application/soap+xml; charset=utf-8", body);
+            status = reply.Status;
+            var document = new XmlDocument { PreserveWhitespace = true };
+            if (reply.Body.Length > 0)
             {
-                request.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(credentials));
-            }
-            var bytes = Encoding.UTF8.GetBytes(body);
-            using (var stream = request.GetRequestStream())
-            {
-                stream.Write(bytes, 0, bytes.Length);
+                document.LoadXml(reply.Body);
             }
 
-            HttpWebResponse response;
-            try
-            {
-                response = (HttpWebResponse)request.GetResponse();
-            }
-            catch (WebException e) when (e.Response != null)
-            {
-                response = (HttpWebResponse)e.Response;
-            }
-            using (response)
-            using (var reader = new StreamReader(response.GetResponseStream()))
-            {
-                status = response.StatusCode;
-                var text = reader.ReadToEnd();
-                var document = new XmlDocument { PreserveWhitespace = true };
-                if (text.Length > 0)
-                {
-                    document.LoadXml(text);
-                }
-                return document;
-            }
+            return document;
         }
 
         private static XmlNamespaceManager Names(XmlDocument document)
