@@ -97,10 +97,21 @@ namespace Solmeren.Tests.IdentityModel
             string id;
             var form = site.Get("sts/saml2?" + RedirectQuery("SAMLRequest", AuthnRequest(RelyingParty, out id), null));
             site.SignIn(form, "alice");
+            // By single sign-on, the artifact relying party's assertion carries its session index.
+            var artifact = site.Get("sts/saml2?" + RedirectQuery("SAMLRequest", AuthnRequest(ArtifactRelyingParty, out id), null));
+            var resolved = ResolveArtifact(HttpUtility.ParseQueryString(artifact.Location.Query)["SAMLart"], SiteClient.Certificate("rp-artifact"));
+            var sessionIndex = resolved.SelectSingleNode("//saml:AuthnStatement/@SessionIndex", Names(resolved)).Value;
 
+            // The LogoutRequest for the artifact relying party's session goes to its own logout address.
             string logoutId;
             var reply = site.Get("sts/saml2?" + RedirectQuery("SAMLRequest", LogoutRequest(out logoutId), "state-3"));
             Assert.Equal(HttpStatusCode.Found, reply.Status);
+            Assert.StartsWith(ArtifactRelyingParty + "saml2?", reply.Location.AbsoluteUri);
+            var request = Load(Inflate(HttpUtility.ParseQueryString(reply.Location.Query)["SAMLRequest"]));
+            Assert.Equal(sessionIndex, request.SelectSingleNode("//samlp:SessionIndex", Names(request)).InnerText);
+
+            // Its Success brings the LogoutResponse to the initiator's logout address.
+            reply = site.Get("sts/saml2?" + RedirectQuery("SAMLResponse", LogoutResponse(request.DocumentElement.GetAttribute("ID")), "state-3"));
             Assert.StartsWith(RelyingParty + "saml2/logout?", reply.Location.AbsoluteUri);
             var query = HttpUtility.ParseQueryString(reply.Location.Query);
             Assert.Equal("state-3", query["RelayState"]);
@@ -109,10 +120,12 @@ namespace Solmeren.Tests.IdentityModel
             Assert.Equal(logoutId, response.DocumentElement.GetAttribute("InResponseTo"));
             Assert.Equal("urn:oasis:names:tc:SAML:2.0:status:Success", response.SelectSingleNode("//samlp:StatusCode/@Value", Names(response)).Value);
 
-            // The session is gone: a second logout finds no session to end.
+            // The session is gone: a second logout finds no session to end, and a new AuthnRequest shows the sign-in form.
             reply = site.Get("sts/saml2?" + RedirectQuery("SAMLRequest", LogoutRequest(out logoutId), null));
             response = Load(Inflate(HttpUtility.ParseQueryString(reply.Location.Query)["SAMLResponse"]));
             Assert.Equal("urn:oasis:names:tc:SAML:2.0:status:Requester", response.SelectSingleNode("//samlp:StatusCode/@Value", Names(response)).Value);
+            form = site.Get("sts/saml2?" + RedirectQuery("SAMLRequest", AuthnRequest(RelyingParty, out id), null));
+            Assert.Contains("UserName", form.Fields.Keys);
         }
 
         private static string AuthnRequest(string issuer, out string id)
@@ -127,6 +140,13 @@ namespace Solmeren.Tests.IdentityModel
             id = "_" + Guid.NewGuid().ToString("N");
             return "<samlp:LogoutRequest xmlns:samlp=\"" + Protocol + "\" xmlns:saml=\"" + Assertion + "\" ID=\"" + id + "\" Version=\"2.0\" IssueInstant=\""
                 + XmlConvert.ToString(DateTime.UtcNow, XmlDateTimeSerializationMode.Utc) + "\"><saml:Issuer>" + RelyingParty + "</saml:Issuer><saml:NameID>alice</saml:NameID></samlp:LogoutRequest>";
+        }
+
+        private static string LogoutResponse(string inResponseTo)
+        {
+            return "<samlp:LogoutResponse xmlns:samlp=\"" + Protocol + "\" xmlns:saml=\"" + Assertion + "\" ID=\"_" + Guid.NewGuid().ToString("N") + "\" Version=\"2.0\" IssueInstant=\""
+                + XmlConvert.ToString(DateTime.UtcNow, XmlDateTimeSerializationMode.Utc) + "\" InResponseTo=\"" + inResponseTo + "\"><saml:Issuer>" + ArtifactRelyingParty
+                + "</saml:Issuer><samlp:Status><samlp:StatusCode Value=\"urn:oasis:names:tc:SAML:2.0:status:Success\" /></samlp:Status></samlp:LogoutResponse>";
         }
 
         /// <summary>The HTTP-Redirect binding: DEFLATE, base64, URL encoding.</summary>

@@ -369,6 +369,17 @@ namespace Solmeren.IdentityModel.Protocols.Saml2
                 samlResponse.Assertions.Add(securityTokenElement);
                 samlResponse.SigningCredentials = token.Assertion.SigningCredentials;
 
+                sessionParticipant = null;
+                if (token.Assertion.Subject.NameId != null)
+                {
+                    Saml2AuthenticationStatement authenticationStatement = token.Assertion.Statements.OfType<Saml2AuthenticationStatement>().FirstOrDefault();
+                    if (authenticationStatement != null)
+                    {
+                        authenticationStatement.SessionIndex = token.Assertion.Id.Value;
+                        sessionParticipant = new Saml2SessionParticipant(new Uri(issuerUri), token.Assertion.Subject.NameId, authenticationStatement.SessionIndex);
+                    }
+                }
+
                 result = null;
                 if (binding == PassiveBinding.Artifact)
                 {
@@ -381,17 +392,6 @@ namespace Solmeren.IdentityModel.Protocols.Saml2
                 {
                     HttpDeliveryMethods dm = binding == PassiveBinding.Redirect ? HttpDeliveryMethods.GetRequest : HttpDeliveryMethods.PostRequest;
                     result = new HttpSaml2ResponseMessage2(responseUri, samlResponse, dm) { RelayState = returnContext };
-                }
-
-                sessionParticipant = null;
-                if (token.Assertion.Subject.NameId != null)
-                {
-                    Saml2AuthenticationStatement authenticationStatement = token.Assertion.Statements.OfType<Saml2AuthenticationStatement>().FirstOrDefault();
-                    if (authenticationStatement != null)
-                    {
-                        authenticationStatement.SessionIndex = token.Assertion.Id.Value;
-                        sessionParticipant = new Saml2SessionParticipant(new Uri(issuerUri), token.Assertion.Subject.NameId, authenticationStatement.SessionIndex);
-                    }
                 }
 
                 result1 = new HttpResponseContainer(result, this) { SingleSignOnToken = issuedToken };

@@ -9,6 +9,7 @@ namespace Solmeren.IdentityModel.Service.SingleLogoutService
     using Solmeren.IdentityModel.Http;
     using Solmeren.IdentityModel.Protocols;
     using Solmeren.IdentityModel.Protocols.Saml2;
+    using Solmeren.IdentityModel.Web;
     using Solmeren.IdentityModel.Web.Session;
     using Microsoft.IdentityModel.SecurityTokenService;
     using Microsoft.IdentityModel.Tokens.Saml2;
@@ -33,21 +34,22 @@ namespace Solmeren.IdentityModel.Service.SingleLogoutService
             Contract.Requires(samlMessage is Saml2LogoutRequest || samlMessage is Saml2LogoutResponse);
 
             Contract.Assert(samlMessage.Issuer != null);
-            // The reply goes back to the logout service of whoever issued the incoming message,
-            // looked up by its issuer URI.
-            LogoutServiceElement logoutEndpoint = GetSamlLogoutEndpoint(new Uri(samlMessage.Issuer.Value));
+            // A LogoutResponse goes back to the issuer of an incoming request. A participant's
+            // LogoutResponse continues a chain, whose final LogoutResponse goes to the initiator,
+            // taken here because ProcessRequest clears the context when the chain ends.
+            Uri responseRealm = samlMessage is Saml2LogoutResponse ? this.saml2Session.LogoutContext.InitialRealm : new Uri(samlMessage.Issuer.Value);
             Saml2Message response = this.ProcessRequest(samlMessage);
 
             HttpSaml2Message2 httpSamlMessage;
-            // ProcessRequest yields either another participant's LogoutRequest or the final
-            // LogoutResponse. Both are sent by HTTP GET.
+            // ProcessRequest yields either another participant's LogoutRequest, sent to that
+            // participant's logout service, or the final LogoutResponse. Both are sent by HTTP GET.
             if (response is Saml2LogoutRequest)
             {
-                httpSamlMessage = new HttpSaml2RequestMessage2(logoutEndpoint.Location, response as Saml2LogoutRequest, HttpDeliveryMethods.GetRequest);
+                httpSamlMessage = new HttpSaml2RequestMessage2(GetSamlLogoutEndpoint(this.saml2Session.LogoutContext.CurrentRealm).Location, response as Saml2LogoutRequest, HttpDeliveryMethods.GetRequest);
             }
             else
             {
-                httpSamlMessage = new HttpSaml2ResponseMessage2(logoutEndpoint.Location, response as Saml2LogoutResponse, HttpDeliveryMethods.GetRequest);
+                httpSamlMessage = new HttpSaml2ResponseMessage2(GetSamlLogoutEndpoint(responseRealm).Location, response as Saml2LogoutResponse, HttpDeliveryMethods.GetRequest);
             }
 
             if (!String.IsNullOrEmpty(relayState))
@@ -172,9 +174,11 @@ namespace Solmeren.IdentityModel.Service.SingleLogoutService
             // Client initiate logout
             Saml2SessionParticipant sessionParticipant = this.saml2Session.Find(new Uri(logoutRequest.Issuer.Value), logoutRequest.NameId);
             // The initiator is removed before the chain starts so it is never sent a LogoutRequest
-            // itself. Its request Id is kept for the final response.
+            // itself. Its request Id is kept for the final response. The identity provider's own
+            // single sign-on ends with it.
             if (sessionParticipant != null)
             {
+                PassiveAuthentication.DeleteSingleSignOnCookies();
                 this.saml2Session.Remove(sessionParticipant.Realm, sessionParticipant.SubjectNameIdentifier);
                 this.saml2Session.LogoutContext = new Saml2SessionLogoutContext(new Uri(logoutRequest.Issuer.Value), logoutRequest.Id);
                 return this.LogoutNextSessionParticipant();
