@@ -139,7 +139,7 @@ namespace Solmeren.Tests.IdentityModel
         {
             id = "_" + Guid.NewGuid().ToString("N");
             return "<samlp:LogoutRequest xmlns:samlp=\"" + Protocol + "\" xmlns:saml=\"" + Assertion + "\" ID=\"" + id + "\" Version=\"2.0\" IssueInstant=\""
-                + XmlConvert.ToString(DateTime.UtcNow, XmlDateTimeSerializationMode.Utc) + "\"><saml:Issuer>" + RelyingParty + "</saml:Issuer><saml:NameID>alice</saml:NameID></samlp:LogoutRequest>";
+                + XmlConvert.ToString(DateTime.UtcNow, XmlDateTimeSerializationMode.Utc) + "\"><saml:Issuer>" + RelyingParty + "</saml:Issuer><saml:NameID Format=\"urn:oasis:names:tc:SAML:1.1:nameid-format:unspecified\">alice</saml:NameID></samlp:LogoutRequest>";
         }
 
         private static string LogoutResponse(string inResponseTo)

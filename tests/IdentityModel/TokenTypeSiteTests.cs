@@ -36,10 +36,16 @@ namespace Solmeren.Tests.IdentityModel
         public void TheSwtRelyingPartyGetsATokenSignedWithTheKeyThatFailsValidationOnceChanged()
         {
             const string Realm = "https://127.0.0.1/rp-swt/";
-            var response = SignIn(Realm, "bob");
-            var token = (XmlElement)response.GetElementsByTagName("BinarySecurityToken", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd")[0];
+            const string NameIdentifier = "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/nameidentifier";
+            var client = new SiteClient();
+            var response = SignIn(Realm, "bob", client);
+            Func<XmlDocument, XmlElement> binaryToken = r => (XmlElement)r.GetElementsByTagName("BinarySecurityToken", "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-secext-1.0.xsd")[0];
+            var token = binaryToken(response);
             var swt = Encoding.UTF8.GetString(Convert.FromBase64String(token.InnerText));
             var fields = HttpUtility.ParseQueryString(swt);
+            Assert.Equal("bob", fields[NameIdentifier]);
+            // After single sign-on too, the user is named once.
+            Assert.Equal("bob", HttpUtility.ParseQueryString(Encoding.UTF8.GetString(Convert.FromBase64String(binaryToken(SignIn(Realm, "bob", client)).InnerText)))[NameIdentifier]);
             var key = Convert.FromBase64String(File.ReadAllText(Path.Combine(SiteClient.RunDirectory, "swt.key")).Trim());
             using (var hmac = new HMACSHA256(key))
             {
@@ -84,12 +90,12 @@ namespace Solmeren.Tests.IdentityModel
             Assert.Equal("alice", SignedAssertionName(assertion.DocumentElement));
         }
 
-        /// <summary>Signs in through the form; returns the RSTR posted to the relying party's WS-Fed endpoint.</summary>
-        private static XmlDocument SignIn(string realm, string user)
+        /// <summary>Signs in through the form unless single sign-on answers; returns the RSTR posted to the relying party's WS-Fed endpoint.</summary>
+        private static XmlDocument SignIn(string realm, string user, SiteClient client = null)
         {
-            var client = new SiteClient();
+            client = client ?? new SiteClient();
             var page = client.Get("sts/wsfed?wa=wsignin1.0&wtrealm=" + Uri.EscapeDataString(realm));
-            page = client.SignIn(page, user);
+            page = page.Fields.ContainsKey("Password") ? client.SignIn(page, user) : page;
             Assert.Equal(new Uri(realm + "wsfed"), page.FormAction);
             var response = new XmlDocument { PreserveWhitespace = true };
             response.LoadXml(page.Fields["wresult"].TrimStart('\uFEFF'));

@@ -55,6 +55,7 @@ namespace Solmeren.Tests.IdentityModel
             var names = Names(reply);
 
             Assert.Equal(HttpStatusCode.InternalServerError, status);
+            Assert.Equal("http://www.w3.org/2005/08/addressing/soap/fault", reply.SelectSingleNode("//s:Header/a:Action", names).InnerText);
             Assert.Equal("s:Sender", reply.SelectSingleNode("//s:Fault/s:Code/s:Value", names).InnerText);
             var subcode = (XmlElement)reply.SelectSingleNode("//s:Fault/s:Code/s:Subcode/s:Value", names);
             Assert.Equal("InvalidScope", subcode.InnerText.Substring(subcode.InnerText.IndexOf(':') + 1));
@@ -90,6 +91,7 @@ namespace Solmeren.Tests.IdentityModel
         {
             var names = new XmlNamespaceManager(document.NameTable);
             names.AddNamespace("s", "http://www.w3.org/2003/05/soap-envelope");
+            names.AddNamespace("a", "http://www.w3.org/2005/08/addressing");
             names.AddNamespace("trust", "http://docs.oasis-open.org/ws-sx/ws-trust/200512");
             names.AddNamespace("saml", "urn:oasis:names:tc:SAML:2.0:assertion");
             return names;

@@ -61,9 +61,10 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
             string dateType = "http://www.w3.org/2001/XMLSchema#dateTime";
             claims.Add(new Claim(ClaimTypes.AuthenticationInstant, XmlConvert.ToString(DateTime.UtcNow, "yyyy-MM-ddTHH:mm:ss.fffZ"), dateType));
 
-            // The claims added here (authentication method and instant, the attribute stores' claims)
-            // are not copied from the principal, which holds them when it comes from an earlier token.
-            foreach (Claim claim in principal.FindAll(claim => claim.ClaimType != ClaimTypes.AuthenticationMethod && claim.ClaimType != ClaimTypes.AuthenticationInstant && definedClaimDescription[claim.ClaimType] == null))
+            // The claims added here (authentication method and instant, name identifier, the attribute
+            // stores' claims) are not copied from the principal, which holds them when it comes from an
+            // earlier token or the sign-in page.
+            foreach (Claim claim in principal.FindAll(claim => claim.ClaimType != ClaimTypes.AuthenticationMethod && claim.ClaimType != ClaimTypes.AuthenticationInstant && claim.ClaimType != ClaimTypes.NameIdentifier && definedClaimDescription[claim.ClaimType] == null))
             {
                 claims.Add(claim);
             }

@@ -140,7 +140,7 @@ namespace Microsoft.IdentityModel.Protocols.WSTrust
                 FaultException fault = config.ExceptionMapper.FromException(e, message.Version.Envelope == EnvelopeVersion.Soap11 ? "http://schemas.xmlsoap.org/soap/envelope/" : "http://www.w3.org/2003/05/soap-envelope", trustNamespace);
                 // Mono's dispatcher answers a thrown FaultException (other than a declared FaultException<T>) with an
                 // InternalServiceFault, so the fault is the reply.
-                if (fault != null) return Message.CreateMessage(message.Version, fault.CreateMessageFault(), fault.Action ?? "http://www.w3.org/2005/08/addressing/soap/fault");
+                if (fault != null) return Message.CreateMessage(message.Version, fault.CreateMessageFault(), string.IsNullOrEmpty(fault.Action) ? "http://www.w3.org/2005/08/addressing/soap/fault" : fault.Action);
                 throw;
             }
         }
