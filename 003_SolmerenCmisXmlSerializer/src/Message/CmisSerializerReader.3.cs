@@ -387,8 +387,8 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 			IDictionary<string, object> extension = null;
 			List<ObjectId> objects = new List<ObjectId>();
 
-			// Both ReadEndElement calls below depend on this branch: the inner one closes the
-			// failed-to-delete wrapper and the outer one closes the response.
+			// Only the inner ReadEndElement call below depends on this branch: it closes the
+			// failed-to-delete wrapper, and the outer one closes the response.
 			if (isEmptyElement)
 			{
 				WrapReadExceptionIntoXmlException(reader, () =>
@@ -403,10 +403,11 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 					extension = ReadAny(reader);
 				});
 
-				// Closes the failed-to-delete wrapper; the response element itself is closed only
-				// by this call when it has content.
+				// Closes the failed-to-delete wrapper when it has content.
 				reader.ReadEndElement();
 			}
+			// Closes the response element.
+			reader.ReadEndElement();
 			return new DeleteTreeResponse(objects, extension);
 		}
 
