@@ -608,7 +608,8 @@ namespace Solmeren.Cmis.XmlSerializer.Message
                 repositoryInfoExtension = ReadAny(reader);
             });
 
-            // Closes the element the reader is on after the delegate returns.
+            // Closes repositoryInfo after the delegate returns, then the response wrapper.
+            reader.ReadEndElement();
             reader.ReadEndElement();
 
             // The typed ids are cast back to strings for RepositoryInfo. A null id from an unset
