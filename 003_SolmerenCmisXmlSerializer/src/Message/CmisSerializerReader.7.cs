@@ -115,9 +115,9 @@ namespace Solmeren.Cmis.XmlSerializer.Message
       reader.ReadStartElement();
 
       var objectTypes = new List<ITypeDefinition>();
-      // Starts at 0 rather than null, so a response without a NumItems element reports zero items
-      // instead of an unknown count.
-      int? numItems = 0;
+      // Starts at null, so a response without a NumItems element reports an unknown count
+      // instead of zero items.
+      int? numItems = null;
       if (!reader.IsStartElement(CmisConstants.Elements.Types, CmisConstants.CmisMessageNamespace))
       {
         throw CreateXmlExceptionWithCurrentLineInfo(reader, string.Format(CmisSerializerExceptionMessages.Element0FromNamespace1Expected, CmisConstants.Elements.Types, CmisConstants.CmisMessageNamespace), null);
