@@ -85,9 +85,10 @@ namespace Solmeren.Cmis.XmlSerializer.Message
                 extension = ReadExtension(reader);
             });
             
-            // Unlike the other request readers, this one never calls ReadEndElement, so the reader
-            // is left on the closing getObjectRelationships tag. A caller that reads the next
-            // sibling has to consume that end tag itself.
+            // Like the other request readers, this one consumes the closing getObjectRelationships
+            // tag, so a caller can read the next sibling directly.
+            reader.ReadEndElement();
+
             return new GetObjectRelationshipsRequest(
                 repositoryId,
                 objectId,
