@@ -461,8 +461,8 @@ namespace Solmeren.Cmis.XmlSerializer.Message
                 foreach (var entry in choice.Value)
                 {
                     string value;
-                    // DateTime, decimal and bool are tested before the default(T) check, so
-                    // DateTime.MinValue, 0m and false are still written through XmlConvert.
+                    // DateTime, decimal and bool are written through XmlConvert; only a null entry, never
+                    // a default value such as 0 or false, is written as an empty value.
                     if (entry is DateTime)
                     {
                         // Utc mode writes the instant as UTC with a trailing "Z", for example
@@ -479,7 +479,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
                     {
                         value = XmlConvert.ToString(((bool)(object)entry));
                     }
-                    else if (Equals(entry, default(T)))
+                    else if (entry == null)
                     {
                         // For reference types this covers null entries, on which entry.ToString()
                         // would throw.
