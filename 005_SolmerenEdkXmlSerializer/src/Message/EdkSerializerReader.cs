@@ -268,8 +268,8 @@ namespace Solmeren.Edk.XmlSerializer.Message {
                 var userId = reader.ReadElementContentAsString();
 
                 string filter = null;
-                // The filter is optional; a nil filter element is not consumed and then makes the
-                // closing ReadEndElement fail.
+                // The filter is optional; a nil filter element is skipped and leaves the filter
+                // null.
                 if (IsStartElementWithoutNill(reader, CmisConstants.Elements.Filter, EdkConstants.EdkServicesNamespace)) {
                     filter = reader.ReadElementContentAsString();
                 }
