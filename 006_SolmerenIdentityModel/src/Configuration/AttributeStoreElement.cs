@@ -42,7 +42,7 @@ namespace Solmeren.IdentityModel.Configuration {
                 }
 
                 try {
-                    runtimeObject = (IAttributeStore)Activator.CreateInstance(type,
+                    IAttributeStore store = (IAttributeStore)Activator.CreateInstance(type,
                         System.Reflection.BindingFlags.NonPublic |
                         System.Reflection.BindingFlags.Instance |
                         System.Reflection.BindingFlags.Public |
@@ -50,7 +50,8 @@ namespace Solmeren.IdentityModel.Configuration {
                         null,
                         parameters,
                         null);
-                    runtimeObject.Initialize(idata);
+                    store.Initialize(idata);
+                    runtimeObject = store;
                 }
                 catch ( Exception exception ) {
                     if ( exception is ConfigurationErrorsException || ExceptionUtility.IsFatal(exception) ) {
