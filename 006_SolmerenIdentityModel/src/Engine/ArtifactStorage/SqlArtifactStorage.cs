@@ -326,11 +326,22 @@ namespace Solmeren.IdentityModel.Engine.ArtifactStorage
             Contract.Assert(asyncState != null, "asyncState != null");
             // EndExecuteNonQuery must be called before disposal so the command's result and any
             // server error are collected.
-            asyncState.SqlCommand.EndExecuteNonQuery(asyncResult);
-            DisposeSqlCommand(asyncState.SqlCommand);
+            Exception exception = null;
+            try
+            {
+                asyncState.SqlCommand.EndExecuteNonQuery(asyncResult);
+            }
+            catch (Exception e)
+            {
+                exception = e;
+            }
+            finally
+            {
+                DisposeSqlCommand(asyncState.SqlCommand);
+            }
 
             Contract.Assert(asyncState.AsyncResult is TypedAsyncResult<byte[]>, "asyncResult");
-            ((TypedAsyncResult<byte[]>)asyncState.AsyncResult).Complete(asyncState.ArtifactId, false);
+            ((TypedAsyncResult<byte[]>)asyncState.AsyncResult).Complete(asyncState.ArtifactId, false, exception);
         }
 
         /// <summary>
@@ -343,11 +354,23 @@ namespace Solmeren.IdentityModel.Engine.ArtifactStorage
             var asyncState = asyncResult.AsyncState as QueryState;
             Contract.Assert(asyncState != null, "asyncState != null");
             // The affected-row count becomes the result value of the remove operation.
-            int result = asyncState.SqlCommand.EndExecuteNonQuery(asyncResult);
-            DisposeSqlCommand(asyncState.SqlCommand);
+            int result = 0;
+            Exception exception = null;
+            try
+            {
+                result = asyncState.SqlCommand.EndExecuteNonQuery(asyncResult);
+            }
+            catch (Exception e)
+            {
+                exception = e;
+            }
+            finally
+            {
+                DisposeSqlCommand(asyncState.SqlCommand);
+            }
 
             Contract.Assert(asyncState.AsyncResult is TypedAsyncResult<int>, "asyncResult");
-            ((TypedAsyncResult<int>)asyncState.AsyncResult).Complete(result, false);
+            ((TypedAsyncResult<int>)asyncState.AsyncResult).Complete(result, false, exception);
         }
 
         /// <summary>
