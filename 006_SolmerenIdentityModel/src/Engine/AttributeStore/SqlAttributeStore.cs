@@ -107,13 +107,12 @@ namespace Solmeren.IdentityModel.Engine.AttributeStore
         public string[][] EndExecuteQuery(IAsyncResult result)
         {
             Contract.Requires<ArgumentNullException>(result != null, "result");
+            // This postcondition applies to the whole method; contract calls must precede the work.
+            Contract.Ensures(Contract.Result<string[][]>() != null);
 
             var resultContainer = Solmeren.IdentityModel.Threading.IAsyncResultExtension.EndWithDispose<List<string[]>, TypedAsyncResult<List<string[]>>>(result);
             string[][]  toReturn        = (resultContainer != null ? resultContainer.ToArray() : null);
             string[][]   returnValue        = toReturn;
-            // This postcondition applies to the whole method even though it sits after the work,
-            // because contract calls are position independent.
-            Contract.Ensures(Contract.Result<string[][]>() != null);
             return returnValue;
         }
 
@@ -206,9 +205,19 @@ namespace Solmeren.IdentityModel.Engine.AttributeStore
             var     state = asynResult.AsyncState as Solmeren.IdentityModel.Threading.SqlQueryState;
             List<string[]> result = null;
 
-            using (var reader = state.SqlCommand.EndExecuteReader(asynResult))
+            try
             {
-                result = ReadData(reader);
+                using (var reader = state.SqlCommand.EndExecuteReader(asynResult))
+                {
+                    result = ReadData(reader);
+                }
+            }
+            catch (Exception exception)
+            {
+                state.SqlCommand.Connection.Close();
+                state.SqlCommand.Dispose();
+                (state.AsyncResult as TypedAsyncResult<List<string[]>>).Complete(null, false, exception);
+                return;
             }
             state.SqlCommand.Dispose();
             Contract.Assert(state.AsyncResult is TypedAsyncResult<List<string[]>>, "asyncResult");
