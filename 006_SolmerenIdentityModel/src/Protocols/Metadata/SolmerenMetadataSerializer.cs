@@ -198,6 +198,7 @@ namespace Solmeren.IdentityModel.Protocols.Metadata
                 // skipped.
                 bool isEmptyElement = reader.IsEmptyElement;
                 reader.ReadStartElement("Extensions", "urn:oasis:names:tc:SAML:2.0:metadata");
+                result = true;
 
                 // Exact match on the generic argument. The cast still filters for the Solmeren
                 // identity provider type.
@@ -220,8 +221,8 @@ namespace Solmeren.IdentityModel.Protocols.Metadata
                                 reader.ReadContentAsBinHex(sourceId, 0, sourceId.Length);
                                 reader.ReadEndElement();
                                 idp.SourceId = sourceId;
-                                // The result is true only when a known element was actually
-                                // stored.
+                                // The result is already true once the Extensions element
+                                // has been read.
                                 result = true;
                             }
                             else
@@ -334,6 +335,16 @@ namespace Solmeren.IdentityModel.Protocols.Metadata
                         {
                             reader.Skip();// For future extensions
                         }
+                    }
+
+                    reader.ReadEndElement();
+                }
+
+                if (!isEmptyElement && !(target is SolmerenEntityDescriptor) && !(typeof(T) == typeof(RoleDescriptor) && target is SolmerenIdentityProviderSingleSignOnDescriptor))
+                {
+                    while (reader.IsStartElement())
+                    {
+                        reader.Skip();
                     }
 
                     reader.ReadEndElement();
