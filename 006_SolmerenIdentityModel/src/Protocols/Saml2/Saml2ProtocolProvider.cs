@@ -616,7 +616,8 @@ namespace Solmeren.IdentityModel.Protocols.Saml2
                     message = "Sign-in was cancelled by the user.";
                 }
 
-                if (status.StatusCode.Value == Saml2StatusCode.Requester.Value && 
+                if ((status.StatusCode.Value == Saml2StatusCode.Requester.Value ||
+                     status.StatusCode.Value == Saml2StatusCode.Responder.Value) &&
                     status.StatusCode.SubStatus != null &&
                     status.StatusCode.SubStatus.Value == Saml2Constants.StatusCodes.RequestDenied)
                 {
