@@ -710,7 +710,7 @@ namespace Solmeren.IdentityModel.Protocols.WSFederation
             {
                 // Set before the checks so that it has a value on the early true returns.
                 validationFailureIndex = 0;
-                HttpRequestBase httpRequest = new HttpRequestWrapper(context.Request);
+                HttpRequestBase httpRequest = new UnvalidatedHttpRequestWrapper(context.Request, value, requestValidationSource, collectionKey);
 
                 if ((requestValidationSource == RequestValidationSource.Form || requestValidationSource == RequestValidationSource.QueryString) && collectionKey.Equals("wreq", StringComparison.Ordinal))
                 {
