@@ -41,7 +41,7 @@ namespace Solmeren.IdentityModel.Protocols.WSTrust.Caching
                     HttpRuntime.Cache.Insert(GetCacheKey(key), value, null, value.ValidTo, Cache.NoSlidingExpiration);
                 }
 
-                return added;
+                return !added;
             }
         }
 
@@ -79,7 +79,11 @@ namespace Solmeren.IdentityModel.Protocols.WSTrust.Caching
 
         public override bool TryReplaceEntry(object key, SecurityToken newValue)
         {
-            return TryAddEntry(key, newValue);
+            lock (syncRoot)
+            {
+                TryRemoveEntry(key);
+                return TryAddEntry(key, newValue);
+            }
         }
 
         public override void ClearEntries()
