@@ -64,10 +64,10 @@ namespace Solmeren.IdentityModel.Protocols.XmlEncryption
                     {
                         string uri = reader.GetAttribute(EncryptedXml.XmlEncryptionElementNames.URI);
                         // A DataReference with a missing or empty URI is skipped without error. A
-                        // relative value such as "#id" throws UriFormatException.
+                        // relative value such as "#id" is kept as a relative Uri.
                         if (!string.IsNullOrEmpty(uri))
                         {
-                            Uri referenceUri = new Uri(uri);
+                            Uri referenceUri = new Uri(uri, UriKind.RelativeOrAbsolute);
                             this.dataReferences.Add(referenceUri);
                         }
 
@@ -95,10 +95,14 @@ namespace Solmeren.IdentityModel.Protocols.XmlEncryption
                     if (reader.IsStartElement(EncryptedXml.XmlEncryptionElementNames.KeyReference, EncryptedXml.XmlEncryptionNamespaceUri))
                     {
                         string uri = reader.GetAttribute(EncryptedXml.XmlEncryptionElementNames.URI);
-                        // Unlike DataReference, a KeyReference's URI is not checked first, so a
-                        // missing attribute reaches the Uri constructor as null and throws.
-                        Uri referenceUri = new Uri(uri);
-                        this.keyReferences.Add(referenceUri);
+                        // As with DataReference, a KeyReference with a missing or empty URI is skipped
+                        // without error, and a relative value is kept as a relative Uri.
+                        if (!string.IsNullOrEmpty(uri))
+                        {
+                            Uri referenceUri = new Uri(uri, UriKind.RelativeOrAbsolute);
+                            this.keyReferences.Add(referenceUri);
+                        }
+
                         reader.Skip();
                     }
                     else if (reader.IsStartElement(EncryptedXml.XmlEncryptionElementNames.DataReference, EncryptedXml.XmlEncryptionNamespaceUri))
@@ -138,14 +142,14 @@ namespace Solmeren.IdentityModel.Protocols.XmlEncryption
             foreach (Uri uri in this.dataReferences)
             {
                 writer.WriteStartElement(EncryptedXml.XmlEncryptionElementNames.XmlEncPrefix, EncryptedXml.XmlEncryptionElementNames.DataReference, EncryptedXml.XmlEncryptionNamespaceUri);
-                writer.WriteAttributeString(EncryptedXml.XmlEncryptionElementNames.URI, uri.AbsoluteUri);
+                writer.WriteAttributeString(EncryptedXml.XmlEncryptionElementNames.URI, uri.OriginalString);
                 writer.WriteEndElement();
             }
 
             foreach (Uri uri in this.keyReferences)
             {
                 writer.WriteStartElement(EncryptedXml.XmlEncryptionElementNames.XmlEncPrefix, EncryptedXml.XmlEncryptionElementNames.KeyReference, EncryptedXml.XmlEncryptionNamespaceUri);
-                writer.WriteAttributeString(EncryptedXml.XmlEncryptionElementNames.URI, uri.AbsoluteUri);
+                writer.WriteAttributeString(EncryptedXml.XmlEncryptionElementNames.URI, uri.OriginalString);
                 writer.WriteEndElement();
             }
 
