@@ -609,7 +609,7 @@ namespace Solmeren.IdentityModel.Security
                     seed = new byte[label.Length + nonce.Length];
                     label.CopyTo(seed, 0);
                     nonce.CopyTo(seed, label.Length);
-                    return CryptoUtil.CalculatePSHA1(key, seed, derivedKeySize);
+                    return CryptoUtil.CalculatePSHA1(key, seed, derivedKeySize, position);
 
                 case "http://docs.oasis-open.org/ws-sx/ws-trust/200512/CK/HASH":
                     // The CK/HASH seed is the nonce followed by the label, the reverse of the
@@ -618,12 +618,23 @@ namespace Solmeren.IdentityModel.Security
                     nonce.CopyTo(combinedNL, 0);
                     label.CopyTo(combinedNL, nonce.Length);
 
-                    return CryptoUtil.CalculatePSHA1(key, combinedNL, derivedKeySize);
+                    return CryptoUtil.CalculatePSHA1(key, combinedNL, derivedKeySize, position);
             }
 
             // Any algorithm not listed above ends here with an InvalidOperationException, not a
             // CryptographicException.
             throw new InvalidOperationException("UnsupportedAlgorithmForCryptoOperation");
+        }
+
+        /// <summary>
+        /// Returns sizeBits/8 bytes of the P_SHA-1 output starting at the given byte position.
+        /// </summary>
+        private static byte[] CalculatePSHA1(byte[] secret, byte[] seed, int sizeBits, int position)
+        {
+            var stream = CalculatePSHA1(secret, seed, position * 8 + sizeBits);
+            var result = new byte[sizeBits / 8];
+            Array.Copy(stream, position, result, 0, result.Length);
+            return result;
         }
 
         /// <summary>
