@@ -712,6 +712,11 @@ namespace Solmeren.IdentityModel.Service.FederationMetadata
         protected virtual KeyDescriptor GetSigningKeyDescriptor()
         {
             X509Certificate2 certificate = issuerConfig.IssuerCertificate;
+            if (certificate == null)
+            {
+                return null;
+            }
+
             X509RawDataKeyIdentifierClause identifier = new X509SecurityToken(certificate).CreateKeyIdentifierClause<X509RawDataKeyIdentifierClause>();
             KeyDescriptor descriptor = new KeyDescriptor(new SecurityKeyIdentifier(identifier));
             descriptor.Use = KeyType.Signing;
