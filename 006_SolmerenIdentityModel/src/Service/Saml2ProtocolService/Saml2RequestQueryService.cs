@@ -44,21 +44,26 @@ namespace Solmeren.IdentityModel.Service.Saml2ProtocolService
             if(assetionIdRequest != null)
             {
                 TypedAsyncResult<Saml2Response> result = new TypedAsyncResult<Saml2Response>(callback,state);
+                AssertionIdLookup lookup = new AssertionIdLookup(result);
                 IArtifactStorage artifactStorage = ArtifactStorage.Current;
                 foreach(Saml2Id assertionId in assetionIdRequest.AssertionIdReferences)
                 {
-                    artifactStorage.BeginGet(System.Text.Encoding.UTF8.GetBytes(assertionId.Value),new AsyncCallback(OnArtifactStorageGetComplete),result);
+                    System.Threading.Interlocked.Increment(ref lookup.Pending);
+                    artifactStorage.BeginGet(System.Text.Encoding.UTF8.GetBytes(assertionId.Value),new AsyncCallback(OnArtifactStorageGetComplete),lookup);
                 }
+                lookup.Release();
                 return result;
             }
-            return null;
+            TypedAsyncResult<Saml2Response> syncResult = new TypedAsyncResult<Saml2Response>(callback, state);
+            syncResult.Complete(ProcessSamlRequest(request), true);
+            return syncResult;
         }
 
         
         private void OnArtifactStorageGetComplete(IAsyncResult asyncResult)
         {
-            TypedAsyncResult<Saml2Response> result = asyncResult.AsyncState as TypedAsyncResult<Saml2Response>;
-            Contract.Assert(result != null);
+            AssertionIdLookup lookup = asyncResult.AsyncState as AssertionIdLookup;
+            Contract.Assert(lookup != null);
 
             IArtifactStorage artifactStorage = ArtifactStorage.Current;
             ArtifactStorageData entry = artifactStorage.EndGet(asyncResult);
@@ -73,13 +78,35 @@ namespace Solmeren.IdentityModel.Service.Saml2ProtocolService
                 }
             }
 
-            Saml2Response response = new Saml2Response(new Saml2Status(Saml2StatusCode.Success));
             if(token != null)
             {
-                response.Assertions.Add(token);
+                lock(lookup.Response)
+                {
+                    lookup.Response.Assertions.Add(token);
+                }
             }
-            result.Complete(response, false);
+            lookup.Release();
             
+        }
+
+        private sealed class AssertionIdLookup
+        {
+            public readonly TypedAsyncResult<Saml2Response> Result;
+            public readonly Saml2Response Response = new Saml2Response(new Saml2Status(Saml2StatusCode.Success));
+            public int Pending = 1;
+
+            public AssertionIdLookup(TypedAsyncResult<Saml2Response> result)
+            {
+                Result = result;
+            }
+
+            public void Release()
+            {
+                if (System.Threading.Interlocked.Decrement(ref Pending) == 0)
+                {
+                    Result.Complete(Response, false);
+                }
+            }
         }
 
         private void OnAttributeStoreExecuteQueryComplete(IAsyncResult asyncResult)
