@@ -302,9 +302,9 @@ namespace Solmeren.IdentityModel.Tokens
 
             ClaimsIdentity acs = new ClaimsIdentity(claims, "OTP");
 
-            if (!String.IsNullOrEmpty(otpSecurityToken.PIN))
+            if (!String.IsNullOrEmpty(otpSecurityToken.User))
             {
-                acs.AddClaim(new Claim("http://schemas.xmlsoap.org/ws/2005/05/identity/claims/name", otpSecurityToken.PIN));
+                acs.AddClaim(new Claim("http://schemas.xmlsoap.org/ws/2005/05/identity/claims/name", otpSecurityToken.User));
             }
 
             // encode the authn instant, populate iClaimsIdentity
@@ -338,7 +338,11 @@ namespace Solmeren.IdentityModel.Tokens
                 throw DiagnosticTools.ExceptionUtil.ThrowHelperError(new SecurityTokenValidationException("Replay detection requires that OneTimePasswordSecurityToken.Id is not null or empty."));
             }
 
-            string tokenId = Convert.ToBase64String(otpSecurityToken.Nonce.GetValueBytes());
+            string tokenId = String.Concat(
+                otpSecurityToken.User, "|",
+                otpSecurityToken.KeyId == null ? String.Empty : Convert.ToBase64String(otpSecurityToken.KeyId), "|",
+                otpSecurityToken.ServiceId, "|",
+                otpSecurityToken.OTP);
 
             DateTime expirationTime = DateTime.UtcNow + this.Configuration.MaxClockSkew;
 
