@@ -220,8 +220,19 @@ namespace Solmeren.IdentityModel.Tokens.SimpleWebToken
                 expectedSignature = Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(this.UnsignedString)));
             }
 
-            bool verified = string.CompareOrdinal(expectedSignature, this.Signature) == 0;
+            bool verified = FixedTimeEquals(expectedSignature, this.Signature);
             return verified;
+        }
+
+        private static bool FixedTimeEquals(string expected, string actual)
+        {
+            int diff = expected.Length ^ actual.Length;
+            for (int i = 0; i < expected.Length; i++)
+            {
+                diff |= expected[i] ^ (i < actual.Length ? actual[i] : 0);
+            }
+
+            return diff == 0;
         }
 
         /// <summary>
