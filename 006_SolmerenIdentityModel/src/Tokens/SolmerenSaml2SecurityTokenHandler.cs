@@ -207,7 +207,15 @@ namespace Solmeren.IdentityModel.Tokens
                 data.EncryptingCredentials = null;
 
                 // Create an <EncryptedData> elment that exposes the serialized Assertion
-                EncryptedData encryptedDataElement = this.CreateEncryptedDataElement(encryptingCredentials, w => base.WriteAssertion(w, data));
+                EncryptedData encryptedDataElement;
+                try
+                {
+                    encryptedDataElement = this.CreateEncryptedDataElement(encryptingCredentials, w => base.WriteAssertion(w, data));
+                }
+                finally
+                {
+                    data.EncryptingCredentials = encryptingCredentials;
+                }
 
                 // Write EncryptedAssertion to XmlWriter
                 writer.WriteStartElement("EncryptedAssertion", "urn:oasis:names:tc:SAML:2.0:assertion");
@@ -276,7 +284,15 @@ namespace Solmeren.IdentityModel.Tokens
                 data.EncryptingCredentials = null;
 
                 // Create an <EncryptedData> elment that exposes the serialized Assertion
-                EncryptedData encryptedDataElement = this.CreateEncryptedDataElement(encryptingCredentials, w => base.WriteNameID(w, data));
+                EncryptedData encryptedDataElement;
+                try
+                {
+                    encryptedDataElement = this.CreateEncryptedDataElement(encryptingCredentials, w => base.WriteNameID(w, data));
+                }
+                finally
+                {
+                    data.EncryptingCredentials = encryptingCredentials;
+                }
 
                 // Write EncryptedAssertion to XmlWriter
                 writer.WriteStartElement("EncryptedID", "urn:oasis:names:tc:SAML:2.0:assertion");
@@ -396,7 +412,14 @@ namespace Solmeren.IdentityModel.Tokens
         {
             Contract.Assume(reader != null);
 
+            reader.MoveToContent();
+            bool isEmpty = reader.IsEmptyElement;
             reader.ReadStartElement("AttributeValue", "urn:oasis:names:tc:SAML:2.0:assertion");
+            if (isEmpty)
+            {
+                return string.Empty;
+            }
+
             reader.MoveToContent();
             
             string outerXml;
