@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
@@ -48,7 +49,9 @@ namespace Solmeren.IdentityModel.Web.Session
             var reader = new BinaryReader(serializationStream);
             bool isCollection;
             var type = this.ReadType(reader, out isCollection);
-            return this.ReadObject( reader, type );
+            var result = this.ReadObject( reader, type );
+            reader.Close();
+            return result;
         }
 
         public void Serialize(Stream serializationStream, object graph)
@@ -182,7 +185,6 @@ namespace Solmeren.IdentityModel.Web.Session
                 var item = this.ReadItem( reader, out key );
                 info[key] = item;
             }
-            reader.Close();
 
             if (typeof(ISerializable).IsAssignableFrom(type))
             {
@@ -193,10 +195,10 @@ namespace Solmeren.IdentityModel.Web.Session
 
                 foreach (var k in info.Keys)
                 {
-                    serInfo.AddValue( k, info[k], info[k].GetType() );
+                    serInfo.AddValue( k, info[k], info[k] != null ? info[k].GetType() : typeof(object) );
                 }
 
-                return Activator.CreateInstance( type, serInfo, context );
+                return Activator.CreateInstance( type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { serInfo, context }, null );
             }
             else
             {
@@ -213,7 +215,9 @@ namespace Solmeren.IdentityModel.Web.Session
                         throw new SerializationException( "Missing field value : " + member.Name );
                     }
 
-                    values[i] = Convert.ChangeType( info[member.Name], member.FieldType );
+                    values[i] = info[member.Name] is string && !member.FieldType.IsAssignableFrom( typeof(string) ) && ( member.FieldType.IsEnum || !typeof(IConvertible).IsAssignableFrom( member.FieldType ) )
+                        ? TypeDescriptor.GetConverter( member.FieldType ).ConvertFromInvariantString( (string)info[member.Name] )
+                        : Convert.ChangeType( info[member.Name], member.FieldType );
                 }
                 return FormatterServices.PopulateObjectMembers( obj, members, values );
             }                                                                
