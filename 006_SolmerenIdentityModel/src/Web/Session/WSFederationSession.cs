@@ -81,7 +81,7 @@ namespace Solmeren.IdentityModel.Web.Session
             info.AddValue(ParticipantsKey, this.sessionParticipants.ToArray());
             if (this.signOutTarget != null)
             {
-                info.AddValue(SignOutTargetKey, this.signOutTarget.ToString());
+                info.AddValue(SignOutTargetKey, this.signOutTarget.OriginalString);
             }
         }
 
