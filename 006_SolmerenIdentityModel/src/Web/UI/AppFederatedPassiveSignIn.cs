@@ -1120,9 +1120,9 @@ namespace Solmeren.IdentityModel.Web.UI
 
                 WSFederationSerializer serializer1 = new WSFederationSerializer(new WSTrust13RequestSerializer(), serializer);
 
-                // The answer is posted to the Issuer property itself, not the value read from
-                // configuration when UseFederationPropertiesFromConfiguration is set.
-                SignInResponseMessage challengeResponseMessage = new SignInResponseMessage(new Uri(this.Issuer), rstrChallengeResponse, serializer1, new WSTrustSerializationContext());
+                // The answer is posted to the issuer, read from configuration when
+                // UseFederationPropertiesFromConfiguration is set.
+                SignInResponseMessage challengeResponseMessage = new SignInResponseMessage(new Uri((string)this.GetParameterValue("Issuer")), rstrChallengeResponse, serializer1, new WSTrustSerializationContext());
                 FederatedPassiveSecurityTokenServiceOperations.ProcessSignInResponse(challengeResponseMessage, HttpContext.Current.Response);
 
 
