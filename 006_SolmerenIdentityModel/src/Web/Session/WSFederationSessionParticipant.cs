@@ -101,12 +101,12 @@ namespace Solmeren.IdentityModel.Web.Session
                 info.AddValue(NameKey, this.name);
             }
 
-            info.AddValue(SignOutCleanupKey, this.signOutCleanup.ToString());
+            info.AddValue(SignOutCleanupKey, this.signOutCleanup.OriginalString);
 
             // Only add those members if present - null check
             if (this.returnUrl != null)
             {
-                info.AddValue(ReturnKey, this.returnUrl.ToString());
+                info.AddValue(ReturnKey, this.returnUrl.OriginalString);
             }
         }
 
