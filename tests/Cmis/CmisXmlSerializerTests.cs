@@ -33,7 +33,10 @@ namespace Solmeren.Tests.Cmis
         {
             using (var reader = XmlReader.Create(new StringReader(xml)))
             {
-                return new CmisSerializerReader(new CmisIdValidator()).ReadMessage(reader);
+                var message = new CmisSerializerReader(new CmisIdValidator()).ReadMessage(reader);
+                // The reader consumes the message's closing tag, so the caller can go on reading.
+                Assert.True(reader.EOF, "left on " + reader.NodeType + " " + reader.LocalName);
+                return message;
             }
         }
 
@@ -59,6 +62,8 @@ namespace Solmeren.Tests.Cmis
             var repository = Assert.Single(repositories);
             Assert.Equal("repo", repository.Id);
             Assert.Equal("Main", repository.Name);
+            Assert.Equal("Main", RoundTrip(new GetRepositoryInfoResponse(new RepositoryInfo { Id = "repo", Name = "Main", RootFolderId = "root", CmisVersionSupported = "1.1", Capabilities = new RepositoryCapabilities { AclCapability = CapabilityAcl.Manage } })).Name);
+            Assert.Null(RoundTrip(new GetTypeChildrenResponse(new ITypeDefinition[0], false, null, null)).NumItems);
         }
 
         [Fact]
@@ -94,6 +99,7 @@ namespace Solmeren.Tests.Cmis
             Assert.Equal("hello", new StreamReader(create.ContentStream.Stream).ReadToEnd());
 
             Assert.Equal("a.txt", Name(RoundTrip(new GetObjectResponse(Info("doc-1", "a.txt")))));
+            Assert.Equal("doc-1", Assert.Single(RoundTrip(new DeleteTreeResponse(new ObjectId[] { "doc-1" }, null))).Id);
             var described = new ObjectInfo(Info("doc-1", "a.txt").Properties.Values, null, null, null, null, new[] { "pol-1" }, new[] { new Rendition("s-1", "image/png", 1, "cmis:thumbnail") }, null);
             var read = RoundTrip(new GetObjectResponse(described));
             Assert.Equal("cmis:thumbnail", Assert.Single(read.Renditions).Kind);
