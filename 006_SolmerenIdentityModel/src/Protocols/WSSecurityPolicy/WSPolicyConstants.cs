@@ -7,7 +7,7 @@ namespace Solmeren.IdentityModel.Protocols.WSSecurityPolicy
     /// instances.
     /// </summary>
     [SuppressMessage(FxCop.Category.Naming, FxCop.Rule.TypeNamesMustBeginWithUpperCaseLetter, Justification = "By Design")]
-    [SuppressMessage(FxCop.Category.Naming, FxCop.Rule.TypesMustBeMatchedWithTypeRules, Justification = "See issue # 50969")]
+    [SuppressMessage(FxCop.Category.Naming, FxCop.Rule.TypesMustBeMatchedWithTypeRules)]
     [ExcludeFromCodeCoverage]
     internal sealed class WSPolicy15Constants
     {
@@ -22,7 +22,7 @@ namespace Solmeren.IdentityModel.Protocols.WSSecurityPolicy
     /// WSPolicy15Constants.
     /// </summary>
     [SuppressMessage(FxCop.Category.Naming, FxCop.Rule.TypeNamesMustBeginWithUpperCaseLetter, Justification = "By Design")]
-    [SuppressMessage(FxCop.Category.Naming, FxCop.Rule.TypesMustBeMatchedWithTypeRules, Justification = "See issue # 50969")]
+    [SuppressMessage(FxCop.Category.Naming, FxCop.Rule.TypesMustBeMatchedWithTypeRules)]
     [ExcludeFromCodeCoverage]
     internal sealed class WSPolicy12Constants
     {
