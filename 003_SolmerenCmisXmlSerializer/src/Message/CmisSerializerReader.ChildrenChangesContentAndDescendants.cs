@@ -445,12 +445,12 @@ namespace Solmeren.Cmis.XmlSerializer.Message
             // Read IsEmptyElement before ReadStartElement moves past the tag. An empty
             // <getDescendantsResponse/> has no end tag, so calling ReadEndElement for it would
             // throw. In that case the response is built with a null list rather than an empty one.
-            var isHereList = !reader.IsEmptyElement;
+            var hasContent = !reader.IsEmptyElement;
             reader.ReadStartElement(); // <getDescendantsResponse
             IEnumerable<IObjectInFolderContainer> list = null;
             // When the element has content, the objects child is still optional. If it is missing,
             // list stays null.
-            if (isHereList)
+            if (hasContent)
             {
 
                 WrapReadExceptionIntoXmlException(reader,

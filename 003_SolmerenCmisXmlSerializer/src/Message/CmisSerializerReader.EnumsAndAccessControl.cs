@@ -31,7 +31,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message {
             // This flag is true when the element has content, i.e. is not self-closing. The loop
             // below runs only in that case. A self-closing list yields an empty ACE list and null
             // extensions.
-            bool isEmpty = !reader.IsEmptyElement;
+            bool hasContent = !reader.IsEmptyElement;
 
             // The emptiness check must come before this call. Once the start tag is consumed,
             // IsEmptyElement no longer describes the list element. For a self-closing element this
@@ -44,7 +44,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message {
 
             // Entered only when the list element has child content, because the flag above is the
             // negation of IsEmptyElement.
-            if (isEmpty) {
+            if (hasContent) {
                 // This is overwritten for every entry before use, so it never carries a value from
                 // one entry into the next.
                 String principalId = String.Empty;

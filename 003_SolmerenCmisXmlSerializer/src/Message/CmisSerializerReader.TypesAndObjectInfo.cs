@@ -229,11 +229,11 @@ namespace Solmeren.Cmis.XmlSerializer.Message
       // The flag is true when the element has content, despite its name; an empty response element
       // has no end tag, so the body and ReadEndElement are skipped and the response carries a null
       // type.
-      var isEmptyElement = !reader.IsEmptyElement;
+      var hasContent = !reader.IsEmptyElement;
       reader.ReadStartElement();
       ITypeDefinition objectType = null;
 
-      if (isEmptyElement)
+      if (hasContent)
       {
         WrapReadExceptionIntoXmlException(reader, () =>
         {
@@ -328,11 +328,11 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
       // True when the element has content; for a self-closing response element the end tag read is
       // skipped and the response is built with a null container collection.
-      var isEmptyElement = !reader.IsEmptyElement;
+      var hasContent = !reader.IsEmptyElement;
       reader.ReadStartElement();
       ICollection<ITypeDefinitionContainer> objectType = null;
 
-      if (isEmptyElement)
+      if (hasContent)
       {
         WrapReadExceptionIntoXmlException(reader, () =>
         {

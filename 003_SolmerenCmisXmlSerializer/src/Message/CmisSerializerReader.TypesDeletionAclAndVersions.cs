@@ -187,7 +187,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
 			// Holds true when the response element is not self-closing, so a self-closing element
 			// yields a response with a null extension and no end tag is read.
-			var isEmptyElement = !reader.IsEmptyElement;
+			var hasContent = !reader.IsEmptyElement;
 
 			reader.ReadStartElement();
 
@@ -196,7 +196,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 			// ReadStartElement on a self-closing element consumes the whole element, so calling
 			// ReadEndElement here would throw; the body and end tag are read only when content
 			// exists.
-			if (isEmptyElement)
+			if (hasContent)
 			{
 				WrapReadExceptionIntoXmlException(reader, () =>
 				{
@@ -271,7 +271,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
 			// Holds true when the response element has content; a self-closing response element is
 			// consumed whole by ReadStartElement and leaves the extension null.
-			bool isEmptyElement = !reader.IsEmptyElement;
+			bool hasContent = !reader.IsEmptyElement;
 
 			reader.ReadStartElement();
 
@@ -279,7 +279,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
 			// Only an element with content has an end tag to match; skipping this branch for a
 			// self-closing element keeps ReadEndElement from failing.
-			if (isEmptyElement)
+			if (hasContent)
 			{
 				WrapReadExceptionIntoXmlException(reader, () =>
 				{
@@ -380,7 +380,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 			// Captured before ReadStartElement moves the reader; it holds true when the
 			// failed-to-delete wrapper has children, and a self-closing wrapper yields an empty
 			// list with a null extension.
-			bool isEmptyElement = !reader.IsEmptyElement;
+			bool hasContent = !reader.IsEmptyElement;
 
 			reader.ReadStartElement();
 
@@ -389,7 +389,7 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
 			// Only the inner ReadEndElement call below depends on this branch: it closes the
 			// failed-to-delete wrapper, and the outer one closes the response.
-			if (isEmptyElement)
+			if (hasContent)
 			{
 				WrapReadExceptionIntoXmlException(reader, () =>
 				{
@@ -665,14 +665,14 @@ namespace Solmeren.Cmis.XmlSerializer.Message
 
 			// Holds true when the response element is not self-closing; a self-closing response
 			// yields an empty, non-null object list.
-			bool isEmptyElement = !reader.IsEmptyElement;
+			bool hasContent = !reader.IsEmptyElement;
 
 			reader.ReadStartElement();
 
 			List<ObjectInfo> listObjects = new List<ObjectInfo>();
 
 
-			if (isEmptyElement)
+			if (hasContent)
 			{
 				WrapReadExceptionIntoXmlException(reader, () =>
 				{
