@@ -408,8 +408,8 @@ namespace Solmeren.IdentityModel.Protocols.WSFederation
                     // The original request was stored HTML-encoded in the challenge context data
                     // when the challenge was issued; it is decoded here to restore the context of
                     // the first request.
-                    var context1 = ice.ContextData.FirstOrDefault(cd => cd.RefId == WSTrust14Constants.ContextDataReferences.Context.AbsoluteUri);
-                    if (context1 != null && context1.Content != null) context = context1.Content.Context.HtmlDecode();
+                    var contextData = ice.ContextData.FirstOrDefault(cd => cd.RefId == WSTrust14Constants.ContextDataReferences.Context.AbsoluteUri);
+                    if (contextData != null && contextData.Content != null) context = contextData.Content.Context.HtmlDecode();
                     #endregion
                 }
                 else if (requestedToken.SecurityTokenXml != null)
@@ -526,8 +526,8 @@ namespace Solmeren.IdentityModel.Protocols.WSFederation
             ic.ContextData.Add(new ContextData(WSTrust14Constants.ContextDataReferences.Session.AbsoluteUri, new ContextDataContent(new[] { sessionTokenXml })));
             // The request is HTML-encoded here and decoded again when the answer is read back in
             // GetSecurityTokenFromResponseMessage; both sides must keep the same encoding.
-            var context2 = requestContainer.EncodeMessage().HtmlEncode();
-            ic.ContextData.Add(new ContextData(WSTrust14Constants.ContextDataReferences.Context.AbsoluteUri, new ContextDataContent(context2)));
+            var encodedRequest = requestContainer.EncodeMessage().HtmlEncode();
+            ic.ContextData.Add(new ContextData(WSTrust14Constants.ContextDataReferences.Context.AbsoluteUri, new ContextDataContent(encodedRequest)));
 
             // The challenge is always sent as WS-Trust 1.3, since challenge context data comes
             // from the WS-Trust 1.4 constants and cannot be written in the Feb 2005 format. Add

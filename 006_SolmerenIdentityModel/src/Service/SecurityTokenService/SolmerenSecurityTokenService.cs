@@ -107,9 +107,8 @@ namespace Solmeren.IdentityModel.Service.SecurityTokenService
                 // "Default" with "InteractiveChallenge".
                 if (features == null || !features.Contains("UseExternalInteractiveChallenge"))
                 {
-                    var ati = TokenIssuerSection.Current;
-                    var u = ati.SecurityTokenService.PassiveEndpoint.AbsoluteUri;
-                    scope.ReplyToAddress = u.AbsoluteUri.Replace("Default", "InteractiveChallenge");
+                    var passiveEndpoint = TokenIssuerSection.Current.SecurityTokenService.PassiveEndpoint.AbsoluteUri;
+                    scope.ReplyToAddress = passiveEndpoint.AbsoluteUri.Replace("Default", "InteractiveChallenge");
                 }
 
                 SecurityTokenDescriptor tokenDescriptor = new SecurityTokenDescriptor { ReplyToAddress = scope.ReplyToAddress };

@@ -1118,11 +1118,11 @@ namespace Solmeren.IdentityModel.Web.UI
                 RequestSecurityTokenResponse rstrChallengeResponse = new RequestSecurityTokenResponse {Context = rstr.Context, IsFinal = false};
                 rstrChallengeResponse.Properties.Add("InteractiveChallengeResponse", interactiveChallengeResponse);
 
-                WSFederationSerializer serializer1 = new WSFederationSerializer(new WSTrust13RequestSerializer(), serializer);
+                WSFederationSerializer federationSerializer = new WSFederationSerializer(new WSTrust13RequestSerializer(), serializer);
 
                 // The answer is posted to the issuer, read from configuration when
                 // UseFederationPropertiesFromConfiguration is set.
-                SignInResponseMessage challengeResponseMessage = new SignInResponseMessage(new Uri((string)this.GetParameterValue("Issuer")), rstrChallengeResponse, serializer1, new WSTrustSerializationContext());
+                SignInResponseMessage challengeResponseMessage = new SignInResponseMessage(new Uri((string)this.GetParameterValue("Issuer")), rstrChallengeResponse, federationSerializer, new WSTrustSerializationContext());
                 FederatedPassiveSecurityTokenServiceOperations.ProcessSignInResponse(challengeResponseMessage, HttpContext.Current.Response);
 
 

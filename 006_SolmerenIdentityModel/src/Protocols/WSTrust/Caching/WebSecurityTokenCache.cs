@@ -32,16 +32,16 @@ namespace Solmeren.IdentityModel.Protocols.WSTrust.Caching
             lock (syncRoot)
             {
                 SecurityToken token;
-                bool added = TryGetEntry(key, out token);
+                bool exists = TryGetEntry(key, out token);
 
-                if (!added)
+                if (!exists)
                 {
                     // Absolute expiry at ValidTo with no sliding window, so the entry drops out
                     // when the token expires and later lookups miss.
                     HttpRuntime.Cache.Insert(GetCacheKey(key), value, null, value.ValidTo, Cache.NoSlidingExpiration);
                 }
 
-                return !added;
+                return !exists;
             }
         }
 
