@@ -111,9 +111,7 @@ namespace Solmeren.IdentityModel.Engine.AttributeStore
             Contract.Ensures(Contract.Result<string[][]>() != null);
 
             var resultContainer = Solmeren.IdentityModel.Threading.IAsyncResultExtension.EndWithDispose<List<string[]>, TypedAsyncResult<List<string[]>>>(result);
-            string[][]  toReturn        = (resultContainer != null ? resultContainer.ToArray() : null);
-            string[][]   returnValue        = toReturn;
-            return returnValue;
+            return resultContainer != null ? resultContainer.ToArray() : null;
         }
 
         /// <summary>

@@ -220,8 +220,7 @@ namespace Solmeren.IdentityModel.Tokens.SimpleWebToken
                 expectedSignature = Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(this.UnsignedString)));
             }
 
-            bool verified = FixedTimeEquals(expectedSignature, this.Signature);
-            return verified;
+            return FixedTimeEquals(expectedSignature, this.Signature);
         }
 
         private static bool FixedTimeEquals(string expected, string actual)
