@@ -124,6 +124,11 @@ namespace Solmeren.Tests.IdentityModel
             reply = site.Get("sts/saml2?" + RedirectQuery("SAMLRequest", LogoutRequest(out logoutId), null));
             response = Load(Inflate(HttpUtility.ParseQueryString(reply.Location.Query)["SAMLResponse"]));
             Assert.Equal("urn:oasis:names:tc:SAML:2.0:status:Requester", response.SelectSingleNode("//samlp:StatusCode/@Value", Names(response)).Value);
+            // A LogoutResponse with no logout in progress is answered to its issuer.
+            reply = site.Get("sts/saml2?" + RedirectQuery("SAMLResponse", LogoutResponse(logoutId), null));
+            Assert.StartsWith(ArtifactRelyingParty + "saml2?", reply.Location.AbsoluteUri);
+            response = Load(Inflate(HttpUtility.ParseQueryString(reply.Location.Query)["SAMLResponse"]));
+            Assert.Equal("urn:oasis:names:tc:SAML:2.0:status:Requester", response.SelectSingleNode("//samlp:StatusCode/@Value", Names(response)).Value);
             form = site.Get("sts/saml2?" + RedirectQuery("SAMLRequest", AuthnRequest(RelyingParty, out id), null));
             Assert.Contains("UserName", form.Fields.Keys);
         }

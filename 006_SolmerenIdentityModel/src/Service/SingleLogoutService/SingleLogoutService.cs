@@ -36,8 +36,9 @@ namespace Solmeren.IdentityModel.Service.SingleLogoutService
             Contract.Assert(samlMessage.Issuer != null);
             // A LogoutResponse goes back to the issuer of an incoming request. A participant's
             // LogoutResponse continues a chain, whose final LogoutResponse goes to the initiator,
-            // taken here because ProcessRequest clears the context when the chain ends.
-            Uri responseRealm = samlMessage is Saml2LogoutResponse ? this.saml2Session.LogoutContext.InitialRealm : new Uri(samlMessage.Issuer.Value);
+            // taken here because ProcessRequest clears the context when the chain ends. A
+            // LogoutResponse outside a chain is answered to its issuer.
+            Uri responseRealm = samlMessage is Saml2LogoutResponse && this.saml2Session != null && this.saml2Session.LogoutContext != null ? this.saml2Session.LogoutContext.InitialRealm : new Uri(samlMessage.Issuer.Value);
             Saml2Message response = this.ProcessRequest(samlMessage);
 
             HttpSaml2Message2 httpSamlMessage;
@@ -192,6 +193,12 @@ namespace Solmeren.IdentityModel.Service.SingleLogoutService
         private Saml2Message ProcessLogoutResponse(Saml2LogoutResponse logoutResponse)
         {
             Contract.Requires(logoutResponse != null);
+
+            if (this.saml2Session == null || this.saml2Session.LogoutContext == null)
+            {
+                // No logout chain in progress
+                return this.CreateLogoutResponse(Saml2StatusCode.Requester, logoutResponse.Id);
+            }
 
             // A failed participant does not stop the chain. It only marks the outcome as partial.
             if (logoutResponse.Status.StatusCode != Saml2StatusCode.Success)
