@@ -1,5 +1,7 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -9,6 +11,7 @@ using Solmeren.IdentityModel.Http.Converters;
 using Solmeren.IdentityModel.Protocols;
 using Solmeren.IdentityModel.Protocols.WSFederation;
 using Solmeren.IdentityModel.Protocols.WSTrust;
+using Solmeren.IdentityModel.Web.Session;
 using Xunit;
 
 namespace Solmeren.Tests.IdentityModel
@@ -150,6 +153,25 @@ namespace Solmeren.Tests.IdentityModel
             // Each artifact gets its own handle; a wrong length is refused.
             Assert.NotEqual(artifact.AssertionHandle, new SamlArtifact4(0x0102, issuer).AssertionHandle);
             Assert.Throws<ArgumentException>(() => SamlArtifact.LoadSamlArtifactFromByteArray(raw.Take(43).ToArray()));
+        }
+
+        [Serializable]
+        private class SessionItem { public string Name; public int Rank; }
+
+        [Serializable]
+        private class SessionEntry { public Collection<SessionItem> Items; public string Owner; }
+
+        [Fact]
+        public void SessionFormaterReadsBackAnObjectWithACollectionField()
+        {
+            var formatter = new SessionFormater();
+            var stream = new MemoryStream();
+            formatter.Serialize(stream, new SessionEntry { Items = new Collection<SessionItem> { new SessionItem { Name = "a", Rank = 1 }, new SessionItem { Name = "b", Rank = 2 } }, Owner = "alice" });
+            stream.Position = 0;
+
+            var read = Assert.IsType<SessionEntry>(formatter.Deserialize(stream));
+            Assert.Equal(new[] { "a:1", "b:2" }, read.Items.Select(item => item.Name + ":" + item.Rank));
+            Assert.Equal("alice", read.Owner);
         }
     }
 }

@@ -97,6 +97,7 @@ namespace Solmeren.IdentityModel.Web.Session
             {
                 var info = new SerializationInfo(graph.GetType(), new FormatterConverter());
                 serializable.GetObjectData(info, this.Context);
+                writer.Write(info.MemberCount);
                 var enumerator = info.GetEnumerator();
                 while (enumerator.MoveNext())
                 {
@@ -107,6 +108,7 @@ namespace Solmeren.IdentityModel.Web.Session
             {
                 var members = FormatterServices.GetSerializableMembers(graph.GetType(), this.Context);
                 var values = FormatterServices.GetObjectData(graph, members);
+                writer.Write(values.Length);
                 for (int i = 0; i < values.Length; i++)
                 {
                     this.WriteItem( writer, members[i].Name, values[i] );
@@ -132,7 +134,10 @@ namespace Solmeren.IdentityModel.Web.Session
                     this.WriteCollection( writer, (IList)value );        
                 }
                 else                
+                {
+                    this.WriteType( writer, type, false );
                     writer.Write(value.ToString());  
+                }
             }            
         }
 
@@ -180,7 +185,7 @@ namespace Solmeren.IdentityModel.Web.Session
 
             var info = new Dictionary<string, object>();
             string key;            
-            while ( reader.PeekChar() != -1 && reader.PeekChar() != 'T' && reader.PeekChar() != 'C' )
+            for ( int count = reader.ReadInt32(); count > 0; count-- )
             {
                 var item = this.ReadItem( reader, out key );
                 info[key] = item;
