@@ -66,12 +66,20 @@ namespace Solmeren.IdentityModel.Service.Saml2ProtocolService
             Contract.Assert(lookup != null);
 
             IArtifactStorage artifactStorage = ArtifactStorage.Current;
-            ArtifactStorageData entry = artifactStorage.EndGet(asyncResult);
+            ArtifactStorageData entry = null;
+            try
+            {
+                entry = artifactStorage.EndGet(asyncResult);
+            }
+            catch (ArtifactNotFoundException)
+            {
+                // An id that names no stored assertion adds none.
+            }
 
-            SecurityTokenElement token = entry.Data as SecurityTokenElement;
+            SecurityTokenElement token = entry?.Data as SecurityTokenElement;
             if(token == null)
             {
-                SecurityToken stdToken = entry.Data as SecurityToken;
+                SecurityToken stdToken = entry?.Data as SecurityToken;
                 if(stdToken != null)
                 {
                     token = new SecurityTokenElement(stdToken);
@@ -133,7 +141,7 @@ namespace Solmeren.IdentityModel.Service.Saml2ProtocolService
             Saml2AttributeQuery attributeQuery = request as Saml2AttributeQuery;
             if (attributeQuery != null)
             {
-                SecurityTokenService sts = null;
+                SecurityTokenService sts = TokenIssuerSection.Current.SecurityTokenService.SecurityTokenServiceConfiguration.CreateSecurityTokenService();
 
                 RequestSecurityToken rst = new RequestSecurityToken(RequestTypes.Issue, KeyTypes.Bearer);
                 rst.AppliesTo = new EndpointAddress(attributeQuery.Issuer.Value);
@@ -170,14 +178,20 @@ namespace Solmeren.IdentityModel.Service.Saml2ProtocolService
                 return response;
             }
 
-            return null;
+            return this.CreateErrorResponse(request);
         }
 
         #endregion
 
         protected override Saml2Response CreateErrorResponse(Saml2Request request)
         {
-            throw new NotImplementedException();
+            Saml2Response response = new Saml2Response(new Saml2Status(Saml2StatusCode.Requester));
+            if (request != null)
+            {
+                response.InResponseTo = request.Id;
+            }
+
+            return response;
         }
     }
 }
