@@ -322,6 +322,16 @@ namespace Solmeren.Tests.Cmis
         }
 
         [Fact]
+        public async Task FaultWithAnotherDetailReachesTheCallerAsIs()
+        {
+            // Mono's WCF itself refuses a detail that no fault contract declares, so the invoker gets the fault directly.
+            var fault = new FaultException(MessageFault.CreateFault(FaultCode.CreateReceiverFaultCode("Server", ""), new FaultReason("Out of disk space"), "disk full"), "urn:example:fault");
+
+            FaultException error = await Assert.ThrowsAsync<FaultException>(() => new Invoker<object>(null).InvokeAsync<object>(() => throw fault));
+            Assert.Same(fault, error);
+        }
+
+        [Fact]
         public async Task WrongCredentialsAreRefused()
         {
             var service = Service<IRepositoryService>("wrong");

@@ -314,13 +314,18 @@ namespace Solmeren.Cmis.WcfBinding.Clients
             {
                 var faultException = (FaultException)exception;
                 // The fault detail is read from a MessageFault so the CMIS fault element can be
-                // parsed directly. If the detail is not a CMIS fault element, ReadFault throws an
-                // XML exception rather than returning null; a fault without detail is returned as is.
+                // parsed directly. A fault without detail, or whose detail is not a CMIS fault
+                // element, is returned as is.
                 var messageFault = faultException.CreateMessageFault();
                 if (messageFault.HasDetail)
                 {
                     var serializer = new CmisFaultSerializer();
-                    var cmisFault = serializer.ReadFault(messageFault.GetReaderAtDetailContents());
+                    var detailReader = messageFault.GetReaderAtDetailContents();
+                    var cmisFault = detailReader.IsStartElement(
+                            Solmeren.Cmis.XmlSerializer.CmisConstants.Elements.CmisFault,
+                            Solmeren.Cmis.XmlSerializer.CmisConstants.CmisMessageNamespace)
+                        ? serializer.ReadFault(detailReader)
+                        : null;
                     if (cmisFault != null)
                     {
                         return cmisFault.ToCmisException();
