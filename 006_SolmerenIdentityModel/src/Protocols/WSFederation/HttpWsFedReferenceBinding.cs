@@ -40,6 +40,12 @@ namespace Solmeren.IdentityModel.Protocols.WSFederation
             Contract.Requires<ArgumentNullException>(wreqptr != null, "wreqptr");
             Contract.Requires<ArgumentException>(wreqptr.IsAbsoluteUri, "wreqptr");
 
+            // The pointer names a document that an HTTP GET fetches; any other scheme is refused.
+            if (wreqptr.Scheme != Uri.UriSchemeHttps && wreqptr.Scheme != Uri.UriSchemeHttp)
+            {
+                throw new InvalidOperationException("Reference Uri is not safe.");
+            }
+
             // Download the external token if not present in the message
             using (WebClient client = new WebClient())
             {
