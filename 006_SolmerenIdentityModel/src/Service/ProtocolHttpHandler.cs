@@ -344,6 +344,8 @@ namespace Solmeren.IdentityModel.Service
         /// <exception cref="HttpMessageException">No valid message paramter found in HTTP query.</exception>
         protected virtual IHttpProtocolMessage ReadIncomingMessage(HttpRequestBase httpRequest)
         {
+            Contract.Ensures(Contract.Result<IHttpProtocolMessage>() != null);
+
             //Check messages request URI for SSL protection.
             if (issuerConfig.RequireSSL)
             {
@@ -374,10 +376,6 @@ namespace Solmeren.IdentityModel.Service
                 string message = "Cannot get protocol message from HTTP query. The following errors occured when trying to parse incoming HTTP request";
                 throw DiagnosticTools.ExceptionUtil.ThrowHelperError(new HttpMessageException(message));
             }
-
-            // Contract.Ensures is placed after the code, where the contract tools accept it only
-            // when rewriting is on.
-            Contract.Ensures(Contract.Result<IHttpProtocolMessage>() != null);
 
             return incomingMessage;
         }
